@@ -30,6 +30,10 @@ public class Bullet : LevelObject
 		DOWN
 	}
 	
+	protected const int BULLET_DIR_LEFT = (int)BulletDir.LEFT;
+	protected const int BULLET_DIR_RIGHT = (int)BulletDir.RIGHT;
+	protected const int BULLET_DIR_DOWN = (int)BulletDir.DOWN;
+	
 	protected enum BulletState
 	{
 		BULLET_START = 0,
@@ -164,11 +168,11 @@ public class Bullet : LevelObject
 		{
 			for (int y = minY; y >= maxY; --y)
 			{
-				if ((CollisionHandler.Instance.GetCollision(x, y) & (int) CollisionType.COLL_WATER) == (int) CollisionType.COLL_WATER)
+				if ((CollisionHandler.Instance.GetCollision(x, y) & (int) CollisionType.Deadly) == (int) CollisionType.Deadly)
 				{
 					return EnvironmentCollision.WATER_COLLISION;
 				}
-				if ((CollisionHandler.Instance.GetCollision(x, y) & (int) CollisionType.COLL_WALL) == (int) CollisionType.COLL_WALL)
+				if ((CollisionHandler.Instance.GetCollision(x, y) & (int) CollisionType.Collide) == (int) CollisionType.Collide)
 				{
 					return EnvironmentCollision.GROUND_COLLISION;
 				}

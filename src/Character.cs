@@ -60,6 +60,12 @@ public class Character : LevelObject
 		JUMP_FALL_LOOP
 	}
 
+	public const int CHAR_MSG_DEAD = 1;
+	public const int CHAR_MSG_DEAD_WATER = 1;
+	public const int CHAR_MSG_DEAD_JUMPED = 3;
+	public const int CHAR_MSG_DEAD_CRUSH = 4;
+	public const int CHAR_MSG_ATTACKED = 5;
+
 	private const int IGNORE_TOP_BLOCK_COLLISION_ROWS = 8;
 
 	private const int MAX_RUNNABLE_COLLISION_PIXELS = 8;

@@ -61,7 +61,7 @@ public class Enemy : Character
 	
 	private void ConstructInit()
 	{
-		m_flags |= GAME_OBJECT_FLAG_ENEMY;
+		m_flags |= GAMEOBJ_FLAG_ENEMY;
 		m_collidesWithSoda = true;
 	}
 	

@@ -124,7 +124,7 @@ public class Exit : LevelObject
                         // save stats
                         m_game.GetGameProgress().SetTimeLeft((uint)m_game.GetCurrentLevel().GetTime());
                         // A perfect run is recorded as its own task param.
-                        m_game.GetGameProgress().SetLevelFinished(m_game.GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.TASK_PARAM_COMPLETED_PERFECT : Game.GameTaskParam.TASK_PARAM_COMPLETED, true);                            
+                        m_game.GetGameProgress().SetLevelFinished(m_game.GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED, true);                            
                         
                         m_game.GoToLevelSummary();
                     }
@@ -189,7 +189,7 @@ public class Exit : LevelObject
                                 m_game.GetGameProgress().GetCurrentLevelId(),
                                 m_game.GetCurrentLevel().GetRedDiamondsCollected(),
                                 m_game.GetCurrentLevel().GetRedDiamondCount(),
-                                m_game.GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.TASK_PARAM_COMPLETED_PERFECT : Game.GameTaskParam.TASK_PARAM_COMPLETED,
+                                m_game.GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED,
                                 m_bossMap, "0-0", 0, false);
                         }
                     }

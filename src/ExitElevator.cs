@@ -148,7 +148,7 @@ public class ExitElevator : LevelObject
                     // diamonds, not the current level's data.
                     Game.GetGame().StartSubLevel("classic_start", "8-10", 
                         0, 1,
-                        Game.GetGame().GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.TASK_PARAM_COMPLETED_PERFECT : Game.GameTaskParam.TASK_PARAM_COMPLETED,
+                        Game.GetGame().GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED,
                         m_target, "0-0", 0, false);
                 }
                 else
@@ -157,7 +157,7 @@ public class ExitElevator : LevelObject
                         Game.GetGame().GetGameProgress().GetCurrentLevelId(),
                         Game.GetGame().GetCurrentLevel().GetRedDiamondsCollected(),
                         Game.GetGame().GetCurrentLevel().GetRedDiamondCount(),
-                        Game.GetGame().GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.TASK_PARAM_COMPLETED_PERFECT : Game.GameTaskParam.TASK_PARAM_COMPLETED,
+                        Game.GetGame().GetCurrentLevel().IsPerfect() ? Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED,
                         m_target, "0-0", 0, false);
                 }
             }

@@ -288,7 +288,7 @@ public class FlyingEnemy : Enemy
         }
     }
 
-    protected override void CollisionOccured(CollisionSpecs specs, Vector2 position, int collisionId, LevelObject.CollisionBoxType cbox)
+    protected override void CollisionOccured(CollisionSpecs specs, Vector2 position, int collisionId, CollisionBoxType cbox)
     {
         base.CollisionOccured(specs, position, collisionId, cbox);
         // Walls and floor only count when the state has the jumping or ground bit. A floor hit

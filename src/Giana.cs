@@ -4,6 +4,10 @@ public class Giana : Hero
 {
 	const float BUBBLE_ENDURANCE        = 0.65f;
 	const float BUBBLE_MAX_SPEED        = 225f;
+	const float COLLISION_POINT_CHECK_X = 16f;	// the hand: half the box width
+	const float COLLISION_POINT_CHECK_Y = 32f;	// half the box height
+	const int BACK_BOX_MARGIN = 16;
+	const float LineHeight = 32f;
 	
     private float m_startDeathJumpVelocity = -6.0f;
 	private float m_currentDeathJumpVelocity;
@@ -1534,7 +1538,7 @@ public class Giana : Hero
     /// </summary>
     public override void DeadlyCollision(int param)
     {
-        if (m_dead != false || (m_heroState & HERO_STATE_INVULNERABLE) == HERO_STATE_INVULNERABLE)
+        if (m_dead != false || (m_heroState & HERO_BLINKING) == HERO_BLINKING)
         {
             return;
         }

@@ -6,6 +6,7 @@ public class GianaLevel : TiledLevel, DPadListener
 {
     private const float    ATMOSOUND_VOLUME		    = 0.6f;
     public const int	   TILE_SIZE			    = 32;
+    public const int       COLLISION_BLOCK_FLAG      = 0x20;
     private const float    SOUND_DISTANCE		    = 275.0f;
     public const int 	   GIANA_TWO_BLOCK_HIT_RANGE 	= 10;				// satifies jump height + neighbor hit
     private const int      TARGET_SCREEN_WIDTH       = 1024;
@@ -708,7 +709,7 @@ public class GianaLevel : TiledLevel, DPadListener
         {
             for(int x=0; x<width; x++)
             {
-                if(m_blocksMap[x,y] != USHORT_MAX)
+                if(m_blocksMap[x,y] != BLOCK_NONE)
                 {
                     int nPixelX = x * TILE_SIZE;
                     int nPixelY = y * TILE_SIZE;
@@ -863,7 +864,7 @@ public class GianaLevel : TiledLevel, DPadListener
         Debug.Log("Red diamond count = " + m_redDiamondCount + " after setup blocks");
     }
 
-    public void CollisionBlock(CollisionSpecs specs, Vector2 position, int param, CollisionBoxType cbox)
+    public void CollisionBlock(CollisionSpecs specs, Vector2 position, int param, CollisionBoxType cbox = CollisionBoxType.CBOX_CORE)
     {
         List<BlocksLibraryElement> blocks;
 
@@ -974,7 +975,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                         case (int)BlockType.BLOCKTYPE_SPIKE:
                         {
-                            if(cbox == CollisionBoxType.COLLISIONBOX_STANDING)
+                            if(cbox == CollisionBoxType.CBOX_CORE)
                             {
                                 m_giana.DeadlyCollision(3);
                             }
@@ -1147,7 +1148,7 @@ public class GianaLevel : TiledLevel, DPadListener
         List<BlocksLibraryElement> blocks = new List<BlocksLibraryElement>();
 
         int blockId = m_blocksMap[(int)(position.x / TILE_SIZE), (int)(position.y / TILE_SIZE)];
-        if(blockId != USHORT_MAX)
+        if(blockId != BLOCK_NONE)
         {
             blocks.Add(m_blocksLibrary[blockId]);
         }
@@ -1160,7 +1161,7 @@ public class GianaLevel : TiledLevel, DPadListener
                 if(rightPos / TILE_SIZE != position.x / TILE_SIZE)
                 {
                     int blockIdRight = m_blocksMap[rightPos / TILE_SIZE, (int)(position.y / TILE_SIZE)];
-                    if(blockIdRight != USHORT_MAX && blockIdRight != 0 && blockIdRight != blockId )
+                    if(blockIdRight != BLOCK_NONE && blockIdRight != 0 && blockIdRight != blockId )
                     {
                         blocks.Add(m_blocksLibrary[blockIdRight]);
                     }
@@ -1170,7 +1171,7 @@ public class GianaLevel : TiledLevel, DPadListener
                 if(leftPos / TILE_SIZE != position.x / TILE_SIZE)
                 {
                     int blockIdLeft = m_blocksMap[leftPos / TILE_SIZE, (int)(position.y / TILE_SIZE)];
-                    if(blockIdLeft != USHORT_MAX && blockIdLeft != 0 && blockIdLeft != blockId )
+                    if(blockIdLeft != BLOCK_NONE && blockIdLeft != 0 && blockIdLeft != blockId )
                     {
                         blocks.Add(m_blocksLibrary[blockIdLeft]);
                     }
@@ -1520,7 +1521,7 @@ public class GianaLevel : TiledLevel, DPadListener
                 BulletHit(m_bullets[i],
                     envCol == Bullet.EnvironmentCollision.WATER_COLLISION ?
                         Bullet.HitTarget.WATER :
-                        Bullet.HitTarget.LEVEL);
+                        Bullet.HitTarget.ENVIRONMENT);
                 return;
             }
         }

@@ -485,7 +485,7 @@ public class Hero : Character
 	{
 		int gameObjectFlags = gameObject.GetFlags();
 		
-		if ((gameObjectFlags & LevelObject.GAME_OBJECT_FLAG_ENEMY) == LevelObject.GAME_OBJECT_FLAG_ENEMY)
+		if ((gameObjectFlags & LevelObject.GAMEOBJ_FLAG_ENEMY) == LevelObject.GAMEOBJ_FLAG_ENEMY)
 		{
 			int enemyFlags = gameObject.GetOtherFlags();
 			Vector2 enemyPos = gameObject.GetPosition();
@@ -516,7 +516,7 @@ public class Hero : Character
 			DeadlyCollision(3);
 		}
 		
-		if ((gameObjectFlags & LevelObject.GAME_OBJECT_FLAG_COLLECTABLE) == LevelObject.GAME_OBJECT_FLAG_COLLECTABLE)
+		if ((gameObjectFlags & LevelObject.GAMEOBJ_FLAG_COLLECTABLE) == LevelObject.GAMEOBJ_FLAG_COLLECTABLE)
 		{
 			CollectOccured(gameObject);
 		}
@@ -566,11 +566,11 @@ public class Hero : Character
 				// Any non-zero cell without the block flag counts as a collectable.
 				if (collision.GetCollision(i, j) != 0 && ((collision.GetCollision(i, j) & GianaLevel.COLLISION_BLOCK_FLAG) != GianaLevel.COLLISION_BLOCK_FLAG))
 				{
-					// Margin hits are reported as BOX_LEFT and the scan continues. The first
-					// inner-zone hit is reported as BOX_RIGHT and ends the scan.
+					// Margin hits are reported as CBOX_EXTENDED and the scan continues. The first
+					// inner-zone hit is reported as CBOX_CORE and ends the scan.
 					testBreakX = testBreakY && i >= startX && i <= endX;
 					
-					CollisionOccured(CollisionSpecs.COLLISION_COLLECTABLE, new Vector2(i, j), collision.GetCollision(i, j), testBreakX ? CollisionBoxType.COLLISION_BOX_RIGHT : CollisionBoxType.COLLISION_BOX_LEFT);
+					CollisionOccured(CollisionSpecs.COLLISION_COLLECTABLE, new Vector2(i, j), collision.GetCollision(i, j), testBreakX ? CollisionBoxType.CBOX_CORE : CollisionBoxType.CBOX_EXTENDED);
 					
 					if (testBreakX)
 						return;

@@ -13,6 +13,12 @@ public class LevelObject : MonoBehaviour, AnimationListener
 	public const int GAMEOBJ_FLAG_NONE = 0;
 	public const int GAMEOBJ_FLAG_ENEMY = 1;
 	public const int GAMEOBJ_FLAG_COLLECTABLE = 2;
+	public const int FLAG_FIREBALL = GAMEOBJ_FLAG_COLLECTABLE;
+	public const int FLAG_KILL = GAMEOBJ_FLAG_ENEMY;
+	public const int MESSAGE_DEADLY_COLLISION = 1;
+	public const int LETHAL_PARAM_FIRE = 2;
+	public const int LETHAL_PARAM_NORMAL = 3;
+	public const int LETHAL_PARAM_FORCE = 4;		// falling below the level; only this restarts the hero
 	public const float SODA_JET_PUSH_FORCE = 400.0f;
 	
 	private bool m_playDefaultAnim;

@@ -190,7 +190,7 @@ public class VirtualDpadController : DPadController
 	{
 		base.IncomingEvent(touchEvent, position, lastPosition, nTouchIndex);
 
-		if (touchEvent == TouchEvent.TOUCH_EVENT_PRESS)
+		if (touchEvent == TouchEvent.TOUCH_EVENT_BEGIN)
 		{
 			// Pause is tested first because its corner (x <= 128, y <= 96) also lies in the pad
 			// half, so a tap there must not start the pad.

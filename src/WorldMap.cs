@@ -899,7 +899,7 @@ public class WorldMap : MonoBehaviour
 	
 	/// <summary>
 	/// Moving to a lower group is always allowed. Moving to a higher one needs its "N-1" level to
-	/// have any status other than LEVEL_NONE. Gaps and unmapped cells give false.
+	/// have any status other than LEVEL_LOCKED. Gaps and unmapped cells give false.
 	/// </summary>
 	public bool IsExitAvailable(LevelGroup.MapObjExit exit)
 	{
@@ -927,7 +927,7 @@ public class WorldMap : MonoBehaviour
 		if (destGroupNum > srcGroupNum)
 		{
 			string strId = destGroupNum + "-1";
-			if (Game.GetGame().GetGameProgress().CheckLevelStatus(strId) != GameProgress.LevelStatus.LEVEL_NONE)
+			if (Game.GetGame().GetGameProgress().CheckLevelStatus(strId) != GameProgress.LevelStatus.LEVEL_LOCKED)
 			{
 				return true; // Exiting to a world with the first level unlocked
 			}

@@ -1,0 +1,12 @@
+// What killed a character: the parameter of MESSAGE_DIE, as Character.MessageParam.
+public enum DamageType
+{
+	DAMAGE_NONE,
+	DAMAGE_WATER,
+	DAMAGE_FIRE,
+	DAMAGE_COLLISION,
+	DAMAGE_FALL,
+	DAMAGE_BULLET,
+	DAMAGE_ACID,
+	DAMAGE_EXPLOSION
+}

@@ -1,0 +1,5 @@
+// Enemy flag bits beside Enemy's ENEMY_FLAG_ constants (1 and 2).
+public enum ENEMY_FLAGS
+{
+	FLAG_TYPE_BOMBABLE = 4
+}

@@ -1,0 +1,6 @@
+// Messages sent to characters, as Character.MessageType.
+public enum ObjectMessage
+{
+	MESSAGE_NONE = 0,
+	MESSAGE_DIE = 1
+}
