@@ -57,6 +57,34 @@ public abstract class GameTest : IDisposable
 		Do("click " + x + " " + y, "frames 80");
 	}
 
+	// Boots, starts a level as a map marker does, and runs until play begins.
+	protected static void PlayLevel(string file, string id)
+	{
+		Boot();
+		Game.GetGame().StartLevel(file, id, 0, false);
+		RunUntil(() => State == Game.GameState.GAME_STATE_PLAY, 600);
+	}
+
+	// Runs frames until the condition holds; fails past maxFrames.
+	protected static void RunUntil(Func<bool> done, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++)
+		{
+			Engine.Frame();
+		}
+		Assert.True(done(), "not reached in " + maxFrames + " frames");
+	}
+
+	protected static GianaLevel Level
+	{
+		get { return Game.GetGame().GetCurrentLevel(); }
+	}
+
+	protected static Giana Heroine
+	{
+		get { return Level.m_giana; }
+	}
+
 	protected static UserInterface.eScreens CurrentScreen
 	{
 		get { return UserInterface.GetGui().GetCurrentScreenId(); }
