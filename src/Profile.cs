@@ -98,6 +98,7 @@ public class Profile
 	{
 		Vector2 currentMapPos = new Vector2(PlayerPrefs.GetInt("WorldX"), PlayerPrefs.GetInt("WorldY"));
 		WorldMap.SetCurrentPosition(currentMapPos);
+		m_savedMapPosition = currentMapPos;
 
 		m_settings.soundEnabled = false;
 		if(PlayerPrefs.GetInt("SoundEnabled")==1)

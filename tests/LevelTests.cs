@@ -195,4 +195,38 @@ public class LevelTests : GameTest
 		Assert.NotEqual(GameProgress.LevelStatus.LEVEL_LOCKED, Progress.CheckLevelStatus("1-2"));
 		Assert.Equal(score, Progress.GetScore());
 	}
+
+	// A drag of 200 in steps, as a finger moves.
+	static void DragLeft()
+	{
+		Do("press 700 400");
+		for (int x = 680; x >= 500; x -= 20)
+		{
+			Do("move " + x + " 400");
+		}
+		Do("release 500 400", "frames 120");
+	}
+
+	[Fact]
+	public void ADragOrAnExitMarkerScrollsTheMapAndTheCellIsKept()
+	{
+		Boot();
+		PlayerPrefs.SetString("LevelProgress", "1-1,1,1-2,0,1-9,0,2-1,1,");
+		Restart();
+		GoToMap();
+		Assert.Equal(new Vector2(1, 3), WorldMap.GetCurrentPosition());
+		DragLeft();
+		Assert.Equal(new Vector2(2, 3), WorldMap.GetCurrentPosition());
+		Assert.Equal(2, PlayerPrefs.GetInt("WorldX"));
+
+		// the exit marker at group 2's left edge leads back
+		Click(32, 291);
+		Do("frames 60");
+		Assert.Equal(new Vector2(1, 3), WorldMap.GetCurrentPosition());
+		DragLeft();
+
+		Restart();
+		GoToMap();
+		Assert.Equal(new Vector2(2, 3), WorldMap.GetCurrentPosition());
+	}
 }
