@@ -114,7 +114,7 @@ public class Giana : Hero
 
         base.UpdateTimed(delta);
 		
-		if (m_dead)
+		if (m_dead && m_gianaState != GianaState.STATE_DIE_WATER)
 		{
 			// After a death the level restarts 2000 ms after the death timer was stamped. Until
 			// then the body follows a small death jump.
@@ -1043,18 +1043,18 @@ public class Giana : Hero
         	m_gianaState = GianaState.STATE_TRANSITION_TO_PUNK;
 		}
 		
-		Managers.AudioPlayer.PlaySound(m_punk ? "giana_transition_normal" : "giana_transition_punk");
+		Managers.AudioPlayer.PlaySound(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "giana_transition_normal" : "giana_transition_punk");
 
         m_animationNameBeforeTransition = GetCurrentAnimationName();
 
         switch (m_direction)
         {
         case CharacterDirection.DIR_LEFT :
-			StartAnimationEx(m_punk ? "transition_left_normal" : "transition_left_punk", 2);
+			StartAnimationEx(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "transition_left_normal" : "transition_left_punk", 2);
             
 			break;
         case CharacterDirection.DIR_RIGHT :
-			StartAnimationEx(m_punk ? "transition_right_normal" : "transition_right_punk", 2);
+			StartAnimationEx(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "transition_right_normal" : "transition_right_punk", 2);
 	
 			break;
         }

@@ -724,7 +724,7 @@ public class GianaLevel : TiledLevel, DPadListener
                             if(m_blocksLibrary[m_blocksMap[x,y]].BlockParam == 3 || m_blocksLibrary[m_blocksMap[x,y]].BlockParam == 4)
                             {
                                 CollisionHandler.Instance.SetCollisionCollType32(nPixelX, nPixelY, 72);
-                                HideBlock(new Rect(x, y, 3, 2));
+                                HideBlock(new Rect(m_blocksLibrary[m_blocksMap[x,y]].x, m_blocksLibrary[m_blocksMap[x,y]].y, 3, 2));
                             }
                             else
                             {

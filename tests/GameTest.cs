@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -29,11 +31,38 @@ public abstract class GameTest : IDisposable
 	{
 		AnimSpriteManager.Cleanup();
 		Engine.Reset();
+		ResetStatics();
 		if (android)
 		{
 			Application.platform = RuntimePlatform.Android;
 		}
 		Program.BuildScene();
+	}
+
+	// The game's value statics as a new program has them, taken once before the first start.
+	static Dictionary<FieldInfo, object> s_statics;
+
+	static void ResetStatics()
+	{
+		if (s_statics == null)
+		{
+			s_statics = new Dictionary<FieldInfo, object>();
+			foreach (Type type in typeof(Game).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+			{
+				RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsLiteral && !f.IsInitOnly && f.FieldType.IsValueType)
+					{
+						s_statics[f] = f.GetValue(null);
+					}
+				}
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> field in s_statics)
+		{
+			field.Key.SetValue(null, field.Value);
+		}
 	}
 
 	protected static void Do(params string[] commands)
