@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Trigger area that works in one of three ways. Map finishes the level. Local teleports to the
 /// entry with the same id. Boss loads another map. Teleport state is static, so only one fade runs
-/// at a time across all exits.
+/// at a time across all exits; the exit that started it advances it.
 /// </summary>
 public class Exit : LevelObject
 {
@@ -21,7 +21,7 @@ public class Exit : LevelObject
     private const int FADE_BACK = 1;
     
     private static int s_state;
-    private static bool s_teleporting;
+    private static Exit s_teleporting;
     private static long s_fadeTime;
     private static int s_teleportId = -1;
     
@@ -86,7 +86,7 @@ public class Exit : LevelObject
     {
         base.UpdateTimed(delta);
 
-        if (s_teleporting)
+        if (s_teleporting == this)
         {
             UpdateTeleporting(delta);
         }
@@ -133,14 +133,14 @@ public class Exit : LevelObject
             }
             case ExitTarget.Local:
             {
-                // Static flag: while any teleport is fading, touching a Local exit does nothing.
+                // Static: while any teleport is fading, touching a Local exit does nothing.
                 if (!s_teleporting)
                 {
                     m_giana.SetColliding(false);
                     Managers.AudioPlayer.PlaySound("teleporter");
 
                     // begin fade
-                    s_teleporting = true;
+                    s_teleporting = this;
                     // TeleportToEntry later uses this id to pick the matching entry.
                     s_teleportId = m_id;
                     s_state = FADE_TO_WHITE;
@@ -229,7 +229,7 @@ public class Exit : LevelObject
                     // Resets so the next Local exit starts from FADE_TO_WHITE at zero.
                     s_state = FADE_TO_WHITE;
                     s_fadeTime = 0;
-                    s_teleporting = false;
+                    s_teleporting = null;
                     iTween.CameraFadeDestroy();
                 }
             }
