@@ -236,6 +236,12 @@ public class BlockTests : GameTest
 		Assert.Equal(2, Progress.GetLives());
 	}
 
+	// The HUD string that shows the time left.
+	static GlFontString TimeString()
+	{
+		return Engine.Objects().Select(go => go.GetComponent<GlFontString>()).First(t => t != null && t.m_text == Level.m_time.ToString());
+	}
+
 	[Fact]
 	public void TheSignShowsItsTextNearbyFireBurnsHerAndRunningOutOfTimeRestarts()
 	{
@@ -252,7 +258,12 @@ public class BlockTests : GameTest
 		Assert.Contains("die_fire", Heroine.GetCurrentAnimation().GetCurrentAnimationName());
 		RunUntil(Playing, 600);
 		Assert.Equal(4, Progress.GetLives());
-		RunUntil(() => Level.m_time == 0, 120000 / 16 + 60);
+		RunUntil(() => Level.m_time == 21, 120000 / 16);
+		Assert.Equal(Color.white, TimeString().GetComponent<Renderer>().material.GetColor("_Color"));
+		RunUntil(() => Level.m_time == 20, 80);
+		Do("frames 1");
+		Assert.Equal(Color.red, TimeString().GetComponent<Renderer>().material.GetColor("_Color"));
+		RunUntil(() => Level.m_time == 0, 1300);
 		Assert.True(Heroine.IsAlive());
 		RunUntil(() => State != Game.GameState.GAME_STATE_PLAY, 2000 / 16 + 60);
 		RunUntil(Playing, 600);
