@@ -32,8 +32,6 @@ namespace Managers
 				s_sounds.Clear();
 				s_track = null;
 				s_trackName = string.Empty;
-				s_masterVolume = 1f;
-				s_enabled = true;
 			}
 			s_sounds.RemoveAll(s => !s.source);
 		}
