@@ -42,6 +42,8 @@ namespace Managers
 			if (!s_manager)
 			{
 				s_manager = new GameObject("AudioPlayer").AddComponent<AudioManager>();
+				// The player starts with the profile's saved sound setting.
+				s_enabled = Game.GetGame().GetCurrentProfile().SoundEnabled();
 			}
 			return s_manager;
 		}

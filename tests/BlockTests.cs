@@ -245,12 +245,16 @@ public class BlockTests : GameTest
 	[Fact]
 	public void TheSignShowsItsTextNearbyFireBurnsHerAndRunningOutOfTimeRestarts()
 	{
-		const string text = "text=\"Springe mit der Leertaste und laufe mit den Pfeiltasten.\"";
+		const string sign = "Springe mit der Leertaste und laufe mit den Pfeiltasten.", text = "text=\"" + sign + "\"";
 		PlayLevel("hazards01", "1-5");
+		RunTo(300);
 		Assert.True(IsShown(text));
+		// the line starts inside the view, not left of it
+		GlFontString line = Engine.Objects().Select(go => go.GetComponent<GlFontString>()).First(t => t != null && t.m_text == sign);
+		Assert.True((line.transform.position.x - Level.transform.position.x) * 384 >= Level.GetLevelPos().x);
 		Hop(380);
-		Assert.False(IsShown(text));
 		Hop(890);
+		Assert.False(IsShown(text));
 		Hop(1400);
 		Do("down RightArrow");
 		RunUntil(() => !Heroine.IsAlive(), 600);

@@ -240,10 +240,11 @@ public class ExitTests : GameTest
 		Assert.True(IsShown("PlayRetroDialog_back"));
 		Assert.True(IsShown("text=\"classicmode01\""));
 		Assert.True(IsShown("text=\"classicmode02\""));
-		Click(500, 110);
+		// the third line
+		Click(500, 160);
 		Assert.Equal(Game.GameState.GAME_STATE_LOADING_LEVEL, State);
 		RunUntil(() => State == Game.GameState.GAME_STATE_PLAY, 600);
-		Assert.Equal("classicmode01", Game.GetGame().GetCurrentLevelName());
+		Assert.Equal("classicmode03", Game.GetGame().GetCurrentLevelName());
 		Assert.True(Level.IsSubLevel());
 		Assert.Equal(1, Level.GetRedDiamondCount());
 	}

@@ -89,7 +89,8 @@ public class LevelTests : GameTest
 	[Fact]
 	public void TheHeroineWalksRunsJumpsAndLooksByKeyboard()
 	{
-		PlayLevel("grass01", "1-1");
+		// 1-2 is taller than the screen, so the view follows her up and down.
+		PlayLevel("grass02", "1-2");
 		float start = X;
 		Do("down RightArrow", "frames 6");
 		Assert.Equal(Character.CharacterMoveState.MOVE_WALK, Heroine.GetMoveState());
@@ -104,15 +105,18 @@ public class LevelTests : GameTest
 		Assert.True(X > start);
 
 		float ground = Heroine.GetPosition().y;
-		float top = ground;
+		float view = Level.GetLevelPos().y;
+		float top = ground, viewTop = view;
 		Do("down Space");
 		for (int i = 0; i < 60; i++)
 		{
 			Do("frames 1");
 			top = Mathf.Min(top, Heroine.GetPosition().y);
+			viewTop = Mathf.Min(viewTop, Level.GetLevelPos().y);
 		}
 		Do("up Space", "frames 60");
 		Assert.InRange(ground - top, 250f, 290f);
+		Assert.True(viewTop < view - 200);
 		float hop = ground;
 		Do("down Space", "frames 3", "up Space");
 		for (int i = 0; i < 60; i++)
@@ -122,12 +126,10 @@ public class LevelTests : GameTest
 		}
 		Assert.True(ground - hop < (ground - top) / 2);
 
-		CameraHook hook = Engine.Objects().Select(go => go.GetComponent<CameraHook>()).First(h => h != null);
-		float level = hook.GetPosition().y;
 		Do("down UpArrow", "frames 30");
-		Assert.True(hook.GetPosition().y < level);
+		Assert.True(Level.GetLevelPos().y < view - 100);
 		Do("up UpArrow", "down DownArrow", "frames 60");
-		Assert.True(hook.GetPosition().y > level);
+		Assert.True(Level.GetLevelPos().y > view + 100);
 		Do("up DownArrow");
 	}
 

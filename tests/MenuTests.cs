@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -138,6 +139,7 @@ public class MenuTests : GameTest
 		Restart();
 		Boot();
 		Assert.False(Game.GetGame().GetCurrentProfile().SoundEnabled());
+		Assert.False((bool)typeof(Managers.AudioPlayer).GetField("s_enabled", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 		Click(MENU_X, OPTIONS_Y);
 		Click(500, 330);
 		Assert.True(Game.GetGame().GetCurrentProfile().SoundEnabled());
