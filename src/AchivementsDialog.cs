@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The achievements list of the profile screen, scrolled by dragging, and back to the profile page.
+/// <summary>
+/// The achievements list of the profile screen, scrolled by dragging, and back to the profile page.
+/// </summary>
 public class AchivementsDialog : UIDialog
 {
 	ProfileScreen m_parentScreen;

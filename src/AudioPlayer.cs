@@ -23,17 +23,16 @@ namespace Managers
 		private static float s_masterVolume = 1f;
 		private static bool s_enabled = true;
 
-		// When the manager object is gone (the engine was reset), its sounds are gone too: start anew.
+		// Forgets the sounds whose objects are gone.
 		private static void Check()
 		{
-			if ((object)s_manager != null && !s_manager)
+			for (int i = s_sounds.Count - 1; i >= 0; i--)
 			{
-				s_manager = null;
-				s_sounds.Clear();
-				s_track = null;
-				s_trackName = string.Empty;
+				if (!s_sounds[i].source)
+				{
+					s_sounds.RemoveAt(i);
+				}
 			}
-			s_sounds.RemoveAll(s => !s.source);
 		}
 
 		private static AudioManager GetManager()
@@ -89,10 +88,13 @@ namespace Managers
 		public static void StopSound(string name)
 		{
 			Check();
-			foreach (Sound sound in s_sounds.FindAll(s => s.name == name))
+			for (int i = s_sounds.Count - 1; i >= 0; i--)
 			{
-				StopAndDestroy(sound.source);
-				s_sounds.Remove(sound);
+				if (s_sounds[i].name == name)
+				{
+					StopAndDestroy(s_sounds[i].source);
+					s_sounds.RemoveAt(i);
+				}
 			}
 		}
 

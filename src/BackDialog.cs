@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// A page whose only button, back, returns to the main menu (help and credits).
+/// <summary>
+/// A page whose only button, back, returns to the main menu (help and credits).
+/// </summary>
 public class BackDialog : UIDialog
 {
 	// The name prefixes the layout's object names.

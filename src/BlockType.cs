@@ -1,4 +1,6 @@
-// Kinds of level block, as TiledLevel's BLOCK_ constants.
+/// <summary>
+/// Kinds of level block, as TiledLevel's BLOCK_ constants.
+/// </summary>
 public enum BlockType
 {
 	BLOCKTYPE_DIAMOND = 0,

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The credits page, from the main menu.
+/// <summary>
+/// The credits page, from the main menu.
+/// </summary>
 public class CreditsScreen : UIScreen
 {
 	public static CreditsScreen Create()

@@ -1,4 +1,6 @@
-// What killed a character: the parameter of MESSAGE_DIE, as Character.MessageParam.
+/// <summary>
+/// What killed a character: the parameter of MESSAGE_DIE, as Character.MessageParam.
+/// </summary>
 public enum DamageType
 {
 	DAMAGE_NONE,

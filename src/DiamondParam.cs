@@ -1,4 +1,6 @@
-// Parameter of a diamond block.
+/// <summary>
+/// Parameter of a diamond block.
+/// </summary>
 public enum DiamondParam
 {
 	BLUE_DIAMOND = 0,

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Continue button: a retro level goes back to the retro list, any other to the map.
+/// <summary>
+/// Continue button: a retro level goes back to the retro list, any other to the map.
+/// </summary>
 public class GameOverDialog : UIDialog
 {
 	public static GameOverDialog Create()

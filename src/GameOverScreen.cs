@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Shown when no life is left; continue leads to the map or the retro level list.
+/// <summary>
+/// Shown when no life is left; continue leads to the map or the retro level list.
+/// </summary>
 public class GameOverScreen : UIScreen
 {
 	public static GameOverScreen Create()

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The help page, from the main menu.
+/// <summary>
+/// The help page, from the main menu.
+/// </summary>
 public class HelpScreen : UIScreen
 {
 	public static HelpScreen Create()

@@ -1,4 +1,6 @@
-// Parameter of an item block: what comes out of it.
+/// <summary>
+/// Parameter of an item block: what comes out of it.
+/// </summary>
 public enum ItemParam
 {
 	DIAMOND = 0,

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Level number and lives before a level; a tap or START_TIME ms start the level.
+/// <summary>
+/// Level number and lives before a level; a tap or START_TIME ms start the level.
+/// </summary>
 public class LevelStartScreen : UIScreen
 {
 	const int START_TIME = 2000;

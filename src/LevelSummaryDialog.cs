@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Status, time left and score of the last level, and a continue button to the map.
+/// <summary>
+/// Status, time left and score of the last level, and a continue button to the map.
+/// </summary>
 public class LevelSummaryDialog : UIDialog
 {
 	public static LevelSummaryDialog Create()

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The result of a finished level; continue goes to the map.
+/// <summary>
+/// The result of a finished level; continue goes to the map.
+/// </summary>
 public class LevelSummaryScreen : UIScreen
 {
 	public static LevelSummaryScreen Create()

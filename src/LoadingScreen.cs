@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Shown while a map or level loads; Game waits for AnimationCompleted before it moves on.
+/// <summary>
+/// Shown while a map or level loads; Game waits for AnimationCompleted before it moves on.
+/// </summary>
 public class LoadingScreen : UIScreen
 {
 	const int ANIMATION_TIME = 1000;

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Main menu buttons: play, profile, options, help and credits.
+/// <summary>
+/// Main menu buttons: play, profile, options, help and credits.
+/// </summary>
 public class MainMenuDialog : UIDialog
 {
 	enum eButtons

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The main menu: one dialog with the menu buttons.
+/// <summary>
+/// The main menu: one dialog with the menu buttons.
+/// </summary>
 public class MainMenuScreen : UIScreen
 {
 	public static MainMenuScreen Create()

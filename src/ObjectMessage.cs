@@ -1,4 +1,6 @@
-// Messages sent to characters, as Character.MessageType.
+/// <summary>
+/// Messages sent to characters, as Character.MessageType.
+/// </summary>
 public enum ObjectMessage
 {
 	MESSAGE_NONE = 0,

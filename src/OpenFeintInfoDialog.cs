@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Info about the online service at startup (no state leads to it); close tells the listener.
+/// <summary>
+/// Info about the online service at startup (no state leads to it); close tells the listener.
+/// </summary>
 public class OpenFeintInfoDialog : UIDialog
 {
 	OpenFeintInfoDialogListener m_listener;

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Sound on/off switch, stored in the profile, and back to where the options came from.
+/// <summary>
+/// Sound on/off switch, stored in the profile, and back to where the options came from.
+/// </summary>
 public class OptionsDialog : UIDialog
 {
 	enum eButtons

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Options, from the main menu or the pause menu: the sound switch and back.
+/// <summary>
+/// Options, from the main menu or the pause menu: the sound switch and back.
+/// </summary>
 public class OptionsScreen : UIScreen
 {
 	public static OptionsScreen Create()

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Pause menu buttons: resume, options, main menu and map.
+/// <summary>
+/// Pause menu buttons: resume, options, main menu and map.
+/// </summary>
 public class PauseDialog : UIDialog
 {
 	enum eButtons

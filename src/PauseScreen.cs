@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// The pause menu during a level.
+/// <summary>
+/// The pause menu during a level.
+/// </summary>
 public class PauseScreen : UIScreen
 {
 	public static PauseScreen Create()

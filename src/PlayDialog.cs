@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Adventure goes to the map, retro to the retro level list, back to the main menu.
+/// <summary>
+/// Adventure goes to the map, retro to the retro level list, back to the main menu.
+/// </summary>
 public class PlayDialog : UIDialog
 {
 	enum eButtons

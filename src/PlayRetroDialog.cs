@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// The unlocked retro levels in the column "levels": a tap starts one, a drag scrolls the list;
-// back returns to the play dialog.
+/// <summary>
+/// The unlocked retro levels in the column "levels": a tap starts one, a drag scrolls the list;
+/// back returns to the play dialog.
+/// </summary>
 public class PlayRetroDialog : UIDialog
 {
 	// "classicmode_boss" has no number after the prefix, so it gets this id.

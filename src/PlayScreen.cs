@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Choice of adventure or retro mode, and the retro level list. A dialog request fades the current
-// dialog out; the swap comes once that fade has finished, and the last request wins.
+/// <summary>
+/// Choice of adventure or retro mode, and the retro level list. A dialog request fades the current
+/// dialog out; the swap comes once that fade has finished, and the last request wins.
+/// </summary>
 public class PlayScreen : UIScreen
 {
 	bool m_changeDialog;

@@ -15,7 +15,11 @@ public class TutorialSignBalloon : LevelObject
 	public override void Parse(XMLNode node)
 	{
 		base.Parse(node);
-		m_textId = ParseXmlProperty(node, "text") ?? string.Empty;
+		m_textId = ParseXmlProperty(node, "text");
+		if (m_textId == null)
+		{
+			m_textId = string.Empty;
+		}
 	}
 
 	protected override void Start()

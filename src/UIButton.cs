@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// A touch button over two layout images: the active one shows while pressed, and the dialog hears
-// of the release m_releaseDelay ms after it.
+/// <summary>
+/// A touch button over two layout images: the active one shows while pressed, and the dialog hears
+/// of the release m_releaseDelay ms after it.
+/// </summary>
 public class UIButton : UIObject
 {
 	protected bool m_hidden;

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A text from the texts file, wrapped to w pixels, one font string a line; lines that don't fit in
-// h are hidden.
+/// <summary>
+/// A text from the texts file, wrapped to w pixels, one font string a line; lines that don't fit in
+/// h are hidden.
+/// </summary>
 public class UITextDisplay : MonoBehaviour
 {
 	// Layout rect; m_nY is the negated layout y, as for display objects.

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Touch area over one of the dialog's text displays.
+/// <summary>
+/// Touch area over one of the dialog's text displays.
+/// </summary>
 public class UITextView : UIObject
 {
 	public static UITextView Create(string name)

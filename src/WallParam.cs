@@ -1,4 +1,6 @@
-// Parameter of a wall block; 3 and 4 are the hidden kinds.
+/// <summary>
+/// Parameter of a wall block; 3 and 4 are the hidden kinds.
+/// </summary>
 public enum WallParam
 {
 	WALL_SINGLE = 0,

@@ -119,6 +119,7 @@ public class BlockTests : GameTest
 		RunUntil(() => State == Game.GameState.GAME_STATE_MAP, 400);
 		Assert.Equal(GameProgress.LevelStatus.LEVEL_UNLOCKED, Progress.CheckLevelStatus("10-1"));
 		Assert.Equal(GameProgress.LevelStatus.LEVEL_COMPLETED, Progress.CheckLevelStatus("4-3"));
+		Assert.Contains("10-1,1,", PlayerPrefs.GetString("LevelProgress"));
 	}
 
 	[Fact]

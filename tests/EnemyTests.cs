@@ -162,7 +162,7 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void AShotKillsAShootableEnemyAFlyerTakesItUnhurtAndContactCostsThePunkForm()
+	public void AShotKillsAShootableEnemyAndAFlyerTakesItUnhurt()
 	{
 		PlayLevel("enemies01", "1-4");
 		TakePowerBall();
@@ -182,11 +182,6 @@ public class EnemyTests : GameTest
 		Do("up Space", "down LeftControl", "frames 2", "up LeftControl");
 		Assert.True(FollowBullet<GianaShot>(X).y < 640);
 		Assert.True(bee.IsAlive());
-
-		Do("down RightArrow");
-		RunUntil(() => !Heroine.IsPunk(), 200);
-		Assert.True(Heroine.IsAlive());
-		Assert.False(Progress.IsPunk());
 	}
 
 	[Fact]

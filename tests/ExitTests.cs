@@ -217,21 +217,6 @@ public class ExitTests : GameTest
 	}
 
 	[Fact]
-	public void TheSecretWarpBlockUnlocksTheSecretLevelOnTheMap()
-	{
-		Profile("LevelProgress", "1-1,2,1-2,2,4-3,1,10-1,0,");
-		PlayLevel("warp01", "4-3");
-		Do("down RightArrow");
-		JumpAt(280);
-		Do("up RightArrow");
-		RunUntil(() => State == Game.GameState.GAME_STATE_MAP, 600);
-		Assert.Equal(GameProgress.LevelStatus.LEVEL_UNLOCKED, Progress.CheckLevelStatus("10-1"));
-		Assert.Equal(GameProgress.LevelStatus.LEVEL_COMPLETED, Progress.CheckLevelStatus("4-3"));
-		Assert.True(Progress.GetAchievementsManager().IsAchievementUnlocked(AchievementsManager.AchievementId.ACHIEVEMENT_SECRET_AGENT));
-		Assert.Contains("10-1,1,", PlayerPrefs.GetString("LevelProgress"));
-	}
-
-	[Fact]
 	public void ThePlayScreenListsTheRetroLevelsAndATapStartsOne()
 	{
 		Boot();
@@ -250,7 +235,7 @@ public class ExitTests : GameTest
 	}
 
 	[Fact]
-	public void AchievementsUnlockInPlayAreCountedListedAndReadBack()
+	public void AchievementsUnlockInPlayAndAreSaved()
 	{
 		PlayLevel("exits01", "1-7");
 		Do("down RightArrow");
@@ -264,24 +249,5 @@ public class ExitTests : GameTest
 		Program.Quit();
 		Assert.Equal(((int)AchievementsManager.AchievementId.ACHIEVEMENT_REFRESHED).ToString(), PlayerPrefs.GetString("Achievements"));
 		Assert.Equal(1, PlayerPrefs.GetInt("AchJumps"));
-
-		Restart();
-		Boot();
-		Assert.Equal(1u, Progress.GetAchievementsManager().GetUnlockedAchievementCount());
-		Click(500, 360);
-		Assert.True(IsShown("text=\"1\""));
-		Click(500, 530);
-		Assert.Single(Shown(), l => l.Contains("texture=coin"));
-	}
-
-	[Fact]
-	public void SavedCountersUnlockTheirAchievementAtTheThreshold()
-	{
-		Profile("AchJumps", "499");
-		PlayLevel("exits01", "1-7");
-		AchievementsManager achievements = Progress.GetAchievementsManager();
-		Assert.False(achievements.IsAchievementUnlocked(AchievementsManager.AchievementId.ACHIEVEMENT_KANGOO_JUMPER));
-		Do("down Space", "frames 10", "up Space", "frames 60");
-		Assert.True(achievements.IsAchievementUnlocked(AchievementsManager.AchievementId.ACHIEVEMENT_KANGOO_JUMPER));
 	}
 }

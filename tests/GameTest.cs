@@ -39,7 +39,7 @@ public abstract class GameTest : IDisposable
 		Program.BuildScene();
 	}
 
-	// The game's value statics as a new program has them, taken once before the first start.
+	// The game's value and string statics as a new program has them, taken once before the first start.
 	static Dictionary<FieldInfo, object> s_statics;
 
 	static void ResetStatics()
@@ -52,7 +52,7 @@ public abstract class GameTest : IDisposable
 				RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!f.IsLiteral && !f.IsInitOnly && f.FieldType.IsValueType)
+					if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
 					{
 						s_statics[f] = f.GetValue(null);
 					}
@@ -131,7 +131,7 @@ public abstract class GameTest : IDisposable
 
 	protected static List<string> Shown()
 	{
-		return Engine.Drawn(go => go.GetComponent<GlFontString>() != null ? " text=\"" + go.GetComponent<GlFontString>().m_text + "\"" : "");
+		return Program.Run("show").Split('\n').ToList();
 	}
 
 	protected static bool IsShown(string part)

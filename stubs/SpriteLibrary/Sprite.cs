@@ -16,7 +16,9 @@ public class Sprite : SpriteBase
 	{
 		m_anims.Clear();
 		foreach (UVAnimation_Multi a in src.m_anims)
+		{
 			m_anims.Add(a.Clone());
+		}
 		m_anchor = src.m_anchor;
 		autoResize = src.autoResize;
 		UpdateMesh();

@@ -26,7 +26,9 @@ public class SpriteBase : SpriteRoot
 	{
 		UVAnimation_Multi anim = m_anims.Find(a => a.name == name);
 		if (anim == null)
+		{
 			return;
+		}
 		m_curAnim = anim;
 		anim.Reset();
 		m_playing = true;
@@ -55,7 +57,9 @@ public class SpriteBase : SpriteRoot
 	protected void Update()
 	{
 		if (!m_playing || Time.time == m_startTime)
+		{
 			return;
+		}
 		m_time += Time.deltaTime;
 		float step = 1.0f / m_curAnim.framerate;
 		int plays = m_plays;
@@ -67,14 +71,20 @@ public class SpriteBase : SpriteRoot
 				// Stays on the last frame
 				m_playing = false;
 				if (m_onComplete != null)
+				{
 					m_onComplete(this);
+				}
 				return;
 			}
 			ShowFrame();
 			if (m_onFrame != null)
+			{
 				m_onFrame(this, m_curAnim.m_index);
+			}
 			if (plays != m_plays)
+			{
 				return;
+			}
 		}
 	}
 

@@ -29,12 +29,18 @@ public class SpriteRoot : MonoBehaviour
 	{
 		MeshFilter filter = GetComponent<MeshFilter>();
 		if (filter == null)
+		{
 			filter = gameObject.AddComponent<MeshFilter>();
+		}
 		m_renderer = GetComponent<MeshRenderer>();
 		if (m_renderer == null)
+		{
 			m_renderer = gameObject.AddComponent<MeshRenderer>();
+		}
 		if (m_renderer.sharedMaterial == null)
+		{
 			m_renderer.sharedMaterial = new Material(Shader.Find("2D Art for iPhone"));
+		}
 		m_mesh = new Mesh();
 		filter.mesh = m_mesh;
 		UpdateMesh();
@@ -73,7 +79,9 @@ public class SpriteRoot : MonoBehaviour
 		Material mat = m_renderer.sharedMaterial;
 		Texture tex = mat != null ? mat.mainTexture : null;
 		if (tex != null && m_pixelDims.x != 0 && m_pixelDims.y != 0)
+		{
 			m_uvs = new Rect(llp.x / tex.width, 1 - llp.y / tex.height, m_pixelDims.x / tex.width, m_pixelDims.y / tex.height);
+		}
 		UpdateMesh();
 	}
 
@@ -100,7 +108,9 @@ public class SpriteRoot : MonoBehaviour
 	protected void UpdateMesh()
 	{
 		if (m_mesh == null)
+		{
 			return;
+		}
 		float l = 0, t = 0;
 		switch (m_anchor)
 		{

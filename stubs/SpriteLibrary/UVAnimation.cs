@@ -50,7 +50,9 @@ public class UVAnimation_Multi
 		foreach (UVAnimation_Auto c in clips)
 		{
 			if (i < c.m_frames.Length)
+			{
 				return c.m_frames[i];
+			}
 			i -= c.m_frames.Length;
 		}
 		return new SPRITE_FRAME(0);
@@ -67,14 +69,18 @@ public class UVAnimation_Multi
 	{
 		int count = 0;
 		foreach (UVAnimation_Auto c in clips)
+		{
 			count += c.m_frames.Length;
+		}
 		if (m_index + 1 < count)
 		{
 			m_index++;
 			return true;
 		}
 		if (loopCycles >= 0 && m_cycles >= loopCycles)
+		{
 			return false;
+		}
 		m_cycles++;
 		m_index = 0;
 		return true;

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		Android = 11,
 		LinuxPlayer = 13
 	}

@@ -48,7 +48,7 @@ namespace UnityEngine
 			return m_gameObject.GetComponents<T>();
 		}
 
-		// Instantiate: public and [SerializeField] fields and those a prefab set; arrays are copied.
+		// Instantiate: public fields and those a prefab set; arrays are copied.
 		internal virtual void CopyTo(Component c)
 		{
 			foreach (FieldInfo f in Engine.SerializedFields(GetType()))
@@ -143,11 +143,6 @@ namespace UnityEngine
 		{
 			m_seconds = seconds;
 		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute
-	{
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -197,7 +197,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Public and [SerializeField] instance fields of the game's classes (not the engine's own).
+		// Public instance fields of the game's classes (not the engine's own).
 		internal static FieldInfo[] SerializedFields(Type type)
 		{
 			FieldInfo[] fields;
@@ -208,7 +208,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					{
-						if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+						if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && f.IsPublic)
 						{
 							list.Add(f);
 						}
@@ -261,13 +261,11 @@ namespace UnityEngine
 
 		public static void KeyDown(KeyCode k)
 		{
-			Input.s_held.Add(k);
 			Input.s_down.Add(k);
 		}
 
 		public static void KeyUp(KeyCode k)
 		{
-			Input.s_held.Remove(k);
 			Input.s_up.Add(k);
 		}
 

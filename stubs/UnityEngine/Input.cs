@@ -43,7 +43,6 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static HashSet<KeyCode> s_held = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 		internal static bool s_mouseHeld, s_mouseDown, s_mouseUp;
@@ -52,14 +51,11 @@ namespace UnityEngine
 		static readonly Dictionary<string, KeyCode> s_names = new Dictionary<string, KeyCode>
 		{
 			{ "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow }, { "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow },
-			{ "space", KeyCode.Space }, { "escape", KeyCode.Escape }, { "left ctrl", KeyCode.LeftControl }, { "right ctrl", KeyCode.RightControl },
-			{ "a", KeyCode.A }, { "c", KeyCode.C }, { "d", KeyCode.D }, { "p", KeyCode.P }, { "s", KeyCode.S }, { "w", KeyCode.W }, { "x", KeyCode.X },
-			{ "joystick button 0", KeyCode.JoystickButton0 }, { "joystick button 3", KeyCode.JoystickButton3 }
+			{ "space", KeyCode.Space }, { "joystick button 0", KeyCode.JoystickButton0 }, { "joystick button 3", KeyCode.JoystickButton3 }
 		};
 
 		internal static void Reset()
 		{
-			s_held.Clear();
 			s_down.Clear();
 			s_up.Clear();
 			s_mouseHeld = s_mouseDown = s_mouseUp = false;
@@ -80,10 +76,8 @@ namespace UnityEngine
 			return s_names.TryGetValue(name, out k) ? k : KeyCode.None;
 		}
 
-		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(Named(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Named(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(Named(name)); }
 

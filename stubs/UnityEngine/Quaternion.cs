@@ -45,35 +45,10 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles
 		{
-			get
-			{
-				// Inverse of Euler for the Y * X * Z order; angles in 0..360.
-				float sx = 2.0f * (w * x - y * z);
-				sx = Math.Max(-1.0f, Math.Min(1.0f, sx));
-				float ex = (float)Math.Asin(sx);
-				float ey, ez;
-				if (Math.Abs(sx) < 0.9999f)
-				{
-					ey = (float)Math.Atan2(2.0f * (x * z + w * y), 1.0f - 2.0f * (x * x + y * y));
-					ez = (float)Math.Atan2(2.0f * (x * y + w * z), 1.0f - 2.0f * (x * x + z * z));
-				}
-				else
-				{
-					ey = (float)Math.Atan2(-2.0f * (x * z - w * y), 1.0f - 2.0f * (y * y + z * z));
-					ez = 0.0f;
-				}
-				return new Vector3(Wrap(ex / DEG), Wrap(ey / DEG), Wrap(ez / DEG));
-			}
 			set
 			{
 				this = Euler(value);
 			}
-		}
-
-		static float Wrap(float a)
-		{
-			a %= 360.0f;
-			return a < 0.0f ? a + 360.0f : a;
 		}
 
 		public static Quaternion Inverse(Quaternion q)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect: x, y, width, height and the min/max edges with Unity's setter rules.
+// Stand-in for UnityEngine.Rect: x, y, width, height and the max edges with Unity's setter rules.
 namespace UnityEngine
 {
 	public struct Rect
@@ -16,19 +16,7 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		// Setting a min edge keeps the max edge; setting a max edge keeps the min edge.
-		public float xMin
-		{
-			get { return x; }
-			set { float xMax = x + width; x = value; width = xMax - value; }
-		}
-
-		public float yMin
-		{
-			get { return y; }
-			set { float yMax = y + height; y = value; height = yMax - value; }
-		}
-
+		// Setting a max edge keeps the min edge.
 		public float xMax
 		{
 			get { return x + width; }

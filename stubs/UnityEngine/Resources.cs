@@ -28,8 +28,6 @@ namespace UnityEngine
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
 				case ".xml":
-				case ".txt":
-				case ".tmx":
 				case ".bytes":
 					return "text";
 				case ".png":

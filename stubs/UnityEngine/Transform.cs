@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public Vector3 localEulerAngles
 		{
-			get { return localRotation.eulerAngles; }
 			set { localRotation = Quaternion.Euler(value); }
 		}
 

@@ -27,56 +27,20 @@ namespace ComponentAce.Compression.Libs.zlib
 			m_input.Write(buffer, offset, count);
 		}
 
-		// Inflates the kept bytes into the output once they form a whole zlib stream.
+		// Inflates what was written into the output.
 		public override void Flush()
 		{
 			if (m_input.Length == 0 || !m_output.CanWrite)
 			{
 				return;
 			}
-			MemoryStream inflated = new MemoryStream();
-			try
+			m_input.Position = 0;
+			using (ZLibStream z = new ZLibStream(m_input, CompressionMode.Decompress, true))
 			{
-				m_input.Position = 0;
-				using (ZLibStream z = new ZLibStream(m_input, CompressionMode.Decompress, true))
-				{
-					z.CopyTo(inflated);
-				}
-			}
-			catch (InvalidDataException)
-			{
-				inflated = null;
-			}
-			if (inflated == null || !EndsWithChecksum(inflated))
-			{
-				// Not whole yet: keep the bytes for later.
-				m_input.Position = m_input.Length;
-				return;
+				z.CopyTo(m_output);
 			}
 			m_input.SetLength(0);
-			inflated.Position = 0;
-			inflated.CopyTo(m_output);
 			m_output.Flush();
-		}
-
-		// A whole zlib stream ends with the Adler-32 sum of the inflated bytes (big-endian).
-		bool EndsWithChecksum(MemoryStream inflated)
-		{
-			byte[] input = m_input.GetBuffer();
-			int n = (int)m_input.Length;
-			if (n < 6)
-			{
-				return false;
-			}
-			uint a = 1, b = 0;
-			byte[] data = inflated.GetBuffer();
-			for (int i = 0; i < inflated.Length; i++)
-			{
-				a = (a + data[i]) % 65521;
-				b = (b + a) % 65521;
-			}
-			uint sum = (uint)(input[n - 4] << 24 | input[n - 3] << 16 | input[n - 2] << 8 | input[n - 1]);
-			return sum == (b << 16 | a);
 		}
 
 		protected override void Dispose(bool disposing)
