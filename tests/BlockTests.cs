@@ -252,7 +252,7 @@ public class BlockTests : GameTest
 		Assert.True(IsShown(text));
 		// the line starts inside the view, not left of it
 		GlFontString line = Engine.Objects().Select(go => go.GetComponent<GlFontString>()).First(t => t != null && t.m_text == sign);
-		Assert.True((line.transform.position.x - Level.transform.position.x) * 384 >= Level.GetLevelPos().x);
+		Assert.True((line.transform.position.x - Level.transform.position.x) / GameObject.Find("Global").GetComponent<GfxManager>().m_pixelScale >= Level.GetLevelPos().x);
 		Hop(380);
 		Hop(890);
 		Assert.False(IsShown(text));
