@@ -222,6 +222,7 @@ public class GianaLevel : TiledLevel, DPadListener
             
 
             m_pixelScreenWidth = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_WIDTH);
+            m_pixelScreenHeight = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_HEIGHT);
             Debug.Log("new size: " + m_screenWidth + "/" + m_screenHeight);
         }
 
@@ -1341,9 +1342,9 @@ public class GianaLevel : TiledLevel, DPadListener
 
     public void UpdateGridTile(Vector2 offset, Vector2 size, Vector2 gridPos)
     {
-        for(int y = 0; y < size.x; y++)
+        for(int y = 0; y < size.y; y++)
         {
-            for(int x = 0; x < size.y; x++)
+            for(int x = 0; x < size.x; x++)
             {
                 int gridTileX = (int)(gridPos.x + x);
                 int gridTileY = (int)(gridPos.y + y);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -54,12 +55,12 @@ public class HorizonManager : MonoBehaviour
 		{
 			string odr = node.GetValue("@obj");
 
-			float x = Convert.ToSingle(node.GetValue("@x"));
-			float y = Convert.ToSingle(node.GetValue("@y"));
-			float z = Convert.ToSingle(node.GetValue("@z"));
-			float s = Convert.ToSingle(node.GetValue("@scale"));
-			float sx = Convert.ToSingle(node.GetValue("@scrollx"));
-			float sy = Convert.ToSingle(node.GetValue("@scrolly"));
+			float x = Convert.ToSingle(node.GetValue("@x"), CultureInfo.InvariantCulture);
+			float y = Convert.ToSingle(node.GetValue("@y"), CultureInfo.InvariantCulture);
+			float z = Convert.ToSingle(node.GetValue("@z"), CultureInfo.InvariantCulture);
+			float s = Convert.ToSingle(node.GetValue("@scale"), CultureInfo.InvariantCulture);
+			float sx = Convert.ToSingle(node.GetValue("@scrollx"), CultureInfo.InvariantCulture);
+			float sy = Convert.ToSingle(node.GetValue("@scrolly"), CultureInfo.InvariantCulture);
 
 			Parse(i,odr,x,y,z,s,sx,sy);
 
@@ -75,7 +76,7 @@ public class HorizonManager : MonoBehaviour
 		{
 			XMLNode node = root.GetNode("sun>0");
 			
-			float z = Convert.ToSingle(node.GetValue("@z"));
+			float z = Convert.ToSingle(node.GetValue("@z"), CultureInfo.InvariantCulture);
 			CreateSun(z);
 		}
 	}

@@ -176,7 +176,7 @@ public class TiledLayer : MonoBehaviour {
 			// -1 marks an empty cell, and groups build no quad for it.
 			mTiles[target_index] = -1;
 			mTileFlags[target_index] = flip_flags;
-			if (tile_real > 1 && tile != -1) {
+			if (tile_real > 0 && tile != -1) {
 				// Stored relative to the tileset's first gid, so 0 is its first tile.
 				mTiles[target_index] = tile_real - first_gid;
 				int row = ((tile_real - first_gid) / m_tilesx);

@@ -64,6 +64,11 @@ public abstract class TiledLevel : MonoBehaviour {
     {
         TextAsset tiledAsset = Resources.Load(level, typeof(TextAsset)) as TextAsset;
 
+        if (tiledAsset == null)
+        {
+            return false;
+        }
+
         XMLNode map = XMLParser.Parse(tiledAsset.text);
 
         Parse(map);

@@ -43,7 +43,13 @@ public class TiledManager
     /// </summary>
     public string ParseXmlProperty(XMLNode node, string name)
     {
-        foreach (XMLNode propNode in node.GetNodeList("map>0>properties>0>property"))
+        XMLNodeList propList = node.GetNodeList("map>0>properties>0>property");
+        if (propList == null)
+        {
+            return null;
+        }
+
+        foreach (XMLNode propNode in propList)
         {
             string propName = propNode.GetValue("@name");
             if (propName == name)

@@ -105,7 +105,13 @@ public class TiledTileset
 
     private string GetXmlProperty(XMLNode node, string name)
     {
-        foreach (XMLNode propNode in node.GetNodeList("properties>0>property"))
+        XMLNodeList propList = node.GetNodeList("properties>0>property");
+        if (propList == null)
+        {
+            return null;
+        }
+
+        foreach (XMLNode propNode in propList)
         {
             string propName = propNode.GetValue("@name");
             if (propName == name)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -79,6 +80,52 @@ public class LevelTests : GameTest
 		Vector2[][] uvs = Meshes().Select(m => m.uv.ToArray()).ToArray();
 		Do("frames 15");
 		Assert.Contains(Meshes(), m => !m.uv.SequenceEqual(uvs[System.Array.IndexOf(Meshes(), m)]));
+	}
+
+	// The parts a level file may leave out read as absent, gid 1 is its tileset's first tile, and a
+	// block's grid tiles change over its width and height.
+	[Fact]
+	public void OptionalPartsFirstTilesAndGridTilesOfALevel()
+	{
+		PlayLevel("grass01", "1-1");
+		Assert.Null(TiledManager.Instance.ParseXmlProperty(XMLParser.Parse("<map width=\"1\"/>"), "horizon"));
+		TiledTileset tileset = TiledTileset.Create();
+		tileset.Parse(XMLParser.Parse("<tileset firstgid=\"1\" tilewidth=\"32\" tileheight=\"32\"><image source=\"tiles/gp.png\" width=\"128\" height=\"160\"/><tile id=\"2\"/></tileset>").GetNode("tileset>0"));
+		Assert.True(tileset.IsAnimatedTile(2));
+
+		string cells = System.Convert.ToBase64String(new byte[] { 1, 0, 0, 0, 2, 0, 0, 0 });
+		TiledLayer layer = TiledLayer.Create("first_tiles");
+		layer.Parse(XMLParser.Parse("<layer width=\"2\" height=\"1\"><properties><property name=\"tileset\" value=\"gp\"/></properties><data>" + cells + "</data></layer>").GetNode("layer>0"));
+		Assert.Equal(0, layer.GetTile(0, 0));
+		Assert.Equal(1, layer.GetTile(1, 0));
+
+		// three wide and two high from grass01's ground at cell (0, 20), tile 2
+		TiledLayer gp = Level.GetLayer(LayerType.Layer_GP);
+		Level.UpdateGridTile(new Vector2(1, 0), new Vector2(3, 2), new Vector2(0, 20));
+		Assert.Equal(3, gp.GetTile(2, 21));
+		Assert.Equal(2, gp.GetTile(0, 22));
+	}
+
+	// A horizon's numbers are written with '.', whatever the device's number format.
+	[Fact]
+	public void AHorizonReadsItsNumbersWhateverTheLocale()
+	{
+		Boot();
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = comma;
+		HorizonManager horizon = new GameObject("Horizon").AddComponent<HorizonManager>();
+		try
+		{
+			horizon.Load("levels/shared/horizon/parallax");
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = before;
+		}
+		Assert.Equal(new Vector2(0.5f, 0.25f), horizon.m_aScrollFactors[0]);
 	}
 
 	static Mesh[] Meshes()
