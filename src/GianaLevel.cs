@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class GianaLevel : TiledLevel, DPadListener
@@ -1666,8 +1667,8 @@ public class GianaLevel : TiledLevel, DPadListener
         string spriteType = foregroundSpriteNode.GetValue("@type");
         string direction = foregroundSpriteNode.GetValue("@direction");
         string[] xyDirs = direction.Split(' ');
-        float dirX = Convert.ToSingle(xyDirs[0]);
-        float dirY = Convert.ToSingle(xyDirs[1]);
+        float dirX = Convert.ToSingle(xyDirs[0], CultureInfo.InvariantCulture);
+        float dirY = Convert.ToSingle(xyDirs[1], CultureInfo.InvariantCulture);
         Vector2 vDirection = new Vector2();
         vDirection.x = dirX;
         vDirection.y = dirY;
