@@ -173,6 +173,7 @@ public class AnimSprite : MonoBehaviour
 			if( mat.mainTexture == null )
 			{
 				Debug.Log("Could not load Texture:  " + texName );
+				m_nSpriteCount = 0;
 				return;
 			}
 			
@@ -297,6 +298,7 @@ public class AnimSprite : MonoBehaviour
 		}
 
 		m_animIndex = index;
+		m_lastAnim = index;
 		
 		return true;
 	}

@@ -136,6 +136,7 @@ public class AnimSpriteManager : MonoBehaviour
 			if ( oTexture == null )
 			{
 				Debug.Log ( "Could not load Texture:  " + oLoadedSprite.m_textureName );
+				Destroy ( mat );
 				return;
 			}
 		}
@@ -288,8 +289,8 @@ public class AnimSpriteManager : MonoBehaviour
 					int nStartOffsetY = animFrame.m_aParts [ nTextureFrames ].offsety;
 					int nEndOffsetX = nStartOffsetX + (int)animFrame.m_aParts [ nTextureFrames ].frameRect.xMax;
 					int nEndOffsetY = nStartOffsetY + (int)animFrame.m_aParts [ nTextureFrames ].frameRect.yMax;
-					if ( nStartOffsetX < oLoadedSprite.m_animDisplayRects [ nAnimCount ].x ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].x = (float)nStartOffsetX;
-					if ( nStartOffsetY < oLoadedSprite.m_animDisplayRects [ nAnimCount ].y ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].y = (float)nStartOffsetY;
+					if ( nStartOffsetX < oLoadedSprite.m_animDisplayRects [ nAnimCount ].x ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMin = (float)nStartOffsetX;
+					if ( nStartOffsetY < oLoadedSprite.m_animDisplayRects [ nAnimCount ].y ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMin = (float)nStartOffsetY;
 					if ( nEndOffsetX > oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax = (float)nEndOffsetX;
 					if ( nEndOffsetY > oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax = (float)nEndOffsetY;
 

@@ -100,6 +100,10 @@ public class UIDialog : MonoBehaviour
 		
 		XMLNode XMLRoot = XMLParser.Parse(oTxtAsset.text);
 		XMLNodeList oImages = XMLRoot.GetNodeList("objects>0>image");
+		if (oImages == null)
+		{
+			oImages = new XMLNodeList();
+		}
 		
 		int nObj = 0;
 		
@@ -205,7 +209,7 @@ public class UIDialog : MonoBehaviour
 				string fontString = collumn.GetValue("@font");
 				GlFont oFont = GlFont.Create("ColumnFont");
 				oFont.Init(fontString);
-				oFont.transform.parent = this.transform;
+				oFont.transform.parent = m_oDisplayList.transform;
 				
 				UIScrollableColumn oColumn = UIScrollableColumn.Create(name, oFont, x, y, 0.0f, w, h);
 				oColumn.transform.parent = m_oDisplayList.transform;
@@ -223,18 +227,18 @@ public class UIDialog : MonoBehaviour
 				int y = Convert.ToInt32(label.GetValue("@y"));
 				string text = label.GetValue("@text");
 				string fontString = label.GetValue("@font");
-				string visib = label.GetValue("visible");
+				string visib = label.GetValue("@visible");
 				// Parameters
-				string max_width_string = label.GetValue("max-width");
+				string max_width_string = label.GetValue("@max-width");
 				int maxWidth = -1;
-				if (max_width_string != string.Empty)
+				if (!string.IsNullOrEmpty(max_width_string))
 				{
 					maxWidth = Convert.ToInt32(max_width_string);
 				}
 				
 				GlFont oFont = GlFont.Create("LabelFont");
 				oFont.Init(fontString);
-				oFont.transform.parent = this.transform;
+				oFont.transform.parent = m_oDisplayList.transform;
 				
 				UILabel oLabel = UILabel.Create(name);
 				oLabel.Init(

@@ -153,7 +153,7 @@ public class UIDisplayObject : MonoBehaviour
 	
 	public void SetAlpha(float fAlpha)
 	{
-		m_oSprite.gameObject.renderer.material.color = new Color(0.5f,0.5f,0.5f,fAlpha);
+		m_material.color = new Color(0.5f,0.5f,0.5f,fAlpha);
 	}
 	
 	// rotation in degrees

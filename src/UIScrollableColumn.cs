@@ -156,6 +156,10 @@ public class UIScrollableColumn : MonoBehaviour
 	
 	public void Clear()
 	{
+		foreach (GlFontString s in m_items)
+		{
+			Destroy(s.gameObject);
+		}
 		m_items.Clear();
 		m_scrollEnabled = false;
 	}

@@ -65,11 +65,11 @@ public class WrappedText
 			currentStringWidth += font.GetCharWidth(c);
 			lastCharProcessed = (currentChar == (text.Length - 1));
 			
-			if (m_wordEndLineDelimiters.ContainsKey(c) || lastCharProcessed)
+			if (m_wordEndLineDelimiters.ContainsKey(c) || (lastCharProcessed && (currentStringWidth <= maxLineWidth || lastDelimPos == -1)))
 			{
 				lastDelimPos = currentChar;
 				// Forcing the width past the limit makes a newline, or the end of the text, always
-				// emit a line.
+				// emit a line. An end of text that overflows breaks at the earlier delimiter first.
 				currentStringWidth = maxLineWidth + 1;
 			}
 			
@@ -90,6 +90,7 @@ public class WrappedText
 					
 					result.Add (text.Substring (0, newLength));
 					text = text.Substring(lastDelimPos + 1);
+					lastCharProcessed = text.Length == 0;
 					
 					currentStringWidth = 0;
 					lastDelimPos = -1;

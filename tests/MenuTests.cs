@@ -55,6 +55,43 @@ public class MenuTests : GameTest
 		Assert.Equal(Game.GameState.GAME_STATE_MAINMENU, State);
 	}
 
+	// A layout with no images loads and hides its invisible label, a text that first overflows at
+	// its end breaks at its last space, and a cleared column shows only its new lines.
+	[Fact]
+	public void LayoutsWrappedTextsAndColumnsOfTheInterface()
+	{
+		Boot();
+		UIDialog.Create("TestDialog").Load("interface/test/labels");
+		Do("frames 1");
+		Assert.True(IsShown("text=\"shown\""));
+		Assert.False(IsShown("text=\"hidden\""));
+
+		GlFont font = GlFont.Create("TestFont");
+		font.Init("medium");
+		// 16 pixels a character, so "ab cd" passes 64 at its last character
+		Assert.Equal(new[] { "ab", "cd" }, new WrappedText().WrapText("ab cd", font, 64));
+
+		Click(MENU_X, PLAY_Y);
+		Click(500, 430);
+		UIScrollableColumn column = GameObject.Find("PlayRetroDialog_levels").GetComponent<UIScrollableColumn>();
+		column.Clear();
+		column.Append("refilled");
+		Do("frames 2");
+		Assert.True(IsShown("text=\"refilled\""));
+		Assert.False(IsShown("text=\"classicmode01\""));
+	}
+
+	// An animation's display rect holds all its frames, also one that starts further left and up.
+	[Fact]
+	public void AnAnimationsDisplayRectHoldsAllItsFrames()
+	{
+		Boot();
+		AnimSpriteManager.LoadAnimSprite("gameobjects/widening");
+		AnimSpriteManager.LoadedSprite sprite = new AnimSpriteManager.LoadedSprite();
+		Assert.True(AnimSpriteManager.GetLoadedSprite("widening", ref sprite));
+		Assert.Equal(new Rect(-16, -16, 48, 48), sprite.m_animDisplayRects[0]);
+	}
+
 	[Fact]
 	public void HelpAndCreditsShowTheirTextsAndGoBack()
 	{

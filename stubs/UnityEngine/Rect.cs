@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect: x, y, width, height and the max edges with Unity's setter rules.
+// Stand-in for UnityEngine.Rect: x, y, width, height and the min and max edges with Unity's setter rules.
 namespace UnityEngine
 {
 	public struct Rect
@@ -14,6 +14,19 @@ namespace UnityEngine
 			this.y = y;
 			this.width = width;
 			this.height = height;
+		}
+
+		// Setting a min edge keeps the max edge.
+		public float xMin
+		{
+			get { return x; }
+			set { width += x - value; x = value; }
+		}
+
+		public float yMin
+		{
+			get { return y; }
+			set { height += y - value; y = value; }
 		}
 
 		// Setting a max edge keeps the min edge.
