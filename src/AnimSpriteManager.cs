@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -250,9 +251,9 @@ public class AnimSpriteManager : MonoBehaviour
 					int nAnimOffsetY = Convert.ToInt32( szData[1] ) * 2;
 					szValue = frame.GetValue ( "@scale" );
 					szData = szValue.Split(' ');
-					float fAnimScaleX = Convert.ToSingle( szData[0] );
-					float fAnimScaleY = Convert.ToSingle( szData[1] );
-					float fRotate = Convert.ToSingle ( frame.GetValue ( "@rotate" ) );
+					float fAnimScaleX = Convert.ToSingle( szData[0], CultureInfo.InvariantCulture );
+					float fAnimScaleY = Convert.ToSingle( szData[1], CultureInfo.InvariantCulture );
+					float fRotate = Convert.ToSingle ( frame.GetValue ( "@rotate" ), CultureInfo.InvariantCulture );
 					float fDuration = Convert.ToInt32 ( frame.GetValue ( "@duration" ) );
 					// Frame durations in milliseconds become repeated 60 fps ticks. For example,
 					// 100 ms gives 6 and 40 ms gives 2. Anything rounding to 0 still shows once.

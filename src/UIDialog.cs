@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
@@ -152,7 +153,7 @@ public class UIDialog : MonoBehaviour
 			
 			if (image.GetValue("@scale") != null)
 			{
-				float scale = Convert.ToSingle (image.GetValue ("@scale"));
+				float scale = Convert.ToSingle (image.GetValue ("@scale"), CultureInfo.InvariantCulture);
 				
 				oJPG.SetScale(scale);
 			}
