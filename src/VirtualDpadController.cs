@@ -68,15 +68,15 @@ public class VirtualDpadController : DPadController
 			m_listener.OnPadPress(DPadKey.KEY_JUMP);
 			m_activeKeys[(int)Keys.KEY_JUMP] = true;
 		}
+		// The fire button sets the shoot flag, as a touch on the fire zone does; the shoot-flag
+		// block below presses and releases fire.
 		if (Input.GetKeyUp("joystick button 3"))
 		{
-			m_listener.OnPadRelease(DPadKey.KEY_FIRE);
-			m_activeKeys[(int)Keys.KEY_FIRE] = false;
+			m_shoot = false;
 		}
 		if (Input.GetKeyDown("joystick button 3"))
 		{
-			m_listener.OnPadPress(DPadKey.KEY_FIRE);
-			m_activeKeys[(int)Keys.KEY_FIRE] = true;
+			m_shoot = true;
 		}
 
 		if (Input.GetKeyUp("left"))
@@ -232,8 +232,8 @@ public class VirtualDpadController : DPadController
 					m_listener.OnPadPress(DPadKey.KEY_JUMP);
 					m_activeKeys[(int)Keys.KEY_JUMP] = true;
 				}
-				// Every right-half press is tied to this finger, so its release ends jump or fire,
-				// whichever it started.
+				// Every right-half press is tied to this finger, so its release ends jump, fire, soda
+				// or gum, whichever it started.
 				m_nJumpFinger = nTouchIndex;
 			}
 		}
@@ -376,10 +376,19 @@ public class VirtualDpadController : DPadController
 					m_listener.OnPadRelease(DPadKey.KEY_JUMP);
 					m_activeKeys[(int)Keys.KEY_JUMP] = false;
 				}
-				if (m_activeKeys[(int)Keys.KEY_FIRE])
+				if (m_activeKeys[(int)Keys.KEY_SODA])
 				{
-					m_shoot = false;
+					m_listener.OnPadRelease(DPadKey.KEY_SODA);
+					m_activeKeys[(int)Keys.KEY_SODA] = false;
 				}
+				if (m_activeKeys[(int)Keys.KEY_BUBBLE])
+				{
+					m_listener.OnPadRelease(DPadKey.KEY_BUBBLE);
+					m_activeKeys[(int)Keys.KEY_BUBBLE] = false;
+				}
+				// Cleared even before Update has turned it into a press, so a quick tap leaves
+				// no fire held.
+				m_shoot = false;
 				m_nJumpFinger = -1;
 			}
 		}

@@ -290,13 +290,16 @@ public class WorldMap : MonoBehaviour
 			}
 			else
 			{
-				// Rewinding below 0 puts the view back on the past cell.
+				// Rewinding below 0 puts the view back on the past cell, and saves it again in place
+				// of the cell MoveMap saved.
 				s_scrollProgress -= delta*0.001f;
 				if (s_scrollProgress < 0)
 				{
 					s_scrolling = false;
 					s_scrollProgress = 0;
 					s_currentPos = s_pastPos;
+					Game.GetGame().GetCurrentProfile().SaveMapPosition((int)s_currentPos.x, (int)s_currentPos.y);
+					Game.GetGame().SaveProfileData();
 				}
 			}
 		}
@@ -559,7 +562,8 @@ public class WorldMap : MonoBehaviour
 					}
 				}
 				
-				if (m_tapState == TapState.TAP_STARTED)
+				// Only a release ends a tap, and only within s_maxTapLength ms of its start.
+				if (m_tapState == TapState.TAP_STARTED && touchEvent == TouchEvent.TOUCH_EVENT_RELEASE && Util.GetSystemTime() - m_tapStart <= s_maxTapLength)
 				{
 					// A tap must end within 40 units of where it began on both axes. Tap returns a
 					// cell delta, and a nonzero delta starts an auto scroll.
@@ -579,7 +583,7 @@ public class WorldMap : MonoBehaviour
 					}
 					// Stop tapping if they moved too far away from the starting position
 					// This stops accidental taps when they are trying to swipe
-					// Taps should also be slow
+					// Taps should also be short
 				}
 				
 				// Tap state is always cleared on release or cancel, whether or not a tap fired.

@@ -264,6 +264,14 @@ public class LevelTests : GameTest
 		Restart();
 		GoToMap();
 		Assert.Equal(new Vector2(1, 3), WorldMap.GetCurrentPosition());
+
+		// a long press on a marker is no tap, and a drag that rewinds keeps the saved cell
+		Do("press " + MARKER_1_1_X + " " + MARKER_Y, "frames 30", "release " + MARKER_1_1_X + " " + MARKER_Y, "frames 60");
+		Assert.Equal(Game.GameState.GAME_STATE_MAP, State);
+		Do("press 700 400", "move 680 400", "move 660 400", "release 660 400", "frames 120");
+		Assert.Equal(new Vector2(1, 3), WorldMap.GetCurrentPosition());
+		Assert.Equal(1, PlayerPrefs.GetInt("WorldX"));
+
 		DragLeft();
 		Assert.Equal(new Vector2(2, 3), WorldMap.GetCurrentPosition());
 		Assert.Equal(2, PlayerPrefs.GetInt("WorldX"));

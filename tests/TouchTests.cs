@@ -62,6 +62,25 @@ public class TouchTests : GameTest
 		Assert.True(Game.GetGame().IsPaused());
 	}
 
+	// The gamepad's fire button holds fire until it is let go, and a tap on the fire zone whose
+	// press and release both come before the pad's update leaves no fire held.
+	[Fact]
+	public void TheFireButtonHoldsFireAndAQuickTapLeavesNoneHeld()
+	{
+		PlayAsPunk();
+		DPadController pad = GameObject.Find("DPadController").GetComponent<DPadController>();
+		Do("down JoystickButton3", "frames 10");
+		Assert.True(pad.IsKeyActive(DPadKey.KEY_FIRE));
+		Do("up JoystickButton3", "frames 2");
+		Assert.False(pad.IsKeyActive(DPadKey.KEY_FIRE));
+
+		Vector2 fire = new Vector2(900, 700);
+		pad.IncomingEvent(TouchEvent.TOUCH_EVENT_BEGIN, fire, fire, 1);
+		pad.IncomingEvent(TouchEvent.TOUCH_EVENT_RELEASE, fire, fire, 1);
+		Do("frames 2");
+		Assert.False(pad.IsKeyActive(DPadKey.KEY_FIRE));
+	}
+
 	[Fact]
 	public void TheSodaAndGumButtonsUseTheCollectedGadgets()
 	{
