@@ -37,9 +37,8 @@ public class AARect
 	    var aY2 = (int)m_vMax.y;
 	    var bY1 = (int)other.m_vMin.y;
 	    var bY2 = (int)other.m_vMax.y;
-	    // Edge contact is one-sided: x-ranges [0,5] against [5,9] give false, but [5,9] against
-	    // [0,5] give true.
-	    if (aX2 <= bX1 || aX1 > bX2 || aY2 <= bY1 || aY1 > bY2)
+	    // Edge contact is no overlap, in either order: x-ranges [0,5] and [5,9] give false.
+	    if (aX2 <= bX1 || aX1 >= bX2 || aY2 <= bY1 || aY1 >= bY2)
 		{
 	        return false;
 	    }

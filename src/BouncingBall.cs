@@ -44,7 +44,7 @@ public class BouncingBall : Enemy
 		
 		string jumpHeight = ParseXmlProperty(node, "jumpheight");
 		// The property value is doubled; for example, jumpheight 100 gives 200 level units.
-		m_jumpHeight = System.Convert.ToSingle(jumpHeight) * 2.0f;
+		m_jumpHeight = System.Convert.ToSingle(jumpHeight, System.Globalization.CultureInfo.InvariantCulture) * 2.0f;
 		Debug.Log("Jumpheight: " + m_jumpHeight);
 	}
 

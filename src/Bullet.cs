@@ -159,7 +159,7 @@ public class Bullet : LevelObject
 		int maxY = (int) (Mathf.Ceil(m_position.y) + m_collisionBox.y);
 
 		// Correct values to bound of collision map
-		minY = Mathf.Min(m_collisionLayerHeight, minY);
+		minY = Mathf.Min(m_collisionLayerHeight - 1, minY);
 		maxY = Mathf.Max(0, maxY);
 		
 		// Scans right to left and bottom to top. Water is tested before wall, so a cell with both

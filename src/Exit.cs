@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -41,8 +42,8 @@ public class Exit : LevelObject
         String targetStr = ParseXmlProperty(node, "target");
         
         String[] rectArr = rectStr.Split(' ');
-        Rect r = new Rect(Convert.ToSingle(rectArr[0]), Convert.ToSingle(rectArr[1]), 
-            Convert.ToSingle(rectArr[2]), Convert.ToSingle(rectArr[3]));
+        Rect r = new Rect(Convert.ToSingle(rectArr[0], CultureInfo.InvariantCulture), Convert.ToSingle(rectArr[1], CultureInfo.InvariantCulture), 
+            Convert.ToSingle(rectArr[2], CultureInfo.InvariantCulture), Convert.ToSingle(rectArr[3], CultureInfo.InvariantCulture));
         // The rect grows around its origin, then x, y and width are doubled but height is not. For
         // example "10 20 8 16" becomes x 4, y 24, width 64, height 32.
         r.x -= r.width;

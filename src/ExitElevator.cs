@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -43,8 +44,8 @@ public class ExitElevator : LevelObject
         
         m_target = target;
         // Both distances are scaled by 4, so a distance of 40 gives 160.
-        m_moveDistance = Convert.ToSingle(moveDistance) * 4f;
-        m_idleMoveDistance = Convert.ToSingle(idleRange) * 4f;
+        m_moveDistance = Convert.ToSingle(moveDistance, CultureInfo.InvariantCulture) * 4f;
+        m_idleMoveDistance = Convert.ToSingle(idleRange, CultureInfo.InvariantCulture) * 4f;
     }
 
     protected override void UpdateTimed(int delta)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -58,13 +59,13 @@ public class FlyingEnemy : Enemy
         if (maxdist1 != null)
         {
             // Parsed as a float and truncated, so "12.7" becomes 12. A value of 0 means no limit.
-            m_maxdist1 = (int)Convert.ToSingle(maxdist1);
+            m_maxdist1 = (int)Convert.ToSingle(maxdist1, CultureInfo.InvariantCulture);
         }
         
         String maxdist2 = ParseXmlProperty(node, "maxdist2");
         if (maxdist2 != null)
         {
-            m_maxdist2 = (int)Convert.ToSingle(maxdist2);
+            m_maxdist2 = (int)Convert.ToSingle(maxdist2, CultureInfo.InvariantCulture);
         }
 
     }
@@ -164,7 +165,7 @@ public class FlyingEnemy : Enemy
                         {
                             m_position.y += distance;
                             
-                            if ((m_position.y + m_collisionBox.y + m_collisionBox.width) > m_collisionLayerHeight)
+                            if ((m_position.y + m_collisionBox.y + m_collisionBox.height) > m_collisionLayerHeight)
                             {
                                 ChangeVerticalDirection();
                                 break;

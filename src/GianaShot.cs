@@ -25,7 +25,7 @@ public class GianaShot : Bullet
         this.Setup(dir, shooter);
         // Each later index flies 2.5% slower, so index 1 moves at 800 and index 4 at 740, and the
         // chain spreads into a trail.
-        this.m_velocity = 800F * (1F - (float) index * 0.025F);
+        this.m_velocity = 800F * (1F - (float) (index - 1) * 0.025F);
         this.m_directionVector.y = 0.2F;
         // Only index 1 collides with enemies, plays hit sounds and unlocks the next shot. The
         // other indices only follow.

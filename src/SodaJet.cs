@@ -455,7 +455,8 @@ public class SodaJet : LevelObject
 		}
 
 		// 1st pixel
-		CheckCollisions(xStart,yStart);
+		if(CheckCollisions(xStart, yStart))
+			return;
 
 		// J: If the difference in the X-axis is larger than the difference in the Y-axis.
 		int error;
