@@ -183,34 +183,32 @@ public class Character : LevelObject
 			return;
 		}
 		// The soda push is used once per call and then cleared.
-		float num = m_sodaPushForce.x;
+		float sodaPush = m_sodaPushForce.x;
 		m_sodaPushForce.x = 0f;
 		if (m_direction == CharacterDirection.DIR_LEFT)
 		{
-			num = 0f - num;
+			sodaPush = -sodaPush;
 		}
 		// The push is mirrored when facing left because the step below is negated for left. A
 		// world push of +50 therefore still moves right.
-		float num2 = m_horizontalVelocity + num;
+		float velocity = m_horizontalVelocity + sodaPush;
 		// Each loop pass is one millisecond of a per-second velocity. Example: 360 becomes 0.36 px
 		// per pass. The step is fixed for the whole call.
-		float num3 = num2 * 0.001f;
+		float step = velocity * TIME_SCALE_FACTOR;
 		while (delta-- > 0)
 		{
 			// A push into a Normal wall stops the whole update for this call, including gravity
 			// and animation.
-			if (SodaPushesIntoWall(num))
+			if (SodaPushesIntoWall(sodaPush))
 			{
 				break;
 			}
 			if ((m_state & CharacterState.STATE_FALLING) == CharacterState.STATE_FALLING)
 			{
-				float num4 = m_currentFallingVelocity * 0.001f;
-				m_position.y += num4;
+				m_position.y += m_currentFallingVelocity * TIME_SCALE_FACTOR;
 				if (m_currentFallingVelocity < m_maxFallingVelocity)
 				{
-					float num5 = m_gravity * 0.001f;
-					m_currentFallingVelocity += num5;
+					m_currentFallingVelocity += m_gravity * TIME_SCALE_FACTOR;
 					m_currentFallingVelocity = Mathf.Min(m_currentFallingVelocity, m_maxFallingVelocity);
 				}
 			}
@@ -223,7 +221,7 @@ public class Character : LevelObject
 			{
 				// Fall animation switches at 20% of max fall speed (240 of 1200), or at 70% (840)
 				// after an obstacle.
-				float num6 = m_currentFallingVelocity / m_maxFallingVelocity;
+				float fallSpeedRatio = m_currentFallingVelocity / m_maxFallingVelocity;
 				if (m_jumpState == CharacterJumpState.JUMP_LOOP || m_jumpState == CharacterJumpState.JUMP_NONE || m_jumpState == CharacterJumpState.JUMP_START)
 				{
 					m_jumpState = CharacterJumpState.JUMP_FALL_START;
@@ -232,7 +230,7 @@ public class Character : LevelObject
 						StartAnimation((m_direction == CharacterDirection.DIR_LEFT) ? "fall_start_left" : "fall_start_right");
 					}
 				}
-				else if (m_jumpState == CharacterJumpState.JUMP_FALL_START && num6 > 0.2f)
+				else if (m_jumpState == CharacterJumpState.JUMP_FALL_START && fallSpeedRatio > 0.2f)
 				{
 					m_jumpState = CharacterJumpState.JUMP_FALL_LOOP;
 					if (!m_isShooting)
@@ -240,7 +238,7 @@ public class Character : LevelObject
 						StartAnimation((m_direction == CharacterDirection.DIR_LEFT) ? "fall_loop_left" : "fall_loop_right");
 					}
 				}
-				else if (m_jumpState == CharacterJumpState.JUMP_FALL_START_OBSTACLE && num6 > 0.7f)
+				else if (m_jumpState == CharacterJumpState.JUMP_FALL_START_OBSTACLE && fallSpeedRatio > 0.7f)
 				{
 					m_jumpState = CharacterJumpState.JUMP_FALL_LOOP;
 					if (!m_isShooting)
@@ -251,15 +249,13 @@ public class Character : LevelObject
 			}
 			if ((m_state & CharacterState.STATE_JUMPING) == CharacterState.STATE_JUMPING)
 			{
-				float num7 = m_currentJumpVelocity * 0.001f;
-				float num8 = m_gravity * 0.001f;
-				m_position.y += num7;
-				m_currentJumpVelocity += num8;
+				m_position.y += m_currentJumpVelocity * TIME_SCALE_FACTOR;
+				m_currentJumpVelocity += m_gravity * TIME_SCALE_FACTOR;
 				if (!CheckCollisionsJump())
 				{
 					// Jump loop starts once the rise speed drops below 60% of the start speed.
 					// Example: 1140 falls below 684.
-					float num9 = (0f - m_currentJumpVelocity) / m_startJumpVelocity;
+					float riseSpeedRatio = -m_currentJumpVelocity / m_startJumpVelocity;
 					if (m_jumpState == CharacterJumpState.JUMP_NONE)
 					{
 						m_jumpState = CharacterJumpState.JUMP_START;
@@ -268,7 +264,7 @@ public class Character : LevelObject
 							StartAnimation((m_direction == CharacterDirection.DIR_LEFT) ? "jump_start_left" : "jump_start_right");
 						}
 					}
-					else if (m_jumpState == CharacterJumpState.JUMP_START && num9 < 0.6f)
+					else if (m_jumpState == CharacterJumpState.JUMP_START && riseSpeedRatio < 0.6f)
 					{
 						m_jumpState = CharacterJumpState.JUMP_LOOP;
 						if (!m_isShooting)
@@ -280,7 +276,7 @@ public class Character : LevelObject
 			}
 			if (m_moveState != CharacterMoveState.MOVE_NONE)
 			{
-				m_position.x += ((m_direction != CharacterDirection.DIR_LEFT) ? num3 : (0f - num3));
+				m_position.x += (m_direction != CharacterDirection.DIR_LEFT) ? step : -step;
 				// Blocking stops the walk only on the ground, when not rebounding and not turning.
 				// Otherwise the wall only corrects x.
 				if (CheckCollisionsLeftRight() && !m_rebounding && (m_state & CharacterState.STATE_GROUND) == CharacterState.STATE_GROUND && m_moveState != CharacterMoveState.MOVE_TURN)
@@ -333,7 +329,7 @@ public class Character : LevelObject
 			m_currentGroundCollisionId = 0;
 			SetState(CharacterState.STATE_JUMPING);
 			m_jumpState = CharacterJumpState.JUMP_START;
-			m_currentJumpVelocity = 0f - m_startJumpVelocity;
+			m_currentJumpVelocity = -m_startJumpVelocity;
 			// Jump gravity holds until CheckGravity switches to falling gravity when falling
 			// starts.
 			m_gravity = m_jumpGravity;
@@ -346,7 +342,7 @@ public class Character : LevelObject
 		{
 			// Caps the upward speed at 200 for a short hop. Slower rises and descents are left
 			// unchanged.
-			m_currentJumpVelocity = Mathf.Max(m_currentJumpVelocity, 0f - m_abortJumpVelocity);
+			m_currentJumpVelocity = Mathf.Max(m_currentJumpVelocity, -m_abortJumpVelocity);
 		}
 	}
 
@@ -420,29 +416,28 @@ public class Character : LevelObject
 	{
 		// The clamp value equals the IsBelowLevel limit, so sinking past it always triggers the
 		// death below.
-		m_position.y = Mathf.Min(m_position.y, (float)m_collisionLayerHeight + GetDisplayRect().height);
+		m_position.y = Mathf.Min(m_position.y, m_collisionLayerHeight + GetDisplayRect().height);
 		if (IsBelowLevel())
 		{
-			// 1 and 4 match MESSAGE_DIE and PARAM_DIE_FALL in the enums above.
-			SendMessage(1, 4);
+			SendMessage((int)MessageType.MESSAGE_DIE, (int)MessageParam.PARAM_DIE_FALL);
 			SetState(CharacterState.STATE_INACTIVE);
 			return true;
 		}
 		if (m_position.y >= 0f)
 		{
-			int currentGroundCollisionId = m_currentGroundCollisionId;
+			int lastGroundCollisionId = m_currentGroundCollisionId;
 			if (CheckGround())
 			{
 				if (m_state == CharacterState.STATE_FALLING)
 				{
 					// Only a landing from a fall lifts the feet onto the surface, with a 6-pixel
 					// side margin.
-					CorrectPosition(6);
+					CorrectPosition(FALL_CORRECT_POSITION_MARGIN);
 				}
 				SetState(CharacterState.STATE_GROUND);
 				// A bottom collision is reported only when the ground pixel id changed, not on
 				// every grounded step.
-				if (currentGroundCollisionId != m_currentGroundCollisionId)
+				if (lastGroundCollisionId != m_currentGroundCollisionId)
 				{
 					CollisionOccured(CollisionSpecs.COLLISION_BOTTOM_WALL, new Vector2(m_position.x, m_position.y), m_currentGroundCollisionId, CollisionBoxType.CBOX_CORE);
 				}
@@ -465,51 +460,49 @@ public class Character : LevelObject
 	{
 		// True when the pixel just below the feet at the leading edge (right edge facing right,
 		// left edge otherwise) is not solid.
-		int num = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)Mathf.Floor(Mathf.Ceil(m_position.y) + 1f)));
-		int num2 = (int)(Mathf.Ceil(m_position.x) + m_collisionBox.x);
+		int row = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)Mathf.Floor(Mathf.Ceil(m_position.y) + 1f)));
+		int column = (int)(Mathf.Ceil(m_position.x) + m_collisionBox.x);
 		if (m_direction == CharacterDirection.DIR_RIGHT)
 		{
-			num2 += (int)m_collisionBox.width;
+			column += (int)m_collisionBox.width;
 		}
-		num2 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, num2));
-		bool result = !CollisionHandler.Instance.HasCollisionFlag(num2, num, CollisionType.Collide);
-		return result;
+		column = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, column));
+		return !CollisionHandler.Instance.HasCollisionFlag(column, row, CollisionType.Collide);
 	}
 
 	protected virtual bool CheckGround()
 	{
 		// Finds ground in the row under the box. It scans from the box middle to the right edge,
 		// then from the middle back to the left edge. Both edge columns are skipped. Example: left
-		// 100 and width 32 give num2 = 100, num3 = 131 and num4 = 115. The scans then cover
+		// 100 and width 32 give left = 100, right = 131 and middle = 115. The scans then cover
 		// 115..130 and 114..101.
-		int num = (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height);
-		if (num >= m_collisionLayerHeight)
+		int row = (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height);
+		if (row >= m_collisionLayerHeight)
 		{
 			return false;
 		}
-		int num2 = 0;
-		num2 = ((m_direction != CharacterDirection.DIR_LEFT) ? ((int)Mathf.Max(0f, Mathf.Ceil(m_position.x) + m_collisionBox.x)) : ((int)Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x)));
-		int num3 = (int)Mathf.Min(m_collisionLayerWidth - 1, (float)num2 + m_collisionBox.width - 1f);
-		int num4 = Mathf.Max(1, num2 + (num3 - num2 >> 1));
+		int left = (m_direction != CharacterDirection.DIR_LEFT) ? ((int)Mathf.Max(0f, Mathf.Ceil(m_position.x) + m_collisionBox.x)) : ((int)Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x));
+		int right = (int)Mathf.Min(m_collisionLayerWidth - 1, left + m_collisionBox.width - 1f);
+		int middle = Mathf.Max(1, left + (right - left >> 1));
 		bool result = false;
 		CollisionHandler instance = CollisionHandler.Instance;
-		for (int i = num4; i < num3; i++)
+		for (int i = middle; i < right; i++)
 		{
-			int collision = instance.GetCollision(i, num);
-			if ((collision & 0x20) == 32)
+			int collision = instance.GetCollision(i, row);
+			if ((collision & (int)CollisionType.Collide) == (int)CollisionType.Collide)
 			{
-				m_currentGroundCollisionId = instance.GetCollision(i, num);
+				m_currentGroundCollisionId = instance.GetCollision(i, row);
 				result = true;
 				if ((m_state & CharacterState.STATE_FALLING) != CharacterState.STATE_FALLING || i <= 0)
 				{
 					continue;
 				}
 				// While falling, a hit is rejected when the inner neighbour column has an empty
-				// pixel with a pixel carrying bits 0x20 and 2 just below it, anywhere in the next
-				// 9 rows. The character then keeps falling instead of standing on that edge.
-				for (int j = num; j <= num + 8; j++)
+				// pixel with a Collide and Slope pixel just below it, anywhere in the next 9 rows.
+				// The character then keeps falling instead of standing on that edge.
+				for (int j = row; j <= row + 8; j++)
 				{
-					if (instance.GetCollision(i - 1, j) == 0 && (instance.GetCollision(i - 1, j + 1) & 0x20) == 32 && (instance.GetCollision(i - 1, j + 1) & 2) == 2)
+					if (instance.GetCollision(i - 1, j) == 0 && instance.HasCollisionFlag(i - 1, j + 1, CollisionType.Collide) && instance.HasCollisionFlag(i - 1, j + 1, CollisionType.Slope))
 					{
 						m_currentGroundCollisionId = 0;
 						return false;
@@ -517,20 +510,20 @@ public class Character : LevelObject
 				}
 			}
 		}
-		for (int num5 = num4 - 1; num5 > num2; num5--)
+		for (int i = middle - 1; i > left; i--)
 		{
-			int collision2 = instance.GetCollision(num5, num);
-			if ((collision2 & 0x20) == 32)
+			int collision = instance.GetCollision(i, row);
+			if ((collision & (int)CollisionType.Collide) == (int)CollisionType.Collide)
 			{
-				m_currentGroundCollisionId = instance.GetCollision(num5, num);
+				m_currentGroundCollisionId = instance.GetCollision(i, row);
 				result = true;
-				if ((m_state & CharacterState.STATE_FALLING) != CharacterState.STATE_FALLING || num5 >= m_collisionLayerWidth)
+				if ((m_state & CharacterState.STATE_FALLING) != CharacterState.STATE_FALLING || i >= m_collisionLayerWidth)
 				{
 					continue;
 				}
-				for (int k = num; k <= num + 8; k++)
+				for (int k = row; k <= row + 8; k++)
 				{
-					if (instance.GetCollision(num5 + 1, k) == 0 && (instance.GetCollision(num5 + 1, k + 1) & 0x20) == 32 && (instance.GetCollision(num5 + 1, k + 1) & 2) == 2)
+					if (instance.GetCollision(i + 1, k) == 0 && instance.HasCollisionFlag(i + 1, k + 1, CollisionType.Collide) && instance.HasCollisionFlag(i + 1, k + 1, CollisionType.Slope))
 					{
 						m_currentGroundCollisionId = 0;
 						return false;
@@ -539,28 +532,28 @@ public class Character : LevelObject
 			}
 		}
 		// Fallback probe, widened by m_groundCollisionBoxAdd on each side. It accepts ground only
-		// if the row above holds no pixel with bits 1 and 0x20, so a box already sunk into such
+		// if the row above holds no Normal and Collide pixel, so a box already sunk into such
 		// pixels is not reported as standing.
 		if (!result)
 		{
-			if (num > 0)
+			if (row > 0)
 			{
-				num2 = ((m_direction != CharacterDirection.DIR_LEFT) ? ((int)Mathf.Max(0f, Mathf.Ceil(m_position.x) + m_collisionBox.x - (float)m_groundCollisionBoxAdd)) : ((int)Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x - (float)m_groundCollisionBoxAdd)));
-				int num6 = (int)Mathf.Min(m_collisionLayerWidth - 1, (float)num2 + m_collisionBox.width - 1f + (float)(m_groundCollisionBoxAdd * 2));
-				bool flag = true;
-				for (int l = num2; l <= num6; l++)
+				left = (m_direction != CharacterDirection.DIR_LEFT) ? ((int)Mathf.Max(0f, Mathf.Ceil(m_position.x) + m_collisionBox.x - m_groundCollisionBoxAdd)) : ((int)Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x - m_groundCollisionBoxAdd));
+				int widenedRight = (int)Mathf.Min(m_collisionLayerWidth - 1, left + m_collisionBox.width - 1f + m_groundCollisionBoxAdd * 2);
+				bool clearAbove = true;
+				for (int l = left; l <= widenedRight; l++)
 				{
-					if ((instance.GetCollision(l, num - 1) & 1) == 1 && (instance.GetCollision(l, num - 1) & 0x20) == 32)
+					if (instance.HasCollisionFlag(l, row - 1, CollisionType.Normal) && instance.HasCollisionFlag(l, row - 1, CollisionType.Collide))
 					{
-						flag = false;
+						clearAbove = false;
 						break;
 					}
 				}
-				if (flag)
+				if (clearAbove)
 				{
-					for (int m = num2; m <= num6; m++)
+					for (int m = left; m <= widenedRight; m++)
 					{
-						if ((instance.GetCollision(m, num) & 1) == 1 && (instance.GetCollision(m, num) & 0x20) == 32)
+						if (instance.HasCollisionFlag(m, row, CollisionType.Normal) && instance.HasCollisionFlag(m, row, CollisionType.Collide))
 						{
 							result = true;
 							break;
@@ -578,76 +571,75 @@ public class Character : LevelObject
 
 	protected virtual bool CheckCollisionsLeftRight()
 	{
-		int num = (int)m_position.y;
-		int num2 = (int)m_lastCollisionLeftRightChecked.y;
-		int num3 = 0;
-		int num4 = 0;
+		int checkY = (int)m_position.y;
+		int lastCheckedY = (int)m_lastCollisionLeftRightChecked.y;
+		int checkX;
+		int lastCheckedX;
 		if (m_direction == CharacterDirection.DIR_LEFT)
 		{
-			num3 = (int)Mathf.Floor(m_position.x);
-			num4 = (int)Mathf.Floor(m_lastCollisionLeftRightChecked.x);
+			checkX = (int)Mathf.Floor(m_position.x);
+			lastCheckedX = (int)Mathf.Floor(m_lastCollisionLeftRightChecked.x);
 		}
 		else
 		{
-			num3 = (int)Mathf.Ceil(m_position.x);
-			num4 = (int)Mathf.Ceil(m_lastCollisionLeftRightChecked.x);
+			checkX = (int)Mathf.Ceil(m_position.x);
+			lastCheckedX = (int)Mathf.Ceil(m_lastCollisionLeftRightChecked.x);
 		}
 		// Skips the whole scan while the rounded position is unchanged. Rounding follows the
 		// facing (floor left, ceil right), so any new pixel column the leading side enters is
 		// checked.
-		if (num3 == num4 && num == num2)
+		if (checkX == lastCheckedX && checkY == lastCheckedY)
 		{
 			return false;
 		}
 		m_lastCollisionLeftRightChecked = m_position;
 		// Map edges: x stays within [box width / 2, layer width - box width].
-		if (m_position.x < (float)((int)m_collisionBox.width >> 1))
+		if (m_position.x < ((int)m_collisionBox.width >> 1))
 		{
 			m_position.x = (int)m_collisionBox.width >> 1;
 			CollisionOccured(CollisionSpecs.COLLISION_LEFT_WALL, default(Vector2), 1, CollisionBoxType.CBOX_CORE);
 			return true;
 		}
-		if (m_position.x > (float)m_collisionLayerWidth - m_collisionBox.width)
+		if (m_position.x > m_collisionLayerWidth - m_collisionBox.width)
 		{
-			m_position.x = (float)m_collisionLayerWidth - m_collisionBox.width;
+			m_position.x = m_collisionLayerWidth - m_collisionBox.width;
 			CollisionOccured(CollisionSpecs.COLLISION_RIGHT_WALL, default(Vector2), 1, CollisionBoxType.CBOX_CORE);
 			return true;
 		}
 		CollisionHandler instance = CollisionHandler.Instance;
-		int num5 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Ceil(m_position.x)));
-		int num7;
+		int probeX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Ceil(m_position.x)));
 		if (m_canWalkSlope)
 		{
 			if ((m_state & CharacterState.STATE_GROUND) == CharacterState.STATE_GROUND && m_horizontalVelocity > 0f)
 			{
-				// Climbs slopes only when grounded with positive velocity. Each pixel with bit 2
-				// in the leading column, from the row above the feet up to the box top, lifts the
+				// Climbs slopes only when grounded with positive velocity. Each Slope pixel in the
+				// leading column, from the row above the feet up to the box top, lifts the
 				// character by 1.
-				int num6 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) - 1f)));
-				num7 = 0;
-				int num8 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(m_position.y + m_collisionBox.y)));
-				for (int num9 = num6; num9 >= num8; num9--)
+				int bottom = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) - 1f)));
+				int lift = 0;
+				int top = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(m_position.y + m_collisionBox.y)));
+				for (int row = bottom; row >= top; row--)
 				{
-					if ((instance.GetCollision(num5, num9) & 2) == 2)
+					if (instance.HasCollisionFlag(probeX, row, CollisionType.Slope))
 					{
-						num7++;
+						lift++;
 					}
 				}
-				if (num7 > 0)
+				if (lift > 0)
 				{
-					m_position.y -= num7;
-					int num10 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x)));
-					int num11 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f)));
-					// After the lift, a pixel with bit 0x20 in the row 8 below the new box top
-					// means the head would enter a ceiling. The lift is undone and the slope is
-					// reported as a wall.
-					int num12 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + 8f)));
-					for (int num13 = num10; num13 <= num11; num13++)
+					m_position.y -= lift;
+					int boxLeft = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x)));
+					int boxRight = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f)));
+					// After the lift, a Collide pixel in the row 8 below the new box top means the
+					// head would enter a ceiling. The lift is undone and the slope is reported as a
+					// wall.
+					int headRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + IGNORE_TOP_BLOCK_COLLISION_ROWS)));
+					for (int column = boxLeft; column <= boxRight; column++)
 					{
-						if ((instance.GetCollision(num13, num12) & 0x20) == 32)
+						if (instance.HasCollisionFlag(column, headRow, CollisionType.Collide))
 						{
-							m_position.y += num7;
-							CollisionOccured((m_direction == CharacterDirection.DIR_LEFT) ? CollisionSpecs.COLLISION_LEFT_WALL : CollisionSpecs.COLLISION_RIGHT_WALL, new Vector2(num13, num12), instance.GetCollision(num13, num12), CollisionBoxType.CBOX_CORE);
+							m_position.y += lift;
+							CollisionOccured((m_direction == CharacterDirection.DIR_LEFT) ? CollisionSpecs.COLLISION_LEFT_WALL : CollisionSpecs.COLLISION_RIGHT_WALL, new Vector2(column, headRow), instance.GetCollision(column, headRow), CollisionBoxType.CBOX_CORE);
 							return true;
 						}
 					}
@@ -656,79 +648,78 @@ public class Character : LevelObject
 				// pixels in the next 9 rows. Fewer than 8 means ground is near, and the character
 				// snaps down that far (3 empty gives floor(y + 3)). Otherwise this counts as a
 				// ledge, left to gravity.
-				num7 = (int)(m_position.y + 1f);
-				if (instance.GetCollision(num5, num7) == 0 && m_position.y <= (float)m_collisionLayerHeight + m_collisionBox.y)
+				int belowFeet = (int)(m_position.y + 1f);
+				if (instance.GetCollision(probeX, belowFeet) == 0 && m_position.y <= m_collisionLayerHeight + m_collisionBox.y)
 				{
-					int num14 = 0;
-					int num15 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + 1f)));
-					int num16 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, num15 + 8));
-					for (int num17 = num15; num17 <= num16; num17++)
+					int emptyRows = 0;
+					int firstRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + 1f)));
+					int lastRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, firstRow + 8));
+					for (int row = firstRow; row <= lastRow; row++)
 					{
-						if (instance.GetCollision(num5, num17) == 0)
+						if (instance.GetCollision(probeX, row) == 0)
 						{
-							num14++;
+							emptyRows++;
 						}
 					}
-					if (num14 < 8)
+					if (emptyRows < 8)
 					{
-						m_position.y = Mathf.Floor(m_position.y + (float)num14);
+						m_position.y = Mathf.Floor(m_position.y + emptyRows);
 					}
 				}
 			}
 		}
 		else
 		{
-			// Characters that cannot walk slopes probe half a box width ahead. A pixel with bits
-			// 0x20 and 2 counts as a wall, so slopes block them.
-			num5 = (int)Mathf.Ceil(m_position.x);
-			num5 += (int)((m_direction != CharacterDirection.DIR_RIGHT) ? ((float)(-m_collisionBox.width) / 2f) : (m_collisionBox.width / 2f));
-			num5 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, num5));
-			int num18 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) - 1f)));
-			num7 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y)));
-			for (int num19 = num18; num19 >= num7; num19--)
+			// Characters that cannot walk slopes probe half a box width ahead. A Collide and Slope
+			// pixel counts as a wall, so slopes block them.
+			probeX = (int)Mathf.Ceil(m_position.x);
+			probeX += (int)((m_direction != CharacterDirection.DIR_RIGHT) ? (-m_collisionBox.width / 2f) : (m_collisionBox.width / 2f));
+			probeX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, probeX));
+			int bottom = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) - 1f)));
+			int top = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y)));
+			for (int row = bottom; row >= top; row--)
 			{
-				if ((instance.GetCollision(num5, num19) & 0x20) == 32 && (instance.GetCollision(num5, num19) & 2) == 2)
+				if (instance.HasCollisionFlag(probeX, row, CollisionType.Collide) && instance.HasCollisionFlag(probeX, row, CollisionType.Slope))
 				{
 					CollisionOccured((m_direction == CharacterDirection.DIR_LEFT) ? CollisionSpecs.COLLISION_LEFT_WALL : CollisionSpecs.COLLISION_RIGHT_WALL, default(Vector2), 1, CollisionBoxType.CBOX_CORE);
 					return true;
 				}
 			}
 		}
-		num7 = Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x));
-		int num20 = Mathf.Min(m_collisionLayerWidth - 1, (int)m_position.x);
+		int left = Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x));
+		int center = Mathf.Min(m_collisionLayerWidth - 1, (int)m_position.x);
 		if (m_direction == CharacterDirection.DIR_LEFT)
 		{
-			int num21 = -1;
-			int num22 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height + (float)num21)));
-			int num23 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + 8f)));
-			bool flag = false;
-			for (int num24 = num22; num24 >= num23; num24--)
+			int bottomRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height - 1f)));
+			int topRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + IGNORE_TOP_BLOCK_COLLISION_ROWS)));
+			bool blocked = false;
+			for (int row = bottomRow; row >= topRow; row--)
 			{
-				flag = false;
-				for (int num25 = num20; num25 >= num7; num25--)
+				blocked = false;
+				for (int column = center; column >= left; column--)
 				{
 					// Only the perimeter of the scanned rectangle is tested, and interior pixels
 					// are skipped. The top 8 rows of the box are never checked.
-					if (num24 != num22 && num24 != num23 && num25 != num20 && num25 != num7)
+					if (row != bottomRow && row != topRow && column != center && column != left)
 					{
 						continue;
 					}
-					if (instance.HasCollisionFlag(num25, num24, CollisionType.Collide) && !instance.HasCollisionFlag(num25, num24, CollisionType.Slope))
+					if (instance.HasCollisionFlag(column, row, CollisionType.Collide) && !instance.HasCollisionFlag(column, row, CollisionType.Slope))
 					{
-						flag = true;
+						blocked = true;
 						break;
 					}
-					if (instance.HasCollisionFlag(num25, num24, CollisionType.Slope))
+					if (instance.HasCollisionFlag(column, row, CollisionType.Slope))
 					{
 						break;
 					}
 				}
-				if (flag)
+				if (blocked)
 				{
 					break;
 				}
 			}
-			if (flag)
+			if (blocked)
 			{
 				m_position.x = Mathf.Floor(m_position.x + 1f);
 				CollisionOccured(CollisionSpecs.COLLISION_LEFT_WALL, default(Vector2), 1, CollisionBoxType.CBOX_CORE);
@@ -738,41 +729,40 @@ public class Character : LevelObject
 				return true;
 			}
 		}
-		num7 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f)));
-		num20 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)m_position.x));
+		int right = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f)));
+		center = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)m_position.x));
 		if (m_direction == CharacterDirection.DIR_RIGHT)
 		{
-			int num26 = -1;
-			int num27 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height + (float)num26)));
-			int num28 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + 8f)));
-			bool flag2 = false;
-			for (int num29 = num27; num29 >= num28; num29--)
+			int bottomRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height - 1f)));
+			int topRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + IGNORE_TOP_BLOCK_COLLISION_ROWS)));
+			bool blocked = false;
+			for (int row = bottomRow; row >= topRow; row--)
 			{
-				flag2 = false;
-				for (int num30 = num20; num30 <= num7; num30++)
+				blocked = false;
+				for (int column = center; column <= right; column++)
 				{
-					if (num29 != num27 && num29 != num28 && num30 != num20 && num30 != num7)
+					if (row != bottomRow && row != topRow && column != center && column != right)
 					{
 						continue;
 					}
-					if (instance.HasCollisionFlag(num30, num29, CollisionType.Collide) && !instance.HasCollisionFlag(num30, num29, CollisionType.Slope))
+					if (instance.HasCollisionFlag(column, row, CollisionType.Collide) && !instance.HasCollisionFlag(column, row, CollisionType.Slope))
 					{
-						flag2 = true;
+						blocked = true;
 						break;
 					}
 					// Reaching here with Collide means the pixel is also a slope, so this matches
 					// the left-hand Slope test.
-					if (instance.HasCollisionFlag(num30, num29, CollisionType.Collide))
+					if (instance.HasCollisionFlag(column, row, CollisionType.Collide))
 					{
 						break;
 					}
 				}
-				if (flag2)
+				if (blocked)
 				{
 					break;
 				}
 			}
-			if (flag2)
+			if (blocked)
 			{
 				m_position.x = Mathf.Ceil(m_position.x - 1f);
 				CollisionOccured(CollisionSpecs.COLLISION_RIGHT_WALL, default(Vector2), 1, CollisionBoxType.CBOX_CORE);
@@ -785,21 +775,21 @@ public class Character : LevelObject
 
 	protected virtual bool CheckCollisionsTop(ref float pMoveVelocity)
 	{
-		int num = (int)m_position.y;
-		int num2 = (int)m_lastCollisionTopChecked.y;
-		int num3 = 0;
-		int num4 = 0;
+		int checkY = (int)m_position.y;
+		int lastCheckedY = (int)m_lastCollisionTopChecked.y;
+		int checkX;
+		int lastCheckedX;
 		if (m_direction == CharacterDirection.DIR_LEFT)
 		{
-			num3 = (int)Mathf.Floor(m_position.x);
-			num4 = (int)Mathf.Floor(m_lastCollisionTopChecked.x);
+			checkX = (int)Mathf.Floor(m_position.x);
+			lastCheckedX = (int)Mathf.Floor(m_lastCollisionTopChecked.x);
 		}
 		else
 		{
-			num3 = (int)Mathf.Ceil(m_position.x);
-			num4 = (int)Mathf.Ceil(m_lastCollisionTopChecked.x);
+			checkX = (int)Mathf.Ceil(m_position.x);
+			lastCheckedX = (int)Mathf.Ceil(m_lastCollisionTopChecked.x);
 		}
-		if (num3 == num4 && num == num2)
+		if (checkX == lastCheckedX && checkY == lastCheckedY)
 		{
 			return false;
 		}
@@ -809,99 +799,99 @@ public class Character : LevelObject
 		{
 			// Head probe row, 8 pixels below the box top. All ceiling tests below use this single
 			// row.
-			int num5 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + 8f)));
-			if (num5 > 0)
+			int headRow = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + IGNORE_TOP_BLOCK_COLLISION_ROWS)));
+			if (headRow > 0)
 			{
 				// Width of the corner strip tested for sliding: 16 pixels, or 0 (no corner slide)
 				// when the rounded x is a multiple of 32.
-				int num6 = ((num3 % 32 != 0) ? 16 : 0);
-				int num7 = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x));
-				int num8 = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + (float)num6));
-				int num9 = -1;
-				int num10 = 0;
-				bool flag = false;
-				for (int i = num7; i < num8; i++)
+				int cornerWidth = (checkX % MIN_TILE_SIZE != 0) ? MAX_IGNORE_TOP_COLLISION_PIXELS : 0;
+				int scanStart = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x));
+				int scanEnd = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + cornerWidth));
+				int lastSolid = -1;
+				int solidCount = 0;
+				bool freeFound = false;
+				for (int i = scanStart; i < scanEnd; i++)
 				{
-					if (instance.HasCollisionFlag(i, num5, CollisionType.Collide))
+					if (instance.HasCollisionFlag(i, headRow, CollisionType.Collide))
 					{
-						if (i > num9)
+						if (i > lastSolid)
 						{
-							num9 = i;
+							lastSolid = i;
 						}
-						num10++;
+						solidCount++;
 					}
 					else
 					{
-						flag = true;
+						freeFound = true;
 					}
 				}
-				int num11 = 16;
+				int cellSize = 16;
 				// The head only partly overlaps solid pixels, and the solid run ends on a 16-pixel
 				// boundary (column % 16 == 15), so a ceiling corner is clipped on the left. The
-				// character slides right by up to num10 pixels. Example: hits at 109..111 give
-				// num9 = 111 and num10 = 3.
-				if (flag && num10 > 0 && num9 % num11 == num11 - 1)
+				// character slides right by up to solidCount pixels. Example: hits at 109..111
+				// give lastSolid = 111 and solidCount = 3.
+				if (freeFound && solidCount > 0 && lastSolid % cellSize == cellSize - 1)
 				{
 					// At most 2 slides per side. Setting the counter to -1 turns sliding off for
 					// that side, and nothing here sets it back to 0.
-					if (m_slideLeftCounter != -1 && m_slideLeftCounter < 2 && num9 != -1)
+					if (m_slideLeftCounter != -1 && m_slideLeftCounter < MAX_SLIDES && lastSolid != -1)
 					{
 						m_slideLeftCounter++;
 						// -1 means no free column was found, so the corner is treated as a full
 						// ceiling hit.
-						int num12 = CheckSpaceForEvasing(num10, Side.LEFT);
-						if (num12 == -1)
+						int shift = CheckSpaceForEvasing(solidCount, Side.LEFT);
+						if (shift == -1)
 						{
-							CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(num9, num5), instance.GetCollision(num9, num5), CollisionBoxType.CBOX_CORE);
+							CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(lastSolid, headRow), instance.GetCollision(lastSolid, headRow), CollisionBoxType.CBOX_CORE);
 							pMoveVelocity = 0f;
 							m_position.y = Mathf.Floor(m_position.y);
 							CheckGravity();
 							return true;
 						}
-						m_position.x = Mathf.Floor(m_position.x) + (float)num12;
+						m_position.x = Mathf.Floor(m_position.x) + shift;
 					}
 					else
 					{
 						m_slideLeftCounter = -1;
 					}
 				}
-				int num13 = m_collisionLayerWidth;
-				num10 = 0;
-				num8 = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - (float)num6));
-				num7 = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f));
-				flag = false;
-				for (int num14 = num7; num14 >= num8; num14--)
+				int firstSolid = m_collisionLayerWidth;
+				solidCount = 0;
+				scanEnd = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - cornerWidth));
+				scanStart = (int)Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0f, Mathf.Floor(m_position.x) + m_collisionBox.x + m_collisionBox.width - 1f));
+				freeFound = false;
+				for (int i = scanStart; i >= scanEnd; i--)
 				{
-					if (instance.HasCollisionFlag(num14, num5, CollisionType.Collide))
+					if (instance.HasCollisionFlag(i, headRow, CollisionType.Collide))
 					{
-						if (num14 < num13)
+						if (i < firstSolid)
 						{
-							num13 = num14;
+							firstSolid = i;
 						}
-						num10++;
+						solidCount++;
 					}
 					else
 					{
-						flag = true;
+						freeFound = true;
 					}
 				}
 				// Mirror of the left case: the leftmost solid column starts a 16-pixel cell, so
 				// the character slides left.
-				if (flag && num10 > 0 && num13 % num11 == 0)
+				if (freeFound && solidCount > 0 && firstSolid % cellSize == 0)
 				{
-					if (m_slideRightCounter != -1 && m_slideRightCounter < 2 && num13 != m_collisionLayerWidth)
+					if (m_slideRightCounter != -1 && m_slideRightCounter < MAX_SLIDES && firstSolid != m_collisionLayerWidth)
 					{
 						m_slideRightCounter++;
-						int num15 = CheckSpaceForEvasing(num10, Side.RIGHT);
-						if (num15 == -1)
+						int shift = CheckSpaceForEvasing(solidCount, Side.RIGHT);
+						if (shift == -1)
 						{
-							CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(num13, num5), instance.GetCollision(num13, num5), CollisionBoxType.CBOX_CORE);
+							CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(firstSolid, headRow), instance.GetCollision(firstSolid, headRow), CollisionBoxType.CBOX_CORE);
 							pMoveVelocity = 0f;
 							m_position.y = Mathf.Floor(m_position.y);
 							CheckGravity();
 							return true;
 						}
-						m_position.x = Mathf.Floor(m_position.x) - (float)num15;
+						m_position.x = Mathf.Floor(m_position.x) - shift;
 					}
 					else
 					{
@@ -910,13 +900,13 @@ public class Character : LevelObject
 				}
 				// Full-width head test, inset by one pixel on the left. Invisible pixels count as
 				// ceiling here but not in the corner tests.
-				num7 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Floor(m_position.x + m_collisionBox.x + 1f)));
-				num8 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Floor(m_position.x + m_collisionBox.x + m_collisionBox.width - 1f)));
-				for (int j = num7; j <= num8; j++)
+				scanStart = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Floor(m_position.x + m_collisionBox.x + 1f)));
+				scanEnd = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)Mathf.Floor(m_position.x + m_collisionBox.x + m_collisionBox.width - 1f)));
+				for (int j = scanStart; j <= scanEnd; j++)
 				{
-					if (instance.HasCollisionFlag(j, num5, CollisionType.Collide) || instance.HasCollisionFlag(j, num5, CollisionType.Invsible))
+					if (instance.HasCollisionFlag(j, headRow, CollisionType.Collide) || instance.HasCollisionFlag(j, headRow, CollisionType.Invisible))
 					{
-						CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(j, num5), instance.GetCollision(j, num5), CollisionBoxType.CBOX_CORE);
+						CollisionOccured(CollisionSpecs.COLLISION_TOP_WALL, new Vector2(j, headRow), instance.GetCollision(j, headRow), CollisionBoxType.CBOX_CORE);
 						// Zeroing the referenced jump velocity ends the rise. Because 0 >= 0,
 						// UpdateTimed also runs CheckGravity on this step.
 						pMoveVelocity = 0f;
@@ -957,7 +947,7 @@ public class Character : LevelObject
 
 	public bool IsBelowLevel()
 	{
-		return m_position.y >= (float)m_collisionLayerHeight + GetDisplayRect().height;
+		return m_position.y >= m_collisionLayerHeight + GetDisplayRect().height;
 	}
 
 	/// <summary>
@@ -967,25 +957,25 @@ public class Character : LevelObject
 	/// </summary>
 	public override void CorrectPosition(int margin)
 	{
-		int num = Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x));
-		int num2 = (int)Mathf.Min(m_collisionLayerWidth - 1, (float)(int)m_position.x + m_collisionBox.x + m_collisionBox.width);
-		int num3 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height)));
-		int num4 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, num3 - 8));
-		num2 -= margin;
-		num += margin;
-		for (int num5 = num3; num5 >= num4; num5--)
+		int left = Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x));
+		int right = (int)Mathf.Min(m_collisionLayerWidth - 1, (int)m_position.x + m_collisionBox.x + m_collisionBox.width);
+		int bottom = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height)));
+		int top = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, bottom - MAX_CORRECT_POSITION_LIFT));
+		right -= margin;
+		left += margin;
+		for (int row = bottom; row >= top; row--)
 		{
-			for (int num6 = num2; num6 >= num; num6--)
+			for (int column = right; column >= left; column--)
 			{
-				if (!CollisionHandler.Instance.HasCollisionFlag(num6, num5, CollisionType.Collide))
+				if (!CollisionHandler.Instance.HasCollisionFlag(column, row, CollisionType.Collide))
 				{
 					continue;
 				}
-				if (m_canWalkSlope || !CollisionHandler.Instance.HasCollisionFlag(num6, num5, CollisionType.Slope))
+				if (m_canWalkSlope || !CollisionHandler.Instance.HasCollisionFlag(column, row, CollisionType.Slope))
 				{
-					if ((float)num5 < m_position.y)
+					if (row < m_position.y)
 					{
-						m_position.y = num5;
+						m_position.y = row;
 					}
 					break;
 				}
@@ -998,25 +988,25 @@ public class Character : LevelObject
 		// Tries the full shift first, then smaller ones. It checks only the single column the
 		// leading edge would move into, over the box height with the bottom row excluded. The
 		// result is the shift that fits, or -1.
-		int num = (int)Mathf.Floor(m_position.x + (float)((side != Side.LEFT) ? (-count) : count));
-		int num2 = (int)Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0f, Mathf.Floor(m_position.y) + m_collisionBox.y + m_collisionBox.height));
-		int num3 = (int)Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0f, Mathf.Floor(m_position.y) + m_collisionBox.y));
+		int shiftedX = (int)Mathf.Floor(m_position.x + ((side != Side.LEFT) ? (-count) : count));
+		int bottom = (int)Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0f, Mathf.Floor(m_position.y) + m_collisionBox.y + m_collisionBox.height));
+		int top = (int)Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0f, Mathf.Floor(m_position.y) + m_collisionBox.y));
 		for (int i = 0; i <= count; i++)
 		{
 			// LEFT means the corner is on the left and the body moves right, so the right edge's
 			// new column is tested. RIGHT tests the new left edge.
-			int num4 = ((side != Side.LEFT) ? ((int)((float)(num + i) + m_collisionBox.x)) : ((int)((float)(num - i) + m_collisionBox.x + m_collisionBox.width)));
-			num4 = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, num4));
-			bool flag = true;
-			for (int j = num3; j < num2; j++)
+			int column = (side != Side.LEFT) ? ((int)(shiftedX + i + m_collisionBox.x)) : ((int)(shiftedX - i + m_collisionBox.x + m_collisionBox.width));
+			column = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, column));
+			bool free = true;
+			for (int j = top; j < bottom; j++)
 			{
-				if (CollisionHandler.Instance.HasCollisionFlag(num4, j, CollisionType.Collide))
+				if (CollisionHandler.Instance.HasCollisionFlag(column, j, CollisionType.Collide))
 				{
-					flag = false;
+					free = false;
 					break;
 				}
 			}
-			if (flag)
+			if (free)
 			{
 				return count - i;
 			}
@@ -1067,24 +1057,24 @@ public class Character : LevelObject
 		if (sodaVelocityModifier != 0f)
 		{
 			CollisionHandler instance = CollisionHandler.Instance;
-			int num = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x + 1f)));
-			int num2 = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height - 1f)));
-			if (instance.HasCollisionFlag(num, num2, CollisionType.Collide) && instance.HasCollisionFlag(num, num2, CollisionType.Normal))
+			int x = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int)(Mathf.Floor(m_position.x) + m_collisionBox.x + 1f)));
+			int y = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int)(Mathf.Ceil(m_position.y) + m_collisionBox.y + m_collisionBox.height - 1f)));
+			if (instance.HasCollisionFlag(x, y, CollisionType.Collide) && instance.HasCollisionFlag(x, y, CollisionType.Normal))
 			{
 				return true;
 			}
-			num += (int)(m_collisionBox.width - 2f);
-			if (instance.HasCollisionFlag(num, num2, CollisionType.Collide) && instance.HasCollisionFlag(num, num2, CollisionType.Normal))
+			x += (int)(m_collisionBox.width - 2f);
+			if (instance.HasCollisionFlag(x, y, CollisionType.Collide) && instance.HasCollisionFlag(x, y, CollisionType.Normal))
 			{
 				return true;
 			}
-			num2 -= (int)(m_collisionBox.height - 2f);
-			if (instance.HasCollisionFlag(num, num2, CollisionType.Collide) && instance.HasCollisionFlag(num, num2, CollisionType.Normal))
+			y -= (int)(m_collisionBox.height - 2f);
+			if (instance.HasCollisionFlag(x, y, CollisionType.Collide) && instance.HasCollisionFlag(x, y, CollisionType.Normal))
 			{
 				return true;
 			}
-			num -= (int)(m_collisionBox.width - 2f);
-			if (instance.HasCollisionFlag(num, num2, CollisionType.Collide) && instance.HasCollisionFlag(num, num2, CollisionType.Normal))
+			x -= (int)(m_collisionBox.width - 2f);
+			if (instance.HasCollisionFlag(x, y, CollisionType.Collide) && instance.HasCollisionFlag(x, y, CollisionType.Normal))
 			{
 				return true;
 			}

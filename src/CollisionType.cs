@@ -8,7 +8,7 @@ using UnityEngine;
     Normal = 1,
     Slope = 2,
     Deadly = 4,
-    Invsible = 8,
+    Invisible = 8,
     Block = 0x40,
     Collide = 0x20,
    }
