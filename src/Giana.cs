@@ -965,7 +965,7 @@ public class Giana : Hero
 	            m_gadgetActive = false;
 	
 	            m_accelerationRate = ACCELERATION_RATE;
-	            m_slowdownnRate = SLOWDOWN_RATE;
+	            m_slowdownRate = SLOWDOWN_RATE;
 	            m_turnRate = TURN_RATE;
 	
 				m_blocked = false;
@@ -1334,7 +1334,7 @@ public class Giana : Hero
             
             // Override default move values
             m_accelerationRate = BUBBLE_ACCELERATION_RATE;
-            m_slowdownnRate = BUBBLE_SLOWDOWN_RATE;
+            m_slowdownRate = BUBBLE_SLOWDOWN_RATE;
             m_turnRate = BUBBLE_TURN_RATE;
 			
             m_bubbleState = BubbleState.BUBBLE_ACTIVATING;

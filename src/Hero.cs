@@ -38,7 +38,7 @@ public class Hero : Character
 	private const int HERO_COLLECT_RANGE_X = 10;
 	
 	protected float m_accelerationRate = 1.2f;
-	protected float m_slowdownnRate = 3.4f;
+	protected float m_slowdownRate = 3.4f;
 	protected float m_turnRate = 0.8f;
 
     protected const float ACCELERATION_RATE             = 1.2f;
@@ -130,7 +130,7 @@ public class Hero : Character
 					break;
 				
 				case CharacterMoveState.MOVE_SLOWDOWN:
-					m_horizontalVelocity -= (float)delta * m_slowdownnRate;
+					m_horizontalVelocity -= (float)delta * m_slowdownRate;
 					if (m_horizontalVelocity <= 0)
 					{
 						m_horizontalVelocity = 0;
