@@ -6,7 +6,7 @@
 public class CollisionHandler
 {
 	public const int COLLISION_FLAG_NONE = 0;
-	public const int COLLISION_FLAG_COLLIDE = 0x40;			// CollisionType.Block: a level block
+	public const int COLLISION_FLAG_BLOCK = 0x40;			// CollisionType.Block: a level block
 	public const int COLLISION_FLAG_WATER_SPLASH = 4;		// CollisionType.Deadly: water
 
 	const int TILE_SIZE = 32;

@@ -135,7 +135,7 @@ public class Giana : Hero
         // While she stands on a colliding block, the block under her feet and the blocks 32 units
         // to either side are told of the contact every tick. The side probes are skipped past
         // either edge of the gameplay layer.
-        if ((m_currentGroundCollisionId & CollisionHandler.COLLISION_FLAG_COLLIDE) == CollisionHandler.COLLISION_FLAG_COLLIDE)
+        if ((m_currentGroundCollisionId & CollisionHandler.COLLISION_FLAG_BLOCK) == CollisionHandler.COLLISION_FLAG_BLOCK)
         {
             m_level.CollisionBlock(CollisionSpecs.COLLISION_BOTTOM_WALL, new Vector2(m_position.x, m_position.y + 1), delta);
 
@@ -192,7 +192,7 @@ public class Giana : Hero
 					// full 0.65 lasts about 20 ticks. At a standstill it loses 0.016 per tick.
 					float vel = Mathf.Sqrt(m_bubbleVerticalVelocity*m_bubbleVerticalVelocity + m_horizontalVelocity*m_horizontalVelocity);
 					
-					m_bubbleStability -= (1.0f + vel / 64.0f) * 0.001f * (float)delta;
+					m_bubbleStability -= (1.0f + vel / 64.0f) * 0.001f * delta;
 					
 					if (m_bubbleStability < 0.0f)
 						m_bubbleStability = 0.0f;
@@ -775,14 +775,14 @@ public class Giana : Hero
 
 		base.CollisionOccured(type, position, collisionId, cbox);
 		
-        if ((collisionId & CollisionHandler.COLLISION_FLAG_COLLIDE) == CollisionHandler.COLLISION_FLAG_COLLIDE)
+        if ((collisionId & CollisionHandler.COLLISION_FLAG_BLOCK) == CollisionHandler.COLLISION_FLAG_BLOCK)
         {
             m_level.CollisionBlock(type, position, 0, cbox);
         }
 
 		if (type == CollisionSpecs.COLLISION_BOTTOM_WALL)
 		{
-            if ((collisionId & CollisionHandler.COLLISION_FLAG_COLLIDE) == CollisionHandler.COLLISION_FLAG_COLLIDE)
+            if ((collisionId & CollisionHandler.COLLISION_FLAG_BLOCK) == CollisionHandler.COLLISION_FLAG_BLOCK)
             {
                 m_level.CollisionBlock(type, new Vector2(m_position.x, m_position.y + 1), 0);
 

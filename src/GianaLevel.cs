@@ -7,7 +7,6 @@ public class GianaLevel : TiledLevel, DPadListener
 {
     private const float    ATMOSOUND_VOLUME		    = 0.6f;
     public const int	   TILE_SIZE			    = 32;
-    public const int       COLLISION_BLOCK_FLAG      = 0x20;
     private const float    SOUND_DISTANCE		    = 275.0f;
     public const int 	   GIANA_TWO_BLOCK_HIT_RANGE 	= 10;				// satifies jump height + neighbor hit
     private const int      TARGET_SCREEN_WIDTH       = 1024;

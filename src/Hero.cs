@@ -55,7 +55,7 @@ public class Hero : Character
 	
 	protected int m_bounceCount;											// Counter for bouncing off the heads of enemies. It's only for visual effects purpose (make things show mario-like)
 			
-	private long m_timer1, m_timer2;										// System timers
+	private long m_blinkFrameStart, m_blinkStart;										// System timers
 	
 	protected bool m_blink;													// Draw blinking after deadly collision
 	protected bool m_actionKeyActive;										// Is action key active - aka. the Jump key
@@ -101,7 +101,7 @@ public class Hero : Character
 				case CharacterMoveState.MOVE_WALK:
 					// Unlike Enemy there is no 0.6 factor. At delta 16 and rate 1.2, speed gains
 					// 19.2 per update.
-					m_horizontalVelocity += (float)delta * m_accelerationRate;
+					m_horizontalVelocity += delta * m_accelerationRate;
 					if (m_horizontalVelocity > m_maxHorizontalVelocity)
 					{
 						m_horizontalVelocity = m_maxHorizontalVelocity;
@@ -112,7 +112,7 @@ public class Hero : Character
 				case CharacterMoveState.MOVE_TURN:
 					// A turn bleeds speed at m_turnRate (12.8 per update at delta 16). Below zero
 					// the direction flips and walking restarts from zero.
-					m_horizontalVelocity -= (float)delta * m_turnRate;
+					m_horizontalVelocity -= delta * m_turnRate;
 					if (m_horizontalVelocity < 0)
 					{
 						m_horizontalVelocity = 0;
@@ -122,7 +122,7 @@ public class Hero : Character
 					break;
 				
 				case CharacterMoveState.MOVE_RUN:
-					m_horizontalVelocity += (float)delta * m_accelerationRate;
+					m_horizontalVelocity += delta * m_accelerationRate;
 					if (m_horizontalVelocity > m_maxHorizontalVelocity)
 					{
 						m_horizontalVelocity = m_maxHorizontalVelocity;
@@ -130,7 +130,7 @@ public class Hero : Character
 					break;
 				
 				case CharacterMoveState.MOVE_SLOWDOWN:
-					m_horizontalVelocity -= (float)delta * m_slowdownRate;
+					m_horizontalVelocity -= delta * m_slowdownRate;
 					if (m_horizontalVelocity <= 0)
 					{
 						m_horizontalVelocity = 0;
@@ -150,14 +150,14 @@ public class Hero : Character
 	
 		if ((m_heroState & HERO_BLINKING) == HERO_BLINKING)
 		{
-			// m_timer1 restarts every 800 ms to drive the fade. m_timer2 keeps the hit time and
-			// ends blinking after 4000 ms.
-			if (Util.GetSystemTime() - m_timer1 >= HERO_BLINK_FRAME_TIME)
+			// m_blinkFrameStart restarts every 800 ms to drive the fade. m_blinkStart keeps the hit
+			// time and ends blinking after 4000 ms.
+			if (Util.GetSystemTime() - m_blinkFrameStart >= HERO_BLINK_FRAME_TIME)
 			{
-				m_timer1 = Util.GetSystemTime();
+				m_blinkFrameStart = Util.GetSystemTime();
 			}
 			
-			if (Util.GetSystemTime() - m_timer2 >= HERO_BLINK_FULL_TIME)
+			if (Util.GetSystemTime() - m_blinkStart >= HERO_BLINK_FULL_TIME)
 			{
 				m_blink = false;
 				ResetColor();
@@ -172,7 +172,7 @@ public class Hero : Character
 		{
 			// val goes from 0 to -1 across each 800 ms frame, so |1 + 2val| fades 1 to 0 to 1. At
 			// 200 ms: 0.5; at 400 ms: 0.
-			float val = (float)(m_timer1 - Util.GetSystemTime())/(float)HERO_BLINK_FRAME_TIME;
+			float val = (float)(m_blinkFrameStart - Util.GetSystemTime())/HERO_BLINK_FRAME_TIME;
 			val = Mathf.Abs(1 + val * 2);
 			
 			SetColor(new Color(0.5f * val, 0.5f * val, 0.5f * val, val * 1));
@@ -513,7 +513,7 @@ public class Hero : Character
 			}
 				
 			// Any other enemy contact hurts. DeadlyCollision ignores repeat hits while blinking.
-			DeadlyCollision(3);
+			DeadlyCollision(LETHAL_PARAM_NORMAL);
 		}
 		
 		if ((gameObjectFlags & LevelObject.GAMEOBJ_FLAG_COLLECTABLE) == LevelObject.GAMEOBJ_FLAG_COLLECTABLE)
@@ -564,7 +564,7 @@ public class Hero : Character
 			for (int i = startTestX; i < endTestX; i++)
 			{
 				// Any non-zero cell without the block flag counts as a collectable.
-				if (collision.GetCollision(i, j) != 0 && ((collision.GetCollision(i, j) & GianaLevel.COLLISION_BLOCK_FLAG) != GianaLevel.COLLISION_BLOCK_FLAG))
+				if (collision.GetCollision(i, j) != 0 && ((collision.GetCollision(i, j) & (int)CollisionType.Collide) != (int)CollisionType.Collide))
 				{
 					// Margin hits are reported as CBOX_EXTENDED and the scan continues. The first
 					// inner-zone hit is reported as CBOX_CORE and ends the scan.
@@ -606,8 +606,8 @@ public class Hero : Character
 		{
 			m_heroState |= HERO_BLINKING;
 			m_blink = true;
-			m_timer1 = Util.GetSystemTime();
-			m_timer2 = m_timer1;
+			m_blinkFrameStart = Util.GetSystemTime();
+			m_blinkStart = m_blinkFrameStart;
 		}
 	}
 	
