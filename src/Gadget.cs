@@ -15,15 +15,15 @@ public class Gadget : LevelObject
     {
         m_source = source;
         
-        AnimSprite m_sprite = gameObject.GetComponent<AnimSprite>();  
+        AnimSprite sprite = gameObject.GetComponent<AnimSprite>();  
         
         if (m_source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE)
         {
-            m_sprite.m_xmlDefinition = m_xmlDefinition1;
+            sprite.m_xmlDefinition = m_xmlDefinition1;
         }
         else
         {
-            m_sprite.m_xmlDefinition = m_xmlDefinition2;
+            sprite.m_xmlDefinition = m_xmlDefinition2;
         }
     }
 
@@ -50,8 +50,8 @@ public class Gadget : LevelObject
         // takes effect at the end of the frame.
         m_collide = false;
         
-        AnimSprite m_sprite = gameObject.GetComponent<AnimSprite>();
-        m_sprite.Hide(true);
+        AnimSprite sprite = gameObject.GetComponent<AnimSprite>();
+        sprite.Hide(true);
         Destroy(gameObject);
         
     }

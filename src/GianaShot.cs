@@ -17,7 +17,7 @@ public class GianaShot : Bullet
         base.Start();
         // The range is 1.25 half-screen widths. For example, a screen 1024 pixels wide gives 640
         // pixels of horizontal travel.
-        this.m_maxBulletDistance = (int) ((float) ((float) Game.GetGame().GetCurrentLevel().m_pixelScreenWidth / 2F) * 1.25F);
+        this.m_maxBulletDistance = (int) (Game.GetGame().GetCurrentLevel().m_pixelScreenWidth / 2F * 1.25F);
     }
 
     public void StartShoot(int dir, Character shooter, int index)
@@ -25,7 +25,7 @@ public class GianaShot : Bullet
         this.Setup(dir, shooter);
         // Each later index flies 2.5% slower, so index 1 moves at 800 and index 4 at 740, and the
         // chain spreads into a trail.
-        this.m_velocity = 800F * (1F - (float) (index - 1) * 0.025F);
+        this.m_velocity = 800F * (1F - (index - 1) * 0.025F);
         this.m_directionVector.y = 0.2F;
         // Only index 1 collides with enemies, plays hit sounds and unlocks the next shot. The
         // other indices only follow.
@@ -33,45 +33,43 @@ public class GianaShot : Bullet
             this.m_canKill = true;
         else
             this.m_canKill = false;
-        string text = "fly_";
-        string animName = "hit_enemy_";
+        string flyAnimName = "fly_";
+        string hitAnimName = "hit_enemy_";
         if (dir == 0)
-            text = string.Concat(text, "l_");
+            flyAnimName = flyAnimName + "l_";
         else if (dir == 1)
-            text = string.Concat(text, "r_");
+            flyAnimName = flyAnimName + "r_";
         if (index == 1)
         {
-            text = text + "A";
-            animName = animName + "A";
+            flyAnimName = flyAnimName + "A";
+            hitAnimName = hitAnimName + "A";
         }
         else if (index == 2)
         {
-            text = text + "B";
-            animName = animName + "B";
+            flyAnimName = flyAnimName + "B";
+            hitAnimName = hitAnimName + "B";
         }
         else if (index == 3)
         {
-            text = text + "C";
-            animName = animName + "C";
+            flyAnimName = flyAnimName + "C";
+            hitAnimName = hitAnimName + "C";
         }
         else if (index == 4)
         {
-            text = text + "D";
-            animName = animName + "D";
+            flyAnimName = flyAnimName + "D";
+            hitAnimName = hitAnimName + "D";
         }
-        GlobalAnimSet component = base.GetComponent<GlobalAnimSet>();
-        component.SetAnimName("hit", animName);
+        GlobalAnimSet globalAnimSet = base.GetComponent<GlobalAnimSet>();
+        globalAnimSet.SetAnimName("hit", hitAnimName);
         if (dir == 0)
         {
-            string animName2 = "fly_left";
-            component.SetAnimName(animName2, text);
-            this.StartAnimation(animName2);
+            globalAnimSet.SetAnimName("fly_left", flyAnimName);
+            this.StartAnimation("fly_left");
         }
         else if (dir == 1)
         {
-            string animName3 = "fly_right";
-            component.SetAnimName(animName3, text);
-            this.StartAnimation(animName3);
+            globalAnimSet.SetAnimName("fly_right", flyAnimName);
+            this.StartAnimation("fly_right");
         }
     }
 
@@ -84,7 +82,7 @@ public class GianaShot : Bullet
             this.m_startPosition = this.m_position;
         }
         base.UpdateTimed(delta);
-        if (((this.m_state == BulletState.BULLET_FLY) && (Mathf.Abs((float) (this.m_startPosition.x - this.m_position.x)) > this.m_maxBulletDistance)))
+        if (((this.m_state == BulletState.BULLET_FLY) && (Mathf.Abs(this.m_startPosition.x - this.m_position.x) > this.m_maxBulletDistance)))
         {
             Game.GetGame().GetCurrentLevel().BulletHit(this, Bullet.HitTarget.ENVIRONMENT);
         }

@@ -47,7 +47,7 @@ public class LevelObject : MonoBehaviour, AnimationListener
 	
 	private string m_currentAnimName;
 
-	private Transform m_leveObjectTransform;
+	private Transform m_levelObjectTransform;
 	private Vector3 m_oLocalPosition = new Vector3(0.0f, 0.0f, 0.0f);
 
 	/// <summary>
@@ -55,7 +55,7 @@ public class LevelObject : MonoBehaviour, AnimationListener
 	/// </summary>
 	protected virtual void Awake()
 	{
-		m_leveObjectTransform = transform;
+		m_levelObjectTransform = transform;
 	}
 
 	/// <summary>
@@ -127,7 +127,7 @@ public class LevelObject : MonoBehaviour, AnimationListener
 		m_oLocalPosition.x = m_position.x * m_pixelScale;
         m_oLocalPosition.y = -m_position.y * m_pixelScale;
         m_oLocalPosition.z = m_ZOrder;
-        m_leveObjectTransform.localPosition = m_oLocalPosition;
+        m_levelObjectTransform.localPosition = m_oLocalPosition;
     }
 	
 	
@@ -427,6 +427,6 @@ public class LevelObject : MonoBehaviour, AnimationListener
 
 	public void SetUserScale(Vector2 userScale)
 	{
-		m_leveObjectTransform.localScale = new Vector3(userScale.x, userScale.y, 1.0f);
+		m_levelObjectTransform.localScale = new Vector3(userScale.x, userScale.y, 1.0f);
 	}
 };

@@ -110,7 +110,7 @@ public class SodaJet : LevelObject
 			
 			// Segments lie along local -y, 96 units (3 * 32) apart and starting one segment from
 			// the bottle: -96, -192 and so on. The jet's rotation aims them.
-			m_sodaSegments[i].SetPosition(new Vector2(0, m_bottle.GetPosition().y - ((1 + i) * 3 * 32) ));
+			m_sodaSegments[i].SetPosition(new Vector2(0, m_bottle.GetPosition().y - ((1 + i) * SODA_SEGMENT_LENGTH) ));
 		}
 		
 		for (int i = 0; i < SODA_MAX_SPRAY_BUBBLES; i++)
@@ -226,8 +226,8 @@ public class SodaJet : LevelObject
 			return true;
 		}
 
-		// Only cells with bit 32 set stop the jet. The wall block there is then destroyed.
-		if ((CollisionHandler.Instance.GetCollision(x, y) & 32) == 32) 
+		// Only Collide cells stop the jet. The wall block there is then destroyed.
+		if ((CollisionHandler.Instance.GetCollision(x, y) & (int)CollisionType.Collide) == (int)CollisionType.Collide) 
 		{
 			CollisionOccured(new Vector2(x, y), CollisionHandler.Instance.GetCollision(x,y));
 			return true;
@@ -377,7 +377,7 @@ public class SodaJet : LevelObject
 			// 576, and picks a fresh frame on each wrap.
 			m_sprayBubbles[i].SetDistance(m_sprayBubbles[i].GetDistance() + SODA_SPRAY_BUBBLE_SPEED * delta);
 			
-			while( m_sprayBubbles[i].GetDistance() > (float)(SODA_MAX_SEGMENTS * SODA_SEGMENT_LENGTH) )
+			while( m_sprayBubbles[i].GetDistance() > SODA_MAX_SEGMENTS * SODA_SEGMENT_LENGTH )
 			{
 				m_sprayBubbles[i].SetDistance(m_sprayBubbles[i].GetDistance() -
 					(SODA_MAX_SEGMENTS * SODA_SEGMENT_LENGTH));
@@ -404,8 +404,8 @@ public class SodaJet : LevelObject
 
 		Vector2 maxJetEnd;
 		// The target is snapped to whole units, so the integer trace can end exactly on it.
-		maxJetEnd.x = (int)(m_position.x + (float)(m_maxJetLength * Mathf.Cos (m_angle * Mathf.PI / 180)));
-		maxJetEnd.y = (int)(m_position.y + (float)(m_maxJetLength * Mathf.Sin (m_angle * Mathf.PI / 180)));
+		maxJetEnd.x = (int)(m_position.x + m_maxJetLength * Mathf.Cos (m_angle * Mathf.PI / 180));
+		maxJetEnd.y = (int)(m_position.y + m_maxJetLength * Mathf.Sin (m_angle * Mathf.PI / 180));
 
 		m_collisionPoint.x = maxJetEnd.x;
 		m_collisionPoint.y = maxJetEnd.y;
@@ -527,11 +527,11 @@ public class SodaJet : LevelObject
 	/// </summary>
 	private SodaJetElement CreateSodaJetElement(GameObject parent)
 	{
-		GameObject gameObject = (GameObject)Resources.Load("prefabs/sodajetelement", typeof(GameObject));
-		if( gameObject == null )
+		GameObject prefab = (GameObject)Resources.Load("prefabs/sodajetelement", typeof(GameObject));
+		if( prefab == null )
 			return null;
 
-		GameObject elementGO = (GameObject)GameObject.Instantiate(gameObject);
+		GameObject elementGO = (GameObject)GameObject.Instantiate(prefab);
 		elementGO.name = "sodajetelement";
 
 		elementGO.transform.parent = parent.transform;
@@ -541,11 +541,11 @@ public class SodaJet : LevelObject
 	
 	private SodaJetSprayBubble CreateSodaSprayBubble(GameObject parent)
 	{
-		GameObject gameObject = (GameObject)Resources.Load("prefabs/sodajetspraybubble", typeof(GameObject));
-		if( gameObject == null )
+		GameObject prefab = (GameObject)Resources.Load("prefabs/sodajetspraybubble", typeof(GameObject));
+		if( prefab == null )
 			return null;
 
-		GameObject elementGO = (GameObject)GameObject.Instantiate(gameObject);
+		GameObject elementGO = (GameObject)GameObject.Instantiate(prefab);
 		elementGO.name = "sodajetspraybubble";
 		
 		elementGO.transform.parent = parent.transform;
