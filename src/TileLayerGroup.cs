@@ -51,12 +51,12 @@ public bool IsOfGroup(int x, int y)
 	/// Only the first animated tile at the vertex is changed. A tile that is no longer animated is
 	/// removed, and the loop stops right after, so the removal cannot skip an entry.
 	/// </summary>
-	public void UpdateAnimTile(int vertextId, int tile)
+	public void UpdateAnimTile(int vertexId, int tile)
 	{
 		for(int i = 0; i < m_animTiles.Count; i++)
 		{
 			AnimTile animTile = m_animTiles[i];
-			if(animTile.m_vertexIdx == vertextId)
+			if(animTile.m_vertexIdx == vertexId)
 			{
 				if(m_Tileset.IsAnimatedTile(tile))
 				{
@@ -116,8 +116,8 @@ public bool IsOfGroup(int x, int y)
 		
 				// Tile 65 with 30 per row sits at column 5, row 2. With tile 32 and border 1, x =
 				// 5 * 34 + 1 = 171.
-				float xoffset = Mathf.Floor((float)(tile %	texTileCountX)) * (m_tileWidth+m_borderSize.x*2) + m_borderSize.x;
-				float yoffset = Mathf.Floor((float)(tile / texTileCountX)) * (m_tileHeight+m_borderSize.y*2) + m_borderSize.y;
+				float xoffset = Mathf.Floor(tile %	texTileCountX) * (m_tileWidth+m_borderSize.x*2) + m_borderSize.x;
+				float yoffset = Mathf.Floor(tile / texTileCountX) * (m_tileHeight+m_borderSize.y*2) + m_borderSize.y;
 				
 				float x1 = xoffset;
 				float x2 = x1+m_tileWidth;
@@ -167,8 +167,8 @@ public bool IsOfGroup(int x, int y)
 				int tile = animTile.GetTile();
 				int texTileCountX = (int)(m_texWidth  / (m_tileWidth + m_borderSize.x*2));
 
-				float xoffset = Mathf.Floor((float)(tile %	texTileCountX)) * (m_tileWidth+m_borderSize.x*2) + m_borderSize.x;
-				float yoffset = Mathf.Floor((float)(tile / texTileCountX)) * (m_tileHeight+m_borderSize.y*2) + m_borderSize.y;
+				float xoffset = Mathf.Floor(tile %	texTileCountX) * (m_tileWidth+m_borderSize.x*2) + m_borderSize.x;
+				float yoffset = Mathf.Floor(tile / texTileCountX) * (m_tileHeight+m_borderSize.y*2) + m_borderSize.y;
 				
 				float x1 = xoffset;
 				float x2 = x1+m_tileWidth;

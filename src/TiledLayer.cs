@@ -74,7 +74,7 @@ public class TiledLayer : MonoBehaviour {
 		mWidth = width * tile_width;
 		mHeight = height * tile_height;
 		if(collisionSheet != null) {
-			CollisionHandler.Instance.Create((int)(width * tile_width), (int)(height * tile_height));
+			CollisionHandler.Instance.Create(width * tile_width, height * tile_height);
 
 			string strColFilename = "levels/";
 			strColFilename += collisionSheet;
@@ -85,11 +85,8 @@ public class TiledLayer : MonoBehaviour {
 
 			CollisionHandler.Instance.CreateCollisionData(texture_col_width, texture_col_height);
 
-			int y = 0;
-			int x = 0;
-
-			for(y = 0; y < texture_col_height; y++) {
-				for(x = 0; x < texture_col_width; x++) {
+			for(int y = 0; y < texture_col_height; y++) {
+				for(int x = 0; x < texture_col_width; x++) {
 					// Texture rows count from the bottom, so reading height - 1 - y makes
 					// collision row 0 the image's top row. Only exact pure red, green or blue set
 					// a value; any other colour leaves the cell as created.
@@ -150,19 +147,19 @@ public class TiledLayer : MonoBehaviour {
 			// tile_real is 5 and the flip flags are 1. If the data runs short, the remaining tiles
 			// stay 0 and end up empty.
 			if ((i + 1) * 4 <= binaryData.Length) {
-				tiles[i] |= (((int)binaryData[i * 4 + 3])) & 0xFF;
+				tiles[i] |= binaryData[i * 4 + 3] & 0xFF;
 				tiles[i] <<= 8;
-				tiles[i] |= (((int)binaryData[i * 4 + 2])) & 0xFF;
+				tiles[i] |= binaryData[i * 4 + 2] & 0xFF;
 				tiles[i] <<= 8;
-				tiles[i] |= (((int)binaryData[i * 4 + 1])) & 0xFF;
+				tiles[i] |= binaryData[i * 4 + 1] & 0xFF;
 				tiles[i] <<= 8;
-				tiles[i] |= (((int)binaryData[i * 4])) & 0xFF;
+				tiles[i] |= binaryData[i * 4] & 0xFF;
 			}
 		}
 
 		int index = 0;
 		foreach (int tile in tiles) {
-			int tile_real = (int)(tile & 0xFFFF);
+			int tile_real = tile & 0xFFFF;
 			int flip_flags = (int)(tile & 0xFFFF0000);
 			flip_flags >>= 16;
 
@@ -171,24 +168,14 @@ public class TiledLayer : MonoBehaviour {
 			int curr_row = index / width_in_tiles;
 			int col = (index - curr_row * width_in_tiles);
 			int inverted_row = mLayerSizeY - curr_row - 1;
-			int targetcol = col;
-			int target_index = targetcol + inverted_row * mLayerSizeX;
+			int target_index = col + inverted_row * mLayerSizeX;
 			// -1 marks an empty cell, and groups build no quad for it.
 			mTiles[target_index] = -1;
 			mTileFlags[target_index] = flip_flags;
 			if (tile_real > 0 && tile != -1) {
 				// Stored relative to the tileset's first gid, so 0 is its first tile.
 				mTiles[target_index] = tile_real - first_gid;
-				int row = ((tile_real - first_gid) / m_tilesx);
-				int col2 = (tile_real - first_gid - row * m_tilesx);
-				Vector2 pixel_position = new Vector2((float)col2 * (float)tile_width, (float)row * (float)tile_height + tile_height);
-
 				if(collisionSheet != null) {
-					Vector2 b = pixel_position;
-					b.y -= (tile_height);
-
-					Rect rr = new Rect(b.x, b.y, tile_width, tile_height);
-
 					// Collision tiles keep the file's top-first row, unlike mTiles.
 					CollisionHandler.Instance.SetCollisionTile(col, curr_row, (tile_real - first_gid));
 					CollisionHandler.Instance.SetCollisionTileFlip(col, curr_row, (byte)(flip_flags & 3));
@@ -211,8 +198,8 @@ public class TiledLayer : MonoBehaviour {
 	void CreateTileGroups() {
 		// Each group covers up to 30x30 tiles, so a 65-wide layer needs ceil(65 / 30) = 3 columns
 		// of groups.
-		float groups_x = (float)mLayerSizeX / mGroupSize.x;
-		float groups_y = (float)mLayerSizeY / mGroupSize.y;
+		float groups_x = mLayerSizeX / mGroupSize.x;
+		float groups_y = mLayerSizeY / mGroupSize.y;
 		int ngroups_x = Mathf.CeilToInt(groups_x);
 		int ngroups_y = Mathf.CeilToInt(groups_y);
 
@@ -235,23 +222,23 @@ public class TiledLayer : MonoBehaviour {
 		GameObject go = new GameObject("group_" + groupX + "_" + groupY);
 		Transform tr = go.transform;
 		tr.transform.parent = this.transform;
-		tr.localPosition = new Vector3((float)groupX * (float)mTileWidth * mGroupSize.x, (float)groupY * (float)mTileHeight * mGroupSize.y);
+		tr.localPosition = new Vector3((float)groupX * mTileWidth * mGroupSize.x, (float)groupY * mTileHeight * mGroupSize.y);
 		tr.localScale = new Vector3(1, 1.001f, 1);
 		Quaternion axis_rot = tr.localRotation;
 		axis_rot.eulerAngles = new Vector3(0, 0, 0);
 		tr.localRotation = axis_rot;
 
-		MeshRenderer mr = go.AddComponent<MeshRenderer>();;
-		MeshFilter mf = go.AddComponent<MeshFilter>();;
-		Mesh m = mf.sharedMesh = new Mesh();
+		MeshRenderer mr = go.AddComponent<MeshRenderer>();
+		MeshFilter mf = go.AddComponent<MeshFilter>();
+		Mesh mesh = mf.sharedMesh = new Mesh();
 		mr.sharedMaterial = mLayerMat;
 
 		ArrayList valid_tiles = new ArrayList();
 		// Tiles are collected column by column, bottom row first within each column. A tile's quad
 		// index in the group is its position in this order, and SetTile walks the same order to
 		// find it, so both loops must change together.
-		for(int col = groupX * (int)mGroupSize.x; col < Mathf.Min((float)mLayerSizeX, groupX * (int)mGroupSize.x + mGroupSize.x); col++) {
-			for(int row = groupY * (int)mGroupSize.y; row < Mathf.Min((float)mLayerSizeY, groupY * (int)mGroupSize.y + mGroupSize.y); row++) {
+		for(int col = groupX * (int)mGroupSize.x; col < Mathf.Min(mLayerSizeX, groupX * (int)mGroupSize.x + mGroupSize.x); col++) {
+			for(int row = groupY * (int)mGroupSize.y; row < Mathf.Min(mLayerSizeY, groupY * (int)mGroupSize.y + mGroupSize.y); row++) {
 				if (mTiles[col + row * mLayerSizeX] != -1) {
 					Hashtable vt = new Hashtable();
 					vt["x"] = col;
@@ -265,7 +252,7 @@ public class TiledLayer : MonoBehaviour {
 		// Groups with no tiles are dropped and never listed, so SetTile ignores cells in such a
 		// group.
 		if(valid_tiles.Count == 0) {
-			UnityEngine.Object.DestroyImmediate(m);
+			UnityEngine.Object.DestroyImmediate(mesh);
 			UnityEngine.Object.DestroyImmediate(go);
 			return;
 		}
@@ -301,8 +288,8 @@ public class TiledLayer : MonoBehaviour {
 			// Converts the tile index to atlas pixels, with mBorderSize around each tile. With a
 			// 256-pixel texture, 32-pixel tiles and no border there are 8 per row, so tile 10
 			// starts at x 64, y 32 from the top.
-			float x_panel1 = Mathf.Floor((float)((int)vt["tile"] % tiles_per_row)) * (mTileWidth + mBorderSize.x * 2) + mBorderSize.x;
-			float y_panel1 = Mathf.Floor((float)((int)vt["tile"] / tiles_per_row)) * (mTileHeight + mBorderSize.y * 2) + mBorderSize.y;
+			float x_panel1 = Mathf.Floor((int)vt["tile"] % tiles_per_row) * (mTileWidth + mBorderSize.x * 2) + mBorderSize.x;
+			float y_panel1 = Mathf.Floor((int)vt["tile"] / tiles_per_row) * (mTileHeight + mBorderSize.y * 2) + mBorderSize.y;
 			float x_panel2 = x_panel1 + mTileWidth;
 			float y_panel2 = y_panel1 + mTileHeight;
 
@@ -317,54 +304,54 @@ public class TiledLayer : MonoBehaviour {
 			x_panel2 -= TEXTURE_SAFE_CLAMP_X * 2;
 			y_panel2 -= TEXTURE_SAFE_CLAMP_Y * 2;
 
-			int gId = (int)vt["tile"];
-			if(mTileset.IsAnimatedTile(gId))
+			int tileIndex = (int)vt["tile"];
+			if(mTileset.IsAnimatedTile(tileIndex))
 			{
 				AnimTile animTile = new AnimTile((int)vt["x"], (int)vt["y"], groupX, groupY, i);
-				animTile.m_Mesh = m;
-				TileProperties properties = mTileset.GetTileProperties(gId);
+				animTile.m_Mesh = mesh;
+				TileProperties properties = mTileset.GetTileProperties(tileIndex);
 				int frames = properties.mFrames;
-				int first = properties.mOffset;
+				int offset = properties.mOffset;
 				int duration = properties.mDuration;
 				int anim_mode = properties.mAnimMode;
-				animTile.SetupFrames(gId, frames, first, duration, anim_mode);
+				animTile.SetupFrames(tileIndex, frames, offset, duration, anim_mode);
 				tileLayerGroup.AddAnimTile(animTile);
 			}
 
 			// V is 1 minus the pixel row because the atlas rows above are counted from the top.
-			uv[i * 4] = new Vector2((float)x_panel1 / mLayerMat.mainTexture.width, 1 - (float)y_panel1 / mLayerMat.mainTexture.height);
-			uv[i * 4 + 1] = new Vector2((float)x_panel2 / mLayerMat.mainTexture.width, 1 - (float)y_panel1 / mLayerMat.mainTexture.height);
-			uv[i * 4 + 2] = new Vector2((float)x_panel1 / mLayerMat.mainTexture.width, 1 - (float)y_panel2 / mLayerMat.mainTexture.height);
-			uv[i * 4 + 3] = new Vector2((float)x_panel2 / mLayerMat.mainTexture.width, 1 - (float)y_panel2 / mLayerMat.mainTexture.height);
+			uv[i * 4] = new Vector2(x_panel1 / mLayerMat.mainTexture.width, 1 - y_panel1 / mLayerMat.mainTexture.height);
+			uv[i * 4 + 1] = new Vector2(x_panel2 / mLayerMat.mainTexture.width, 1 - y_panel1 / mLayerMat.mainTexture.height);
+			uv[i * 4 + 2] = new Vector2(x_panel1 / mLayerMat.mainTexture.width, 1 - y_panel2 / mLayerMat.mainTexture.height);
+			uv[i * 4 + 3] = new Vector2(x_panel2 / mLayerMat.mainTexture.width, 1 - y_panel2 / mLayerMat.mainTexture.height);
 
-			int flag = mTileFlags[(int)vt["x"] + (int)vt["y"] * mLayerSizeX];
+			int flipFlags = mTileFlags[(int)vt["x"] + (int)vt["y"] * mLayerSizeX];
 			// Flips swap UV edges rather than vertices, so quad geometry and triangle winding stay
 			// the same.
-			if((flag & FLIP_VERTICAL) == FLIP_VERTICAL)
+			if((flipFlags & FLIP_VERTICAL) == FLIP_VERTICAL)
 			{
-				uv[i * 4].y = 1 - (float)y_panel2 / mLayerMat.mainTexture.height;
-				uv[i * 4 + 1].y = 1 - (float)y_panel2 / mLayerMat.mainTexture.height;
-				uv[i * 4 + 2].y = 1 - (float)y_panel1 / mLayerMat.mainTexture.height;
-				uv[i * 4 + 3].y = 1 - (float)y_panel1 / mLayerMat.mainTexture.height;
+				uv[i * 4].y = 1 - y_panel2 / mLayerMat.mainTexture.height;
+				uv[i * 4 + 1].y = 1 - y_panel2 / mLayerMat.mainTexture.height;
+				uv[i * 4 + 2].y = 1 - y_panel1 / mLayerMat.mainTexture.height;
+				uv[i * 4 + 3].y = 1 - y_panel1 / mLayerMat.mainTexture.height;
 			}
 
-			if((flag & FLIP_HORIZONTAL) == FLIP_HORIZONTAL)
+			if((flipFlags & FLIP_HORIZONTAL) == FLIP_HORIZONTAL)
 			{
-				uv[i * 4].x = (float)x_panel2 / mLayerMat.mainTexture.width;
-				uv[i * 4 + 1].x = (float)x_panel1 / mLayerMat.mainTexture.width;
-				uv[i * 4 + 2].x = (float)x_panel2 / mLayerMat.mainTexture.width;
-				uv[i * 4 + 3].x = (float)x_panel1 / mLayerMat.mainTexture.width;
+				uv[i * 4].x = x_panel2 / mLayerMat.mainTexture.width;
+				uv[i * 4 + 1].x = x_panel1 / mLayerMat.mainTexture.width;
+				uv[i * 4 + 2].x = x_panel2 / mLayerMat.mainTexture.width;
+				uv[i * 4 + 3].x = x_panel1 / mLayerMat.mainTexture.width;
 			}
 		}
 
-		m.vertices = verts;
-		m.triangles = tris;
-		m.uv = uv;
-		m.RecalculateNormals();
+		mesh.vertices = verts;
+		mesh.triangles = tris;
+		mesh.uv = uv;
+		mesh.RecalculateNormals();
 
 		tileLayerGroup.Init(groupX, groupY, mLayerMat.mainTexture.width, mLayerMat.mainTexture.height, mTileWidth, mTileHeight,
 			mBorderSize);
-		tileLayerGroup.SetMesh(m);
+		tileLayerGroup.SetMesh(mesh);
 		tileLayerGroup.SetTileset(mTileset);
 
 		tileLayerGroup.SetUVBuffer(uv);
@@ -419,8 +406,7 @@ public class TiledLayer : MonoBehaviour {
 
 	public static TiledLayer Create(string name) {
 		GameObject go = new GameObject(name);
-		TiledLayer obj = (TiledLayer) go.AddComponent(typeof(TiledLayer));
-		return obj;
+		return (TiledLayer) go.AddComponent(typeof(TiledLayer));
 	}
 
 	static public void CopyStream(Stream input, Stream output)
@@ -464,12 +450,11 @@ public class TiledLayer : MonoBehaviour {
 	public void SetTile(int x, int y, int tile) {
 		y = mLayerSizeY - 1 - y;
 
-		int groupX = (int)Mathf.Floor((float)(x) / mGroupSize.x);
-		int groupY = (int)Mathf.Floor((float)(y) / mGroupSize.y);
+		int groupX = (int)Mathf.Floor(x / mGroupSize.x);
+		int groupY = (int)Mathf.Floor(y / mGroupSize.y);
 
-		int i = 0;
 		TileLayerGroup group = null;
-		for(i = 0; i < m_tiledLayerGroups.Count; i++)
+		for(int i = 0; i < m_tiledLayerGroups.Count; i++)
 		{
 			if(m_tiledLayerGroups[i].IsOfGroup(groupX, groupY))
 			{
@@ -486,14 +471,14 @@ public class TiledLayer : MonoBehaviour {
 		int group_index = 0;
 		// Same column-then-row walk as CreateGroup, counting only non-empty cells, so group_index
 		// matches the quad built for this cell.
-		for(int col = groupX * (int)mGroupSize.x; col < Mathf.Min((float)mLayerSizeX, groupX * (int)mGroupSize.x + mGroupSize.x); col++) {
-			for(int row = groupY * (int)mGroupSize.y; row < Mathf.Min((float)mLayerSizeY, groupY * (int)mGroupSize.y + mGroupSize.y); row++) {
+		for(int col = groupX * (int)mGroupSize.x; col < Mathf.Min(mLayerSizeX, groupX * (int)mGroupSize.x + mGroupSize.x); col++) {
+			for(int row = groupY * (int)mGroupSize.y; row < Mathf.Min(mLayerSizeY, groupY * (int)mGroupSize.y + mGroupSize.y); row++) {
 				if (mTiles[col + row * mLayerSizeX] != -1) {
 					if(col == x && row == y)
 					{
 						int tiles_per_row = (int)(mLayerMat.mainTexture.width / (mTileWidth + mBorderSize.x * 2));
-						float x_panel1 = Mathf.Floor((float)(tile % tiles_per_row)) * (mTileWidth + mBorderSize.x * 2) + mBorderSize.x;
-						float y_panel1 = Mathf.Floor((float)(tile / tiles_per_row)) * (mTileHeight + mBorderSize.y * 2) + mBorderSize.y;
+						float x_panel1 = Mathf.Floor(tile % tiles_per_row) * (mTileWidth + mBorderSize.x * 2) + mBorderSize.x;
+						float y_panel1 = Mathf.Floor(tile / tiles_per_row) * (mTileHeight + mBorderSize.y * 2) + mBorderSize.y;
 						float x_panel2 = x_panel1 + mTileWidth;
 						float y_panel2 = y_panel1 + mTileHeight;
 
@@ -506,10 +491,10 @@ public class TiledLayer : MonoBehaviour {
 						x_panel2 -= TEXTURE_SAFE_CLAMP_X * 2;
 						y_panel2 -= TEXTURE_SAFE_CLAMP_Y * 2;
 
-						group.m_uv[group_index * 4] = new Vector2((float)x_panel1 / mLayerMat.mainTexture.width, 1 - (float)y_panel1 / mLayerMat.mainTexture.height);
-						group.m_uv[group_index * 4 + 1] = new Vector2((float)x_panel2 / mLayerMat.mainTexture.width, 1 - (float)y_panel1 / mLayerMat.mainTexture.height);
-						group.m_uv[group_index * 4 + 2] = new Vector2((float)x_panel1 / mLayerMat.mainTexture.width, 1 - (float)y_panel2 / mLayerMat.mainTexture.height);
-						group.m_uv[group_index * 4 + 3] = new Vector2((float)x_panel2 / mLayerMat.mainTexture.width, 1 - (float)y_panel2 / mLayerMat.mainTexture.height);
+						group.m_uv[group_index * 4] = new Vector2(x_panel1 / mLayerMat.mainTexture.width, 1 - y_panel1 / mLayerMat.mainTexture.height);
+						group.m_uv[group_index * 4 + 1] = new Vector2(x_panel2 / mLayerMat.mainTexture.width, 1 - y_panel1 / mLayerMat.mainTexture.height);
+						group.m_uv[group_index * 4 + 2] = new Vector2(x_panel1 / mLayerMat.mainTexture.width, 1 - y_panel2 / mLayerMat.mainTexture.height);
+						group.m_uv[group_index * 4 + 3] = new Vector2(x_panel2 / mLayerMat.mainTexture.width, 1 - y_panel2 / mLayerMat.mainTexture.height);
 
 						// The mesh only takes the changed UVs once the array is assigned again.
 						group.GetMesh().uv = group.m_uv;
@@ -523,13 +508,13 @@ public class TiledLayer : MonoBehaviour {
 		}
 	}
 
-	void UpdateAnimTile(int groupX, int groupY, int vertextId, int tile)
+	void UpdateAnimTile(int groupX, int groupY, int vertexId, int tile)
 	{
 		for(int i = 0; i < m_tiledLayerGroups.Count; i++)
 		{
 			if(m_tiledLayerGroups[i].IsOfGroup(groupX, groupY))
 			{
-				m_tiledLayerGroups[i].UpdateAnimTile(vertextId, tile);
+				m_tiledLayerGroups[i].UpdateAnimTile(vertexId, tile);
 			}
 		}
 	}

@@ -55,7 +55,7 @@ public abstract class TiledLevel : MonoBehaviour {
     /// Four slots, indexed by LayerType through GetLayer. LayerType values must stay 0 to 3 in the
     /// order BG, GP, Anim, FG. A layer absent from the map leaves its slot null.
     /// </summary>
-    TiledLayer[] m_layers = new TiledLayer[4];
+    TiledLayer[] m_layers = new TiledLayer[(int)LayerType.Layer_Max];
 	protected TiledLayer m_collisionLayer = null;
  	protected TiledLayer m_tileAnimLayer = null;
 	
@@ -122,32 +122,32 @@ public abstract class TiledLevel : MonoBehaviour {
 
                 // Any other name lands in slot 0 with the last Z that was set, replacing whatever
                 // was there.
-                int layerIdx = 0;
+                int layerIdx = (int)LayerType.Layer_BG;
                 if (layerName == "BG_Ebene")
                 {
-                    layerIdx = 0;
+                    layerIdx = (int)LayerType.Layer_BG;
                     // These Z values keep the stacking order BG, GP, Anim, FG. A new layer needs a
                     // Z between its neighbours.
                     MainZ = 0;
                 }
                 else if (layerName == "GP_Ebene")
                 {
-                    layerIdx = 1;
+                    layerIdx = (int)LayerType.Layer_GP;
                     MainZ = -0.1f;
                 }
                 else if (layerName == "Anim_Ebene")
                 {
-                    layerIdx = 2;
+                    layerIdx = (int)LayerType.Layer_Anim;
                     MainZ = -0.12f;
                 }
                 else if (layerName == "FG_Ebene")
                 {
-                    layerIdx = 3;
+                    layerIdx = (int)LayerType.Layer_FG;
                     MainZ = -0.3f;
                 }
 
                 // Correct position offset to make sure the top of the level is at (0, 0)
-                float h = (float)this.m_height * pixelScale;
+                float h = this.m_height * pixelScale;
                 layer.transform.position = new Vector3(0, -h, MainZ);
 
                 layer.transform.parent = this.transform;
@@ -199,8 +199,7 @@ public abstract class TiledLevel : MonoBehaviour {
                 {
                     for (int i = 0; i < blocksWidth; i++)
                     {
-                        ushort ElementType = br.ReadUInt16();
-                        m_blocksMap[i, j] = ElementType;
+                        m_blocksMap[i, j] = br.ReadUInt16();
                     }
                 }
 
@@ -235,11 +234,11 @@ public abstract class TiledLevel : MonoBehaviour {
                 string objType = objNode.GetValue("@type");
 
                 // A null result means nothing is spawned. The base version always returns null.
-                GameObject gameObject = CreateNewGameObject(objName, objType, objNode);
+                GameObject newObject = CreateNewGameObject(objName, objType, objNode);
 
-                if (gameObject != null)
+                if (newObject != null)
                 {
-                    gameObject.transform.parent = this.transform;
+                    newObject.transform.parent = this.transform;
                 }
                 Debug.Log("After CreateNewGameObject: " + objName + " : " + Time.realtimeSinceStartup);
             }

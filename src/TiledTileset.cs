@@ -125,9 +125,7 @@ public class TiledTileset
 
     public static TiledTileset Create()
     {
-        TiledTileset tileset = new TiledTileset();
-
-        return tileset;
+        return new TiledTileset();
     }
 
 }
