@@ -53,16 +53,16 @@ public class HorizonManager : MonoBehaviour
 		int i=0;
 		foreach (XMLNode node in layers)
 		{
-			string odr = node.GetValue("@obj");
+			string objFile = node.GetValue("@obj");
 
 			float x = Convert.ToSingle(node.GetValue("@x"), CultureInfo.InvariantCulture);
 			float y = Convert.ToSingle(node.GetValue("@y"), CultureInfo.InvariantCulture);
 			float z = Convert.ToSingle(node.GetValue("@z"), CultureInfo.InvariantCulture);
-			float s = Convert.ToSingle(node.GetValue("@scale"), CultureInfo.InvariantCulture);
-			float sx = Convert.ToSingle(node.GetValue("@scrollx"), CultureInfo.InvariantCulture);
-			float sy = Convert.ToSingle(node.GetValue("@scrolly"), CultureInfo.InvariantCulture);
+			float scale = Convert.ToSingle(node.GetValue("@scale"), CultureInfo.InvariantCulture);
+			float scrollX = Convert.ToSingle(node.GetValue("@scrollx"), CultureInfo.InvariantCulture);
+			float scrollY = Convert.ToSingle(node.GetValue("@scrolly"), CultureInfo.InvariantCulture);
 
-			Parse(i,odr,x,y,z,s,sx,sy);
+			Parse(i,objFile,x,y,z,scale,scrollX,scrollY);
 
 			i++;
 		}
@@ -110,11 +110,11 @@ public class HorizonManager : MonoBehaviour
 
 		TextAsset data = Resources.Load(file) as TextAsset;
 
-		Stream s = new MemoryStream(data.bytes);
+		Stream stream = new MemoryStream(data.bytes);
 
-		BinaryReader r = new BinaryReader(s);
+		BinaryReader reader = new BinaryReader(stream);
 
-		int nGroupCount = r.ReadInt32();
+		int nGroupCount = reader.ReadInt32();
 
 		GameObject layer = new GameObject("layer");
 
@@ -126,11 +126,10 @@ public class HorizonManager : MonoBehaviour
 
 		for (int j = 0; j < nGroupCount; j++)
 		{
-			int nTextureID = r.ReadInt32();
-			float fZOffset = r.ReadSingle();
-			int nVertexCount = 0;
-			nVertexCount = r.ReadInt32();
-			int nVertexCount2 = nVertexCount;
+			int nTextureID = reader.ReadInt32();
+			float fZOffset = reader.ReadSingle();
+			int nVertexCount = reader.ReadInt32();
+			int nVertexFloatCount = nVertexCount;
 			// The count is of floats, read as x,y pairs, so the array holds half as many vertices.
 			Vector3[] aVertices = new Vector3[nVertexCount/2];
 
@@ -138,10 +137,10 @@ public class HorizonManager : MonoBehaviour
 			{
 				// Snaps each coordinate to an even value: 7.2 gives 8 and 6.8 gives 6. A negative
 				// value has a negative fraction and moves toward zero, so -7.2 gives -6.
-				float fVal = r.ReadSingle();
+				float fVal = reader.ReadSingle();
 				float fHalfValue = fVal / 2.0f;
 				int nIntHalfValue = (int)fHalfValue;
-				float fFractionalHalfValue = (float)(fHalfValue - nIntHalfValue);
+				float fFractionalHalfValue = fHalfValue - nIntHalfValue;
 				if (fFractionalHalfValue < 0.5f)
 				{
 					fHalfValue = nIntHalfValue;
@@ -163,12 +162,12 @@ public class HorizonManager : MonoBehaviour
 
 				aVertices[i/2].z = 0.0f;
 			}
-			nVertexCount = r.ReadInt32();
+			nVertexCount = reader.ReadInt32();
 			Vector2[] aUVs = new Vector2[nVertexCount/2];
 
 			for (int i=0; i < nVertexCount; i++)
 			{
-				float fUVVal = r.ReadSingle();
+				float fUVVal = reader.ReadSingle();
 
 				if ((i&1) == 0)
 				{
@@ -181,12 +180,12 @@ public class HorizonManager : MonoBehaviour
 				}
 			}
 			
-			nVertexCount = r.ReadInt32();
+			nVertexCount = reader.ReadInt32();
 			int nColorCount = nVertexCount;
 			Color[] aColors = new Color[nVertexCount/4];		// 4 color components
 			for (int i=0; i < nVertexCount; i++)
 			{
-				float fColorComponent = r.ReadSingle();				
+				float fColorComponent = reader.ReadSingle();				
 				if ((i&3) == 0)
 				{
 					aColors[i/4].r = fColorComponent;
@@ -205,34 +204,30 @@ public class HorizonManager : MonoBehaviour
 				}
 			}
 
-			int nIndCount = r.ReadInt32();
+			int nIndCount = reader.ReadInt32();
 			int[] aIndices;
 			// With no stored indices, one index per vertex is generated in sequence, so
-			// consecutive vertex triples form triangles. nVertexCount2 still holds the vertex
+			// consecutive vertex triples form triangles. nVertexFloatCount still holds the vertex
 			// float count because nVertexCount was reused.
 			if (nIndCount > 0)
 			{
 				aIndices = new int[nIndCount];
 				for (int i=0; i < nIndCount; i++)
 				{
-					int indexVal = 0;
-					indexVal = r.ReadInt16();
-
-
-					aIndices[i] = indexVal;
+					aIndices[i] = reader.ReadInt16();
 				}
 			}
 			else
 			{
 				// Generate Indices
-				aIndices = new int[nVertexCount2/2];
-				for (int i=0; i < nVertexCount2/2; i++)
+				aIndices = new int[nVertexFloatCount/2];
+				for (int i=0; i < nVertexFloatCount/2; i++)
 				{
 					aIndices[i] = i;
 				}				
 			}
 
-			int nStringLength = r.ReadInt32();
+			int nStringLength = reader.ReadInt32();
 			String strImage = String.Empty;
 			if (nStringLength > 0)
 			{
@@ -240,22 +235,21 @@ public class HorizonManager : MonoBehaviour
 				for (int i = 0; i < nStringLength; i++)
 				{
 					// Reads one character per count, using the reader's default UTF-8 decoding.
-					chars[i] = r.ReadChar();
+					chars[i] = reader.ReadChar();
 					
 				}
 				strImage = new String(chars);
 			}
 
 
-			float r2 = r.ReadSingle();
-			float g2 = r.ReadSingle();
-			float b2 = r.ReadSingle();
-			Color colorMiddle;
-			colorMiddle = new Color(0,0,0,0);
+			float red = reader.ReadSingle();
+			float green = reader.ReadSingle();
+			float blue = reader.ReadSingle();
+			Color colorMiddle = new Color(0,0,0,0);
 			// The stored colour is halved, so 1.0 becomes 0.5, and alpha is fixed at 1.
-			colorMiddle.r = r2*0.5f;
-			colorMiddle.g = g2*0.5f;
-			colorMiddle.b = b2*0.5f;
+			colorMiddle.r = red*0.5f;
+			colorMiddle.g = green*0.5f;
+			colorMiddle.b = blue*0.5f;
 			colorMiddle.a = 1.0f;
 
 
@@ -321,13 +315,13 @@ public class HorizonManager : MonoBehaviour
 		else
 		{
 			subMesh.transform.localPosition = new Vector3(0.0f, 0.0f, fZOffset/100.0f);
-			subMesh.transform.localScale = new Vector3(1.0f,1.0f,1.0f);;
+			subMesh.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 		}
 	  }
 		} // End of for loop
 
-		r.Close();
-      	s.Close();
+		reader.Close();
+      	stream.Close();
    }
 
 	public void SetOffset(Vector2 offset)
@@ -341,8 +335,7 @@ public class HorizonManager : MonoBehaviour
 	public static HorizonManager Create()
 	{
 		GameObject pObj = new GameObject("Horizon");
-		HorizonManager pHMgr = (HorizonManager) pObj.AddComponent(typeof(HorizonManager));
-		return pHMgr;
+		return (HorizonManager) pObj.AddComponent(typeof(HorizonManager));
 	}
 
 	public void Release()
