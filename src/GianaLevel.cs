@@ -13,8 +13,8 @@ public class GianaLevel : TiledLevel, DPadListener
     private const int      TARGET_SCREEN_HEIGHT      = 768;
     private const int      LEVEL_PIXELOFFSET_Y		= 384;
     private const float    ASPECT_RATIO				= 1024.0f / 768.0f;
-    public int             m_pixelScreenWidth        = (int)TARGET_SCREEN_WIDTH;
-    public int             m_pixelScreenHeight        = (int)TARGET_SCREEN_HEIGHT;
+    public int             m_pixelScreenWidth        = TARGET_SCREEN_WIDTH;
+    public int             m_pixelScreenHeight        = TARGET_SCREEN_HEIGHT;
 
     // change if the defines in level_behaviour.lua change
     private const int      TILEINDEX_ORIGINAL_DIAMOND_BLUE = 3;
@@ -40,7 +40,7 @@ public class GianaLevel : TiledLevel, DPadListener
     private List<LevelObject>		m_gameObjects = new List<LevelObject>();
     private List<Enemy>			m_enemies = new List<Enemy>();
     private List<Bullet>			m_bullets = new List<Bullet>();
-    private List<TutorialSignBalloon>	m_ballons = new List<TutorialSignBalloon>();
+    private List<TutorialSignBalloon>	m_balloons = new List<TutorialSignBalloon>();
 
     private bool					m_isWalkingLeft = false;
     private bool					m_isWalkingRight = false;
@@ -54,7 +54,7 @@ public class GianaLevel : TiledLevel, DPadListener
     private int						m_entryId;
     private uint					m_timelimit = 0;
     private long					m_levelTimer;
-    private bool					m_worldFreezed = false;
+    private bool					m_worldFrozen = false;
     private bool					m_diamondSoundCounter = false;
 	
     private string					m_musicName;
@@ -142,20 +142,20 @@ public class GianaLevel : TiledLevel, DPadListener
 		fAspectRatio = m_screenWidth / fAspectRatio;
 		m_aspectRatioOffset = fAspectRatio;
 
-        m_pixelScreenWidth = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_WIDTH);
-        m_pixelScreenHeight = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_HEIGHT);
+        m_pixelScreenWidth = (int)(m_aspectRatioOffset * TARGET_SCREEN_WIDTH);
+        m_pixelScreenHeight = (int)(m_aspectRatioOffset * TARGET_SCREEN_HEIGHT);
 
 
         GameObject gianaObject = CreateNewGameObject("giana", "giana", null);
-        Giana gianaGameObject = gianaObject.GetComponent<Giana>();
-        gianaGameObject.Respawn(GetEntry(m_entryId));
+        Giana giana = gianaObject.GetComponent<Giana>();
+        giana.Respawn(GetEntry(m_entryId));
         gianaObject.transform.parent = this.transform;
-        m_giana = gianaGameObject;
+        m_giana = giana;
 
         m_game = Game.GetGame();
 
-        m_cameraHook.SetFocus( gianaGameObject );        
-        gianaGameObject.SetGameObjects(m_gameObjects);
+        m_cameraHook.SetFocus( giana );        
+        giana.SetGameObjects(m_gameObjects);
 
         
         // create hud layer and cam
@@ -221,8 +221,8 @@ public class GianaLevel : TiledLevel, DPadListener
             m_aspectRatioOffset = fAspectRatio;
             
 
-            m_pixelScreenWidth = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_WIDTH);
-            m_pixelScreenHeight = (int)(m_aspectRatioOffset * (float)TARGET_SCREEN_HEIGHT);
+            m_pixelScreenWidth = (int)(m_aspectRatioOffset * TARGET_SCREEN_WIDTH);
+            m_pixelScreenHeight = (int)(m_aspectRatioOffset * TARGET_SCREEN_HEIGHT);
             Debug.Log("new size: " + m_screenWidth + "/" + m_screenHeight);
         }
 
@@ -377,7 +377,7 @@ public class GianaLevel : TiledLevel, DPadListener
         m_time = (int)m_timelimit;
         if(m_classicModeLevel)
         {
-            m_timelimit = (uint)100;
+            m_timelimit = 100;
             m_time = (int)m_timelimit;
         }
         m_musicName = "music_" + sMusic;
@@ -397,10 +397,10 @@ public class GianaLevel : TiledLevel, DPadListener
         m_dPad = dPadController;
 
         m_Horizon = HorizonManager.Create();
-        string horizonPrefabName = "levels/shared/horizon/";
-        horizonPrefabName += sHorizon;
+        string horizonFile = "levels/shared/horizon/";
+        horizonFile += sHorizon;
         if(sHorizon!="black_background") {
-        	m_Horizon.Load(horizonPrefabName);
+        	m_Horizon.Load(horizonFile);
         }
         Debug.Log("After m_Horizon.Load: " + Time.realtimeSinceStartup);
 
@@ -453,7 +453,7 @@ public class GianaLevel : TiledLevel, DPadListener
         GameObject []respawnObjs = GameObject.FindGameObjectsWithTag("Respawn");
         foreach(GameObject spawn in respawnObjs)
         {
-            Checkpoint chk = (Checkpoint)spawn.GetComponent<Checkpoint>();
+            Checkpoint chk = spawn.GetComponent<Checkpoint>();
             if(chk != null && chk.GetId() == nId)
             {
                 return spawn;
@@ -467,7 +467,7 @@ public class GianaLevel : TiledLevel, DPadListener
         GameObject[] respawnObjs = GameObject.FindGameObjectsWithTag("Respawn");
         foreach (GameObject spawn in respawnObjs)
         {
-            Checkpoint chk = (Checkpoint)spawn.GetComponent<Checkpoint>();
+            Checkpoint chk = spawn.GetComponent<Checkpoint>();
             if (chk != null && chk.GetId() == nId)
             {
                 return chk.IsClassicRespawnPoint();
@@ -697,9 +697,9 @@ public class GianaLevel : TiledLevel, DPadListener
     
     public void ReloadTexts()
     {
-        for(int i=0; i<m_ballons.Count; i++)
+        for(int i=0; i<m_balloons.Count; i++)
         {
-            m_ballons[i].ReloadText();
+            m_balloons[i].ReloadText();
         }
     }
 
@@ -722,7 +722,7 @@ public class GianaLevel : TiledLevel, DPadListener
                     {   
                         case (int)BlockType.BLOCKTYPE_WALL:
                         {
-                            if(m_blocksLibrary[m_blocksMap[x,y]].BlockParam == 3 || m_blocksLibrary[m_blocksMap[x,y]].BlockParam == 4)
+                            if(m_blocksLibrary[m_blocksMap[x,y]].BlockParam == (int)WallParam.WALL_DIAMOND_BIG || m_blocksLibrary[m_blocksMap[x,y]].BlockParam == (int)WallParam.WALL_WARP_TO_SECRET)
                             {
                                 CollisionHandler.Instance.SetCollisionCollType32(nPixelX, nPixelY, 72);
                                 HideBlock(new Rect(m_blocksLibrary[m_blocksMap[x,y]].x, m_blocksLibrary[m_blocksMap[x,y]].y, 3, 2));
@@ -744,7 +744,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                         default:
                         {
-                            CollisionHandler.Instance.SetCollisionCollType32(nPixelX, nPixelY, 64);
+                            CollisionHandler.Instance.SetCollisionCollType32(nPixelX, nPixelY, CollisionHandler.COLLISION_FLAG_BLOCK);
                         }
                         break;
                     }
@@ -778,7 +778,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                                     if(!m_diamondWallBlocks.ContainsKey(wallBlockId))
                                     {
-                                        DiamondWallBlock diamondWallBlock = DiamondWallBlock.Create("diamondwallblock", pos, (m_blocksLibrary[m_blocksMap[x,y]].BlockParam == (int)WallParam.WALL_DIAMOND_BIG) ? true : false);
+                                        DiamondWallBlock diamondWallBlock = DiamondWallBlock.Create("diamondwallblock", pos, m_blocksLibrary[m_blocksMap[x,y]].BlockParam == (int)WallParam.WALL_DIAMOND_BIG);
                                         m_diamondWallBlocks[wallBlockId] = diamondWallBlock;
                                         diamondWallBlock.transform.parent = this.transform;
 
@@ -892,7 +892,7 @@ public class GianaLevel : TiledLevel, DPadListener
                         case (int)BlockType.BLOCKTYPE_CRUMBLING:
                         case (int)BlockType.BLOCKTYPE_CRUMBLING_SNOW:
                         {
-                            if(!m_worldFreezed)
+                            if(!m_worldFrozen)
                             {
                                 m_crumblingBridges[(uint)(blocks[i].x + blocks[i].y * m_gridWidth)].Collapse(param);
                             }
@@ -978,7 +978,7 @@ public class GianaLevel : TiledLevel, DPadListener
                         {
                             if(cbox == CollisionBoxType.CBOX_CORE)
                             {
-                                m_giana.DeadlyCollision(3);
+                                m_giana.DeadlyCollision(LevelObject.LETHAL_PARAM_NORMAL);
                             }
                         }
                         break;
@@ -1300,7 +1300,7 @@ public class GianaLevel : TiledLevel, DPadListener
     {
         TiledLayer gpLayer = GetLayer(LayerType.Layer_GP);
 
-        int tilesPerRow = (int)(gpLayer.GetTextureWidth() / TILE_SIZE);
+        int tilesPerRow = gpLayer.GetTextureWidth() / TILE_SIZE;
 
         for(int y = 0; y < tileRect.height; y++)
         {
@@ -1367,10 +1367,10 @@ public class GianaLevel : TiledLevel, DPadListener
             {
                 if(blocks[i].BlockParam == (int)WallParam.WALL_SINGLE)                
                 {
-                    int nPic = blocks[i].x + m_gridWidth * blocks[i].y;
-                    if(!m_brickDestroyTimer.ContainsKey(nPic))
+                    int brickKey = blocks[i].x + m_gridWidth * blocks[i].y;
+                    if(!m_brickDestroyTimer.ContainsKey(brickKey))
                     {
-                        m_brickDestroyTimer[nPic] = 200;
+                        m_brickDestroyTimer[brickKey] = 200;
                         StartBlockEffectAnim( "blockanimations", "wallblock_destroy", new Vector2(blocks[i].x * TILE_SIZE, blocks[i].y * TILE_SIZE) );
                     }
                 }
@@ -1415,7 +1415,7 @@ public class GianaLevel : TiledLevel, DPadListener
     private void PopGameObjectAboveBlock(BlocksLibraryElement block, bool killEnemy)
     {
         int yPos = (Mathf.Max(0, block.y - 1)) * TILE_SIZE;
-        int xMin = (Mathf.Max(0, (int)block.x )) * TILE_SIZE;
+        int xMin = (Mathf.Max(0, block.x )) * TILE_SIZE;
         int xMax = xMin + TILE_SIZE;
 
         for(int i=0; i<m_enemies.Count; i++)
@@ -1424,7 +1424,7 @@ public class GianaLevel : TiledLevel, DPadListener
             enemyCollisionBox.x += m_enemies[i].GetPosition().x;
             enemyCollisionBox.y += m_enemies[i].GetPosition().y;
 
-            Rect blockRect = new Rect((float)xMin, (float)yPos, xMax - xMin, 1);
+            Rect blockRect = new Rect(xMin, yPos, xMax - xMin, 1);
 
             if(Util.RectsIntersect(enemyCollisionBox, blockRect))
             {
@@ -1471,19 +1471,19 @@ public class GianaLevel : TiledLevel, DPadListener
         }
     }
 
-    public void AddGameObject(LevelObject obj)
+    public void AddGameObject(LevelObject levelObject)
     {
-        m_gameObjects.Add(obj);
+        m_gameObjects.Add(levelObject);
     }
 
-    public void RemoveGameObject(LevelObject obj)
+    public void RemoveGameObject(LevelObject levelObject)
     {
-        Destroy(obj.gameObject);
+        Destroy(levelObject.gameObject);
     }
 
     public void AddBalloonSign(TutorialSignBalloon balloon)
     {
-        m_ballons.Add(balloon);
+        m_balloons.Add(balloon);
     }
 
     public void UpdateBullets(int delta)
@@ -1506,11 +1506,11 @@ public class GianaLevel : TiledLevel, DPadListener
                 if(m_bullets[i].CheckEnemyCollision(m_enemies[j]))
                 {
                     BulletHit(m_bullets[i], Bullet.HitTarget.ENEMY);
-                    if((m_enemies[j].GetOtherFlags() & 2) == 2)
+                    if((m_enemies[j].GetOtherFlags() & Enemy.ENEMY_FLAG_KILLABLE_BY_BULLET) == Enemy.ENEMY_FLAG_KILLABLE_BY_BULLET)
                     {
                         OnLevelEvent(LevelEvent.LEVEL_EVENT_ENEMY_KILLED_BY_BULLET);
                     }
-                    m_enemies[j].SendMessage(1, 5);
+                    m_enemies[j].SendMessage(Character.CHAR_MSG_DEAD, Character.CHAR_MSG_ATTACKED);
                     return;
                 }
             }
@@ -1594,12 +1594,12 @@ public class GianaLevel : TiledLevel, DPadListener
 
     public void FreezeWorld()
     {
-        m_worldFreezed = true;
+        m_worldFrozen = true;
     }
 
     public void UnfreezeWorld()
     {
-        m_worldFreezed = false;
+        m_worldFrozen = false;
     }
 
     public AARect GetScreenRect()
@@ -1680,7 +1680,7 @@ public class GianaLevel : TiledLevel, DPadListener
         m_fgLayerSprite = fgLayer;
     }
 
-    private void ParseNoGoadgetArea(XMLNode node)
+    private void ParseNoGadgetArea(XMLNode node)
     {
     }
 
