@@ -132,7 +132,7 @@ public class LevelGroup : MonoBehaviour
 	
 	string GetTextureName()
 	{
-		return (string)m_textureName;
+		return m_textureName;
 	}
 	
 	public void Move(Vector2 offset)
@@ -144,14 +144,14 @@ public class LevelGroup : MonoBehaviour
 			// Flips y around a 768-high screen whose centre is at 384. For example, marker y 100
 			// with offset y 0 is drawn at 768 - 484 = 284. This uses the same formula as
 			// SetOffset, so markers stay consistent.
-			level.levelMarker.SetPos(new Vector3(entry.Value.m_oMarkerPosition.x + v.x, 768.0f - (entry.Value.m_oMarkerPosition.y + -v.y + 384.0f), 4));
+			level.levelMarker.SetPos(new Vector3(entry.Value.m_oMarkerPosition.x + v.x, 768.0f - (entry.Value.m_oMarkerPosition.y - v.y + 384.0f), 4));
 			if (level.savepoint)
-				level.savePointMarker.SetPos(new Vector3(entry.Value.m_oMarkerPosition.x + v.x, 768.0f - (entry.Value.m_oMarkerPosition.y + -v.y + 384.0f), 4));
+				level.savePointMarker.SetPos(new Vector3(entry.Value.m_oMarkerPosition.x + v.x, 768.0f - (entry.Value.m_oMarkerPosition.y - v.y + 384.0f), 4));
 		}
 		for(int i = 0; i < m_exits.Count; ++i)
 		{
 			AnimSprite exit = m_exits[i].exitMarker;
-			exit.SetPos(new Vector3(m_exits[i].m_oMarkerPosition.x + v.x, 768.0f - (m_exits[i].m_oMarkerPosition.y + -v.y + 384.0f), 4));
+			exit.SetPos(new Vector3(m_exits[i].m_oMarkerPosition.x + v.x, 768.0f - (m_exits[i].m_oMarkerPosition.y - v.y + 384.0f), 4));
 		}
 		
 	}
@@ -170,7 +170,7 @@ public class LevelGroup : MonoBehaviour
 		}
 		
 		string anim = string.Empty;
-		string anim2 = string.Empty;
+		string saveAnim = string.Empty;
 
 		GameProgress.LevelStatus	status = Game.GetGame().GetGameProgress().CheckLevelStatus(level.id);
 		switch(status)
@@ -186,7 +186,7 @@ public class LevelGroup : MonoBehaviour
 				anim = "secret_unlocked";
 			else
 				anim = "Level_unlocked";
-			anim2 = "Level_save";
+			saveAnim = "Level_save";
 			// When several levels are unlocked, the last one added is what the space key starts.
 			actualLevelid = level.id;
 			actualLevelname = level.name;	
@@ -197,18 +197,18 @@ public class LevelGroup : MonoBehaviour
 				anim = "secret_played";
 			else
 				anim = "Level_completed";
-			anim2 = "Level_save";
+			saveAnim = "Level_save";
 			break;
 		case GameProgress.LevelStatus.LEVEL_PERFECT:
 			if(level.secretInGroup != string.Empty)
 				anim = "secret_played";
 			else
 				anim = "Level_perfect";
-			anim2 = "Level_perfect_save";
+			saveAnim = "Level_perfect_save";
 			break;
 		default:
 			anim = "Level_locked";
-			anim2 = string.Empty;
+			saveAnim = string.Empty;
 			break;
 		}
 
@@ -220,8 +220,8 @@ public class LevelGroup : MonoBehaviour
 		if(level.savepoint)
 		{
 			level.savePointMarker = AnimSprite.CreateFromXML(gameObject, "savemarker", "map/savemarker");
-			if(anim2 != string.Empty)
-				level.savePointMarker.PlayAnim(anim2);
+			if(saveAnim != string.Empty)
+				level.savePointMarker.PlayAnim(saveAnim);
 		}
 		// A repeated id replaces the earlier entry in the dictionary.
 		m_levels[level.id] = level;
@@ -269,7 +269,7 @@ public class LevelGroup : MonoBehaviour
 	
 	public Vector2 AbsolutePositionToScreenPosition(Vector2 absolutePos)
 	{
-		return new Vector2((float)UserInterface.GetScaledXPos((int)(absolutePos.x - m_offset.x)), (1.0f * (absolutePos.y - m_offset.y)));
+		return new Vector2(UserInterface.GetScaledXPos((int)(absolutePos.x - m_offset.x)), (1.0f * (absolutePos.y - m_offset.y)));
 	}
 
 	public void SetOffset(Vector2 offset)
@@ -344,9 +344,9 @@ public class LevelGroup : MonoBehaviour
 			
 			if(distSquare < s_tapDistance*s_tapDistance)
 			{
-				int status = (int)(Game.GetGame().GetGameProgress().CheckLevelStatus(entry.Value.id));
+				GameProgress.LevelStatus status = Game.GetGame().GetGameProgress().CheckLevelStatus(entry.Value.id);
 				// Starting a level still returns a zero vector, so the caller does not scroll.
-				if(status != 0)
+				if(status != GameProgress.LevelStatus.LEVEL_LOCKED)
 				{
 					Game.GetGame().StartLevel(entry.Value.name, entry.Value.id);
 				}
@@ -394,7 +394,7 @@ public class LevelGroup : MonoBehaviour
 		// sprite at local x 256.
 		nX	+= 512;
 								
-		m_oSprite.transform.localPosition	= new Vector3((int)(nX) * m_fPixelScale, (int)(nY) * m_fPixelScale, 6.0f);
+		m_oSprite.transform.localPosition	= new Vector3(nX * m_fPixelScale, nY * m_fPixelScale, 6.0f);
 	}
 	
 	private void OnGUI()

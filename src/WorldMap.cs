@@ -41,7 +41,7 @@ public class WorldMap : MonoBehaviour
 	/// Maps group ids 1 to 9 to grid cells. Cells not listed here count as group 0 in
 	/// GetGroupNumber.
 	/// </summary>
-	private Dictionary <int, Vector2> s_groupToGrid = new Dictionary <int, Vector2> ();
+	private Dictionary <int, Vector2> m_groupToGrid = new Dictionary <int, Vector2> ();
 
 	// m_grid[0, 0] is the group with id 9, and the coord increases goes right and up
 	private LevelGroup[,] m_grid = new LevelGroup[c_nGridSize, c_nGridSize];
@@ -82,8 +82,8 @@ public class WorldMap : MonoBehaviour
 
 	public static WorldMap Create()
 	{
-		GameObject gameObject = new GameObject ("WorldMap");
-		return (WorldMap) gameObject.AddComponent (typeof(WorldMap));
+		GameObject mapObject = new GameObject ("WorldMap");
+		return (WorldMap) mapObject.AddComponent (typeof(WorldMap));
 	}
 
 	public void Release()
@@ -123,20 +123,20 @@ public class WorldMap : MonoBehaviour
 		m_grid[2, 3] = LevelGroup.Create(this.gameObject, "map02", "map/map_02");
 		m_grid[3, 3] = null;
 		
-		s_groupToGrid[1] = new Vector2(1, 3);
-		s_groupToGrid[2] = new Vector2(2, 3);
-		s_groupToGrid[3] = new Vector2(2, 2);
-		s_groupToGrid[4] = new Vector2(3, 2);
-		s_groupToGrid[5] = new Vector2(3, 1);
-		s_groupToGrid[6] = new Vector2(2, 1);
-		s_groupToGrid[7] = new Vector2(2, 0);
-		s_groupToGrid[8] = new Vector2(1, 0);
-		s_groupToGrid[9] = new Vector2(0, 0);
+		m_groupToGrid[1] = new Vector2(1, 3);
+		m_groupToGrid[2] = new Vector2(2, 3);
+		m_groupToGrid[3] = new Vector2(2, 2);
+		m_groupToGrid[4] = new Vector2(3, 2);
+		m_groupToGrid[5] = new Vector2(3, 1);
+		m_groupToGrid[6] = new Vector2(2, 1);
+		m_groupToGrid[7] = new Vector2(2, 0);
+		m_groupToGrid[8] = new Vector2(1, 0);
+		m_groupToGrid[9] = new Vector2(0, 0);
 
-		m_oBackButton = UIDisplayObject.Create("back_button", UserInterface.TARGET_SCREEN_WIDTH-192, -(UserInterface.TARGET_SCREEN_HEIGHT-c_nBackButtonYOffset*2), 0, "common_interface/back_button", string.Empty);
+		m_oBackButton = UIDisplayObject.Create("back_button", UserInterface.TARGET_SCREEN_WIDTH-c_nBackButtonXOffset*2, -(UserInterface.TARGET_SCREEN_HEIGHT-c_nBackButtonYOffset*2), 0, "common_interface/back_button", string.Empty);
 		m_oBackButton.transform.parent = transform;
 
-		m_oBackButtonActive = UIDisplayObject.Create("back_button_active", UserInterface.TARGET_SCREEN_WIDTH-192, -(UserInterface.TARGET_SCREEN_HEIGHT-c_nBackButtonYOffset*2), 0, "common_interface/back_button_active", string.Empty);
+		m_oBackButtonActive = UIDisplayObject.Create("back_button_active", UserInterface.TARGET_SCREEN_WIDTH-c_nBackButtonXOffset*2, -(UserInterface.TARGET_SCREEN_HEIGHT-c_nBackButtonYOffset*2), 0, "common_interface/back_button_active", string.Empty);
 		m_oBackButtonActive.transform.parent = transform;
 		
 		m_oBackButtonActive.SetUIVisible(false);
@@ -150,11 +150,11 @@ public class WorldMap : MonoBehaviour
 		
 		// Check if we went from a level in another world and start in the corresponding group
 		int nEntryWorld = Game.GetWorld();
-		// A nonzero world overrides the saved position. It must be a key of s_groupToGrid, or the
+		// A nonzero world overrides the saved position. It must be a key of m_groupToGrid, or the
 		// indexer throws.
 		if (nEntryWorld != 0)
 		{
-			s_currentPos = s_groupToGrid[nEntryWorld];
+			s_currentPos = m_groupToGrid[nEntryWorld];
 		}
 		
 		// A fixed pool of hidden path dots, reused every frame instead of created on demand.
@@ -382,23 +382,22 @@ public class WorldMap : MonoBehaviour
 				string[] strId = levelObj.id.Split('-');
 				int intGroupId = Convert.ToInt32(strId[0]);
 				
-				// TOUCH_SCROLL_DISTANCE is 10 here, so this tests for group id 10. "10-1" goes to
-				// group 4's cell and "10-2" to group 6's. Other 10-x levels are placed in no
-				// group.
-				if (intGroupId != TOUCH_SCROLL_DISTANCE)
+				// Group id 10 holds the secret levels: "10-1" goes to group 4's cell and "10-2" to
+				// group 6's. Other 10-x levels are placed in no group.
+				if (intGroupId != 10)
 				{
-					m_grid[(int)s_groupToGrid[intGroupId].x, (int)s_groupToGrid[intGroupId].y].AddLevel(levelObj);
+					m_grid[(int)m_groupToGrid[intGroupId].x, (int)m_groupToGrid[intGroupId].y].AddLevel(levelObj);
 				}
 				else
 				{
-					int groupYear = Convert.ToInt32(strId[1]);
-					if (groupYear == 1)
+					int levelNumber = Convert.ToInt32(strId[1]);
+					if (levelNumber == 1)
 					{
-						m_grid[(int)s_groupToGrid[4].x, (int)s_groupToGrid[4].y].AddLevel(levelObj);
+						m_grid[(int)m_groupToGrid[4].x, (int)m_groupToGrid[4].y].AddLevel(levelObj);
 					}
-					else if (groupYear == 2)
+					else if (levelNumber == 2)
 					{
-						m_grid[(int)s_groupToGrid[6].x, (int)s_groupToGrid[6].y].AddLevel(levelObj);
+						m_grid[(int)m_groupToGrid[6].x, (int)m_groupToGrid[6].y].AddLevel(levelObj);
 					}
 				}
 			}			
@@ -426,9 +425,9 @@ public class WorldMap : MonoBehaviour
 		}
 		
 		// Quick help to return leveles to the correct screen place
-		for (int x = 0; x < 4; ++x)
+		for (int x = 0; x < c_nGridSize; ++x)
 		{
-			for (int y = 0; y < 4; ++y)
+			for (int y = 0; y < c_nGridSize; ++y)
 			{
 				if (m_grid[x,y] != null)
 				{
@@ -453,10 +452,10 @@ public class WorldMap : MonoBehaviour
 		int nScreenWidth = UserInterface.GetPixelScreenWidth();
 		// Example: a 1280 pixel screen with a 1024 target gives ratio 1.25 and offset 128, so x
 		// 512 maps to 512.
-		float fRatio = (float)(nScreenWidth) / (float)(UserInterface.TARGET_SCREEN_WIDTH);
+		float fRatio = (float)nScreenWidth / UserInterface.TARGET_SCREEN_WIDTH;
 		int nMapOffset = (nScreenWidth - UserInterface.TARGET_SCREEN_WIDTH)/2;
-		x = (int)((float)(x)*fRatio)-nMapOffset;
-		past_x = (int)((float)(past_x)*fRatio)-nMapOffset;
+		x = (int)(x*fRatio)-nMapOffset;
+		past_x = (int)(past_x*fRatio)-nMapOffset;
 		
 		if (m_swipeState == SwipeState.SWIPE_NONE)
 		{
@@ -464,7 +463,7 @@ public class WorldMap : MonoBehaviour
 			{
 				// The back button hit area is the rightmost 192 units and the bottom 128 (2 x 64)
 				// of the target screen. It only counts on release with no swipe active.
-				if (x >= UserInterface.TARGET_SCREEN_WIDTH-192 && y >= UserInterface.TARGET_SCREEN_HEIGHT-2*c_nBackButtonYOffset)
+				if (x >= UserInterface.TARGET_SCREEN_WIDTH-2*c_nBackButtonXOffset && y >= UserInterface.TARGET_SCREEN_HEIGHT-2*c_nBackButtonYOffset)
 				{
 					m_backButtonActive = true;
 					Game.GetGame().GoToMainMenu();
@@ -625,22 +624,22 @@ public class WorldMap : MonoBehaviour
 	{
 		// For now assume that paths are only up and down between groups of 4
 		const float DISTANCE = 40f;
-		Vector2 vector = new Vector2(p2.x - p1.x, p2.y - p1.y);
-		float magnitude = vector.magnitude;
+		Vector2 step = new Vector2(p2.x - p1.x, p2.y - p1.y);
+		float magnitude = step.magnitude;
 		// Worked example: length 200 gives 5 steps. The first dot starts 1.5 steps (60) out, and
-		// num - 1 = 4 dots land at 60, 100, 140 and 180. A zero-length path draws none.
-		int num = (int)magnitude / (int)DISTANCE;
+		// stepCount - 1 = 4 dots land at 60, 100, 140 and 180. A zero-length path draws none.
+		int stepCount = (int)magnitude / (int)DISTANCE;
 		
-		vector.x = p2.x - p1.x;
-		vector.y = p2.y - p1.y;
-		vector.Normalize ();
-		vector *= DISTANCE;
+		step.x = p2.x - p1.x;
+		step.y = p2.y - p1.y;
+		step.Normalize ();
+		step *= DISTANCE;
 		
 		// Pull leads away from the level objects
-		p1.x += vector.x * 1.5f;
-		p1.y += vector.y * 1.5f;
+		p1.x += step.x * 1.5f;
+		p1.y += step.y * 1.5f;
 		
-		for (int position = 0;position < num - 1;++position)
+		for (int position = 0;position < stepCount - 1;++position)
 		{
 			// Only 8 paths are available per 8 levels. Now there are up to 10. 
 			// Fixed by using enough paths so there are always enough.
@@ -648,8 +647,8 @@ public class WorldMap : MonoBehaviour
 			m_aPathSprites[m_nPathSpriteDrawCount].Hide(false);
 			++m_nPathSpriteDrawCount;
 			
-			p1.x += vector.x;
-			p1.y += vector.y;
+			p1.x += step.x;
+			p1.y += step.y;
 		}
 	}
 	
@@ -685,9 +684,9 @@ public class WorldMap : MonoBehaviour
 		
 			if (intGroupId > 0) 
 			{
-				Vector2 prevSectionPos = s_groupToGrid[intGroupId];
-				string previousLevelGroup = intGroupId + "-9";
-				Vector2 levelPosPrev = m_grid[(int)prevSectionPos.x, (int)prevSectionPos.y].GetLevel(previousLevelGroup).position;
+				Vector2 prevSectionPos = m_groupToGrid[intGroupId];
+				string previousLevelId = intGroupId + "-9";
+				Vector2 levelPosPrev = m_grid[(int)prevSectionPos.x, (int)prevSectionPos.y].GetLevel(previousLevelId).position;
 				Vector2 levelOffsetPrev = m_grid[(int)gridPos.x, (int)gridPos.y].AbsolutePositionToScreenPosition(levelPosPrev);
 				// Converts to the drawing space: 768 - (y + 384). For example y 100 becomes 284.
 				levelOffsetPrev.y = 768f - (levelOffsetPrev.y + 384f);
@@ -706,12 +705,12 @@ public class WorldMap : MonoBehaviour
 			{
 				continue;
 			}
-			foreach (KeyValuePair<int, LevelGroup.MapObjPath> levelenum in level.paths)
+			foreach (KeyValuePair<int, LevelGroup.MapObjPath> pathEntry in level.paths)
 			{
-				if (levelSection.ContainsKey(levelenum.Value.destination))
+				if (levelSection.ContainsKey(pathEntry.Value.destination))
 				{
 					Vector2 levelPosition = level.levelMarker.GetPos();
-					Vector2 nextLevelPosition = levelSection[levelenum.Value.destination].levelMarker.GetPos();
+					Vector2 nextLevelPosition = levelSection[pathEntry.Value.destination].levelMarker.GetPos();
 					DrawPath(levelPosition, nextLevelPosition);
 					continue;
 				}
@@ -721,10 +720,10 @@ public class WorldMap : MonoBehaviour
 					if (past == false || GetGroupNumber(s_currentPos) < GetGroupNumber(s_pastPos))
 					{
 						Vector2 levelPosition = level.levelMarker.GetPos();
-						string[] strId = levelenum.Value.destination.Split('-');
+						string[] strId = pathEntry.Value.destination.Split('-');
 						int intGroupId = Convert.ToInt32(strId[0]);
-						Vector2 nextSectionPos = s_groupToGrid[intGroupId];
-						Vector2 levelPosNext = m_grid[(int)nextSectionPos.x, (int)nextSectionPos.y].GetLevel(levelenum.Value.destination).position;
+						Vector2 nextSectionPos = m_groupToGrid[intGroupId];
+						Vector2 levelPosNext = m_grid[(int)nextSectionPos.x, (int)nextSectionPos.y].GetLevel(pathEntry.Value.destination).position;
 						Vector2 levelOffsetNext = m_grid[(int)gridPos.x, (int)gridPos.y].AbsolutePositionToScreenPosition(levelPosNext);
 						levelOffsetNext.y = 768f - (levelOffsetNext.y + 384f);
 						levelOffsetNext += levelOffset;
@@ -742,7 +741,7 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	private int GetGroupNumber(Vector2 groupPos)
 	{
-		foreach (KeyValuePair<int, Vector2> pair in s_groupToGrid)
+		foreach (KeyValuePair<int, Vector2> pair in m_groupToGrid)
 		{
 			Vector2 pos = pair.Value;
 			if ((int)pos.x == (int)groupPos.x)
@@ -762,9 +761,9 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	private Vector2 GetGroupPosition(int groupNumber)
 	{
-		if (s_groupToGrid.ContainsKey(groupNumber) == true)
+		if (m_groupToGrid.ContainsKey(groupNumber) == true)
 		{
-			return s_groupToGrid[groupNumber];
+			return m_groupToGrid[groupNumber];
 		}
 		// Cheap return check, map01
 		return new Vector2(1, 3);
@@ -786,13 +785,12 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public static string GetLevelUnlockedBy(string levelId)
 	{
-		int groupId, crossGroupId;
 		string[] strId = levelId.Split('-');
-		groupId = Convert.ToInt32(strId[0]);
-		crossGroupId = Convert.ToInt32(strId[1]);
+		int groupId = Convert.ToInt32(strId[0]);
+		int crossGroupId = Convert.ToInt32(strId[1]);
 		
 		// Stops grid editor problems, because it handles the two lines of group crossers differently
-		if (groupId == TOUCH_SCROLL_DISTANCE || crossGroupId == TOUCH_SCROLL_DISTANCE)
+		if (groupId == 10 || crossGroupId == 10)
 		{
 			return string.Empty;
 		}
@@ -812,8 +810,7 @@ public class WorldMap : MonoBehaviour
 			++crossGroupId;
 		}
 		
-		string returnId = groupId + "-" + crossGroupId;
-		return returnId;
+		return groupId + "-" + crossGroupId;
 	}
 	
 	/// <summary>
@@ -911,15 +908,13 @@ public class WorldMap : MonoBehaviour
 		src.x /= LevelGroup.LEVEL_GROUP_TEXTURE_SIZE_X;
 		src.y /= LevelGroup.LEVEL_GROUP_TEXTURE_SIZE_Y;
 		Vector2 positionChange = exit.positionChange;
-		int srcGroupNum = 0;
-		srcGroupNum = GetGroupNumber(src);
+		int srcGroupNum = GetGroupNumber(src);
 		if (srcGroupNum == 0)
 		{
 			return false;
 		}
 		Vector2 dest = src + positionChange;
-		int destGroupNum = 0;
-		destGroupNum = GetGroupNumber(dest);
+		int destGroupNum = GetGroupNumber(dest);
 		if (destGroupNum == 0)
 		{
 			return false;
