@@ -70,7 +70,7 @@ public class AnimSprite : MonoBehaviour
 		// Grab the pixel information from the global object
 		GameObject pixelObject = GameObject.Find("Global");
 		// Requires a GameObject named "Global" with a GfxManager, or Start throws.
-		GfxManager gfxMan = (GfxManager)pixelObject.GetComponent<GfxManager>();
+		GfxManager gfxMan = pixelObject.GetComponent<GfxManager>();
 		m_fPixelScale = gfxMan.m_pixelScale;
 		
 		// Setup the last anim defaults
@@ -319,7 +319,6 @@ public class AnimSprite : MonoBehaviour
 	// Animaion callback
 	void AnimCompleteDelegate( SpriteBase sprite )
 	{
-		Sprite caller = (Sprite) sprite;
 		if( m_animListener != null )
 			m_animListener.AnimationEnd();
 
@@ -334,7 +333,6 @@ public class AnimSprite : MonoBehaviour
 	// Animation frame updated
 	void AnimFrameDelegate( SpriteBase sprite, int frame )
 	{
-		Sprite caller = (Sprite) sprite;
 		if( m_animListener != null )
 			m_animListener.AnimationNextFrame( 0 );
 	}
@@ -382,11 +380,9 @@ public class AnimSprite : MonoBehaviour
 	{
 		// Needs a LevelObject on this GameObject. With rect (10,20,30,40) and position (100,50)
 		// the result is (110,70,140,110); the casts truncate toward zero.
-		Vector2 pos;
-
 		// Get the level object position
 		LevelObject oLevObj = GetComponent<LevelObject>();
-		pos = oLevObj.GetPosition();
+		Vector2 pos = oLevObj.GetPosition();
 		
 		// Return the absolute display rect
 		return new AARect( (int)( m_displayRect.x + pos.x ), (int)( m_displayRect.y + pos.y),
@@ -396,31 +392,29 @@ public class AnimSprite : MonoBehaviour
 	// Create a new sprite
 	public static AnimSprite Create( String name )
 	{
-		GameObject obj = new GameObject( name );
-		AnimSprite sprite = (AnimSprite) obj.AddComponent( typeof( AnimSprite ) );
-		
-		return sprite;
+		GameObject spriteObject = new GameObject( name );
+		return (AnimSprite) spriteObject.AddComponent( typeof( AnimSprite ) );
 	}
 
 	// Create a new sprite and XML parsing info
 	public static AnimSprite CreateFromXML( GameObject parent, String name, String xmlFile )
 	{
-		GameObject obj = new GameObject( name );
-		AnimSprite sprite = (AnimSprite) obj.AddComponent( typeof( AnimSprite ) );
+		GameObject spriteObject = new GameObject( name );
+		AnimSprite sprite = (AnimSprite) spriteObject.AddComponent( typeof( AnimSprite ) );
 		sprite.m_xmlDefinition = Resources.Load(xmlFile, typeof(TextAsset)) as TextAsset;
-		sprite.transform.parent = (Transform) parent.transform;
+		sprite.transform.parent = parent.transform;
 		return sprite;
 	}
 
 	// Create new sprite but remove from data bank when animationcomplete is called
 	public static AnimSprite CreateFromXML( GameObject parent, String name, String xmlFile, bool removeAtEnd )
 	{
-		GameObject obj = new GameObject( name );
-		AnimSprite sprite = (AnimSprite) obj.AddComponent( typeof( AnimSprite ) );
+		GameObject spriteObject = new GameObject( name );
+		AnimSprite sprite = (AnimSprite) spriteObject.AddComponent( typeof( AnimSprite ) );
 		// Set before Start, so removal applies from the first animation that completes.
 		sprite.SetRemoveAtEnd( removeAtEnd );
 		sprite.m_xmlDefinition = Resources.Load(xmlFile, typeof(TextAsset)) as TextAsset;
-		sprite.transform.parent = (Transform) parent.transform;
+		sprite.transform.parent = parent.transform;
 		return sprite;
 	}
 
@@ -496,8 +490,7 @@ public class AnimSprite : MonoBehaviour
 	// Handle resetting the color of the sprite
 	public void ResetColor()
 	{
-		Color color = Color.grey;
-		SetColor( color );
+		SetColor( Color.grey );
 	}
 
 	// Update the color on the anim sprite

@@ -260,7 +260,7 @@ public class AnimSpriteManager : MonoBehaviour
 					int nRepeat = (int)( ( fDuration / ( 1000.0f / anim.framerate ) ) + 0.5f );
 					if ( nRepeat == 0 ) nRepeat = 1;
 					
-					int nTextureFrames = 0;
+					int nPart = 0;
 					
 					animFrame.m_nParts = 0;
 					for ( int nCount = 0; nCount < aFrames.Length; ++nCount )
@@ -275,30 +275,30 @@ public class AnimSpriteManager : MonoBehaviour
 					// layer.
 					if ( nSprite < animFrame.m_nParts )
 					{
-						nTextureFrames = nSprite;
+						nPart = nSprite;
 					} else {
-						nTextureFrames = 0;
+						nPart = 0;
 					}
 					// This becomes m_aSpritesPerAnim, the most parts any frame of this animation
 					// uses.
-					if ( ( nTextureFrames + 1 ) > nLargestSprite ) nLargestSprite = nTextureFrames + 1;
+					if ( ( nPart + 1 ) > nLargestSprite ) nLargestSprite = nPart + 1;
                     SPRITE_FRAME spriteFrame = new SPRITE_FRAME ( 0 );
                     // Repeated ticks share this index, so it identifies the source XML frame.
                     spriteFrame.nUserData1 = nFrameCounter;
 
-					int nStartOffsetX = animFrame.m_aParts [ nTextureFrames ].offsetx;
-					int nStartOffsetY = animFrame.m_aParts [ nTextureFrames ].offsety;
-					int nEndOffsetX = nStartOffsetX + (int)animFrame.m_aParts [ nTextureFrames ].frameRect.xMax;
-					int nEndOffsetY = nStartOffsetY + (int)animFrame.m_aParts [ nTextureFrames ].frameRect.yMax;
-					if ( nStartOffsetX < oLoadedSprite.m_animDisplayRects [ nAnimCount ].x ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMin = (float)nStartOffsetX;
-					if ( nStartOffsetY < oLoadedSprite.m_animDisplayRects [ nAnimCount ].y ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMin = (float)nStartOffsetY;
-					if ( nEndOffsetX > oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax = (float)nEndOffsetX;
-					if ( nEndOffsetY > oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax = (float)nEndOffsetY;
+					int nStartOffsetX = animFrame.m_aParts [ nPart ].offsetx;
+					int nStartOffsetY = animFrame.m_aParts [ nPart ].offsety;
+					int nEndOffsetX = nStartOffsetX + (int)animFrame.m_aParts [ nPart ].frameRect.xMax;
+					int nEndOffsetY = nStartOffsetY + (int)animFrame.m_aParts [ nPart ].frameRect.yMax;
+					if ( nStartOffsetX < oLoadedSprite.m_animDisplayRects [ nAnimCount ].x ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMin = nStartOffsetX;
+					if ( nStartOffsetY < oLoadedSprite.m_animDisplayRects [ nAnimCount ].y ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMin = nStartOffsetY;
+					if ( nEndOffsetX > oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].xMax = nEndOffsetX;
+					if ( nEndOffsetY > oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax ) oLoadedSprite.m_animDisplayRects [ nAnimCount ].yMax = nEndOffsetY;
 
-					vStart.x = (float)animFrame.m_aParts [ nTextureFrames ].frameRect.x / texWidth;
-					vStart.y = (float)animFrame.m_aParts [ nTextureFrames ].frameRect.y / texHeight;
-					vSize.x = (float)animFrame.m_aParts [ nTextureFrames ].frameRect.xMax / texWidth;
-					vSize.y = (float)animFrame.m_aParts [ nTextureFrames ].frameRect.yMax / texHeight;
+					vStart.x = animFrame.m_aParts [ nPart ].frameRect.x / texWidth;
+					vStart.y = animFrame.m_aParts [ nPart ].frameRect.y / texHeight;
+					vSize.x = animFrame.m_aParts [ nPart ].frameRect.xMax / texWidth;
+					vSize.y = animFrame.m_aParts [ nPart ].frameRect.yMax / texHeight;
 
                     spriteFrame.uvs.x = vStart.x;
                     // Sheet rects count y from the top, UVs from the bottom. With height 512 and a
@@ -309,33 +309,33 @@ public class AnimSpriteManager : MonoBehaviour
 
                     // Pulls the UV edges inward, half a texel at x/y and one texel at xMax/yMax,
                     // so sampling stays inside the part's rect.
-                    float fTexelX = 1.0f / (float)( texWidth * 2 );
-                    float fTexelY = 1.0f / (float)( texHeight * 2 );
+                    float fTexelX = 1.0f / ( texWidth * 2 );
+                    float fTexelY = 1.0f / ( texHeight * 2 );
                     spriteFrame.uvs.x += fTexelX;
                     spriteFrame.uvs.y += fTexelY;
                     spriteFrame.uvs.xMax -= fTexelX * 2.0f;
                     spriteFrame.uvs.yMax -= fTexelY * 2.0f;
 
                     // Flip bit 1 swaps U (horizontal) and bit 2 swaps V (vertical).
-                    if ( ( animFrame.m_aParts [ nTextureFrames ].flip & 1 ) != 0 )
+                    if ( ( animFrame.m_aParts [ nPart ].flip & 1 ) != 0 )
 					{
                         float fTemp = spriteFrame.uvs.x;
                         spriteFrame.uvs.x = spriteFrame.uvs.xMax;
                         spriteFrame.uvs.xMax = fTemp;
 					}
-					if ( ( animFrame.m_aParts [ nTextureFrames ].flip & 2 ) != 0 )
+					if ( ( animFrame.m_aParts [ nPart ].flip & 2 ) != 0 )
 					{
                         float fTemp = spriteFrame.uvs.y;
                         spriteFrame.uvs.y = spriteFrame.uvs.yMax;
                         spriteFrame.uvs.yMax = fTemp;
 					}
 
-                    spriteFrame.topLeftOffset.x = (float)( ( animFrame.m_aParts [ nTextureFrames ].offsetx + nAnimOffsetX ) ) * m_fPixelScale;
+                    spriteFrame.topLeftOffset.x = ( animFrame.m_aParts [ nPart ].offsetx + nAnimOffsetX ) * m_fPixelScale;
                     // Y is negated for world space. A part offset of 10 plus an animation offset
                     // of 6 at pixel scale 0.01 gives x 0.16 and y -0.16.
-                    spriteFrame.topLeftOffset.y = -(float)( ( animFrame.m_aParts [ nTextureFrames ].offsety + nAnimOffsetY ) ) * m_fPixelScale;
-                    spriteFrame.bottomRightOffset.x = (float)( animFrame.m_aParts [ nTextureFrames ].frameRect.xMax ) * m_fPixelScale;
-                    spriteFrame.bottomRightOffset.y = (float)( animFrame.m_aParts [ nTextureFrames ].frameRect.yMax ) * m_fPixelScale;
+                    spriteFrame.topLeftOffset.y = -( animFrame.m_aParts [ nPart ].offsety + nAnimOffsetY ) * m_fPixelScale;
+                    spriteFrame.bottomRightOffset.x = animFrame.m_aParts [ nPart ].frameRect.xMax * m_fPixelScale;
+                    spriteFrame.bottomRightOffset.y = animFrame.m_aParts [ nPart ].frameRect.yMax * m_fPixelScale;
 
                     spriteFrame.rotation = fRotate;
                     spriteFrame.scaleFactor.x = fAnimScaleX;
