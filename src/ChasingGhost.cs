@@ -70,9 +70,9 @@ public class ChasingGhost : Ghost
 		if ((!(m_state & CharacterState.STATE_INACTIVE).Equals(CharacterState.STATE_INACTIVE)))
 		{
 			// Get distance to giana
-			Vector2 giPos = m_giana.GetPosition();
-			float distanceSquared = (m_position.x - giPos.x) * (m_position.x - giPos.x) + 
-				(m_position.y - giPos.y) * (m_position.y - giPos.y);
+			Vector2 gianaPos = m_giana.GetPosition();
+			float distanceSquared = (m_position.x - gianaPos.x) * (m_position.x - gianaPos.x) + 
+				(m_position.y - gianaPos.y) * (m_position.y - gianaPos.y);
 			
 			switch (m_ghostState)
 			{
@@ -134,12 +134,12 @@ public class ChasingGhost : Ghost
 				else
 				{
 					// Reset enemy to initial position when it reaches home
-					float dist = (m_position.x - m_homePosition.x) * (m_position.x - m_homePosition.x) + 
+					float distanceToHomeSquared = (m_position.x - m_homePosition.x) * (m_position.x - m_homePosition.x) + 
 						(m_position.y - m_homePosition.y) * (m_position.y - m_homePosition.y);
 					
 					// 50 is a squared distance, about 7 units. Snapping places the ghost exactly
 					// on home before it goes idle.
-					if (dist < 50.0f)
+					if (distanceToHomeSquared < 50.0f)
 					{
 						m_position = m_homePosition;
 						m_ghostState = ChasingGhostState.GHOST_IDLE;

@@ -27,7 +27,7 @@ public class Enemy : Character
 	
 	protected GianaLevel m_level;
 	
-	protected int m_waterCollisionId = 4;	// Fixed id to check collisions with water.
+	protected int m_waterCollisionId = CollisionHandler.COLLISION_FLAG_WATER_SPLASH;	// Fixed id to check collisions with water.
 	
 	protected override void Start()
 	{
@@ -119,7 +119,7 @@ public class Enemy : Character
 			case CharacterMoveState.MOVE_WALK:
 				// Speed grows by rate * delta * 0.6 per update. At rate 1 and delta 16 that is
 				// +9.6. Reaching the cap switches to RUN.
-				m_horizontalVelocity += m_accelerationRate * (float)delta * 0.6f;
+				m_horizontalVelocity += m_accelerationRate * delta * 0.6f;
 				if (m_horizontalVelocity > m_maxHorizontalVelocity)
 				{
 					m_horizontalVelocity = m_maxHorizontalVelocity;
@@ -132,7 +132,7 @@ public class Enemy : Character
 				break;
 			
 			case CharacterMoveState.MOVE_RUN:
-				m_horizontalVelocity += m_accelerationRate * (float)delta * 0.6f;
+				m_horizontalVelocity += m_accelerationRate * delta * 0.6f;
 				if (m_horizontalVelocity > m_maxHorizontalVelocity)
 				{
 					m_horizontalVelocity = m_maxHorizontalVelocity;
@@ -143,7 +143,7 @@ public class Enemy : Character
 			case CharacterMoveState.MOVE_SLOWDOWN:
 				// Slowdown ignores m_accelerationRate. At delta 16 speed drops 9.6 per update
 				// until it reaches zero, then MOVE_NONE.
-				m_horizontalVelocity -= (float)delta * 0.6f;
+				m_horizontalVelocity -= delta * 0.6f;
 				if (m_horizontalVelocity <= 0)
 				{
 					m_horizontalVelocity = 0;
@@ -344,7 +344,7 @@ public class Enemy : Character
 	{
 		// Velocity is in pixels per update and gains 33 * delta / 1000. At delta 16 that is
 		// +0.528, so from -12 the peak comes after about 23 updates.
-		m_currentPopJumpVelocity += 33f * (float)delta * 0.001f;
+		m_currentPopJumpVelocity += 33f * delta * 0.001f;
 		m_position.y += m_currentPopJumpVelocity;
 			
 		// On landing the enemy resumes its pre-pop state. TURN and NONE become WALK, so it always

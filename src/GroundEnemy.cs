@@ -51,9 +51,7 @@ public class GroundEnemy : Enemy
 			return true;
 		}
 	
-		bool value = base.CheckCollisionsLeftRight();
-		
-		return value;
+		return base.CheckCollisionsLeftRight();
 	}
 	
 	protected override void CollisionOccured(CollisionSpecs type, Vector2 position, int collisionId, CollisionBoxType cbox)

@@ -153,7 +153,7 @@ public class KillerBee : FlyingEnemy
         // bee moves only horizontally, bullet flies down
         if (m_movement == FlyMovement.MOVEMENT_LEFT_RIGHT)
         {
-            dir = 2;    // down
+            dir = (int)Bullet.BulletDir.DOWN;    // down
             // A horizontally flying bee drops its bullet 32 px behind its facing side and 64 px
             // lower; a bee at (100, 200) facing left spawns it at (132, 264).
             pos.x = m_position.x + (m_direction == CharacterDirection.DIR_LEFT ? 32 : -32);   // opposite
@@ -163,7 +163,7 @@ public class KillerBee : FlyingEnemy
         {
             // A vertically flying bee fires 96 px ahead and 16 px up; at (100, 200) facing right
             // the bullet starts at (196, 184).
-            dir = m_direction == CharacterDirection.DIR_LEFT ? 0 : 1;   // back for BULLET_DIR_LEFT, front for BULLET_DIR_RIGHT
+            dir = m_direction == CharacterDirection.DIR_LEFT ? (int)Bullet.BulletDir.LEFT : (int)Bullet.BulletDir.RIGHT;   // back for BULLET_DIR_LEFT, front for BULLET_DIR_RIGHT
             pos.x = m_position.x + (m_direction == CharacterDirection.DIR_LEFT ? -96.0f : 96.0f);    // front
             pos.y = m_position.y - 16;    // top
         }

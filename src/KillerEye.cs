@@ -67,10 +67,10 @@ public class KillerEye : LookingGroundEnemy
 
         // Determine bullet's movement vector
         Vector2 giana = Game.GetGame().GetCurrentLevel().m_giana.GetPosition();
-        Vector2 vec = giana - shotPosition;
+        Vector2 direction = giana - shotPosition;
         // The vector is scaled to length 1, so only the direction is passed on: (30, -40) becomes
         // (0.6, -0.8).
-        vec /= Mathf.Sqrt(vec.x * vec.x + vec.y * vec.y);
+        direction /= Mathf.Sqrt(direction.x * direction.x + direction.y * direction.y);
 
         // Get object template from resources
         var prefab = (GameObject) Resources.Load("prefabs/killereyebullet", typeof(GameObject));
@@ -86,7 +86,7 @@ public class KillerEye : LookingGroundEnemy
         KillerEyeBullet eyeBullet = bullet.GetComponent<KillerEyeBullet>();
 
         // set up eye's bullet, use shotPosition vector for position
-        eyeBullet.Setup(vec, GetComponent<Character>());
+        eyeBullet.Setup(direction, GetComponent<Character>());
         levelObject.SetPosition((int)shotPosition.x, (int)shotPosition.y);
 
         m_level.AddBullet(eyeBullet);

@@ -29,8 +29,7 @@ public class KillerEyeBullet : Bullet
         {
             UnityEngine.Object.Destroy(base.gameObject);
         }
-        float num = 360F - this.m_angle;
-        base.transform.localRotation = Quaternion.AngleAxis(num, Vector3.forward);
+        base.transform.localRotation = Quaternion.AngleAxis(360F - this.m_angle, Vector3.forward);
     }
 
     public override bool CheckEnemyCollision(Enemy enemy)

@@ -49,37 +49,37 @@ public class KillerOwl : LookingGroundEnemy
 
     private void Shoot()
     {
-        GameObject original = (GameObject) UnityEngine.Resources.Load("prefabs/killerowlbullet", typeof(GameObject));
-        if (original == null)
+        GameObject prefab = (GameObject) UnityEngine.Resources.Load("prefabs/killerowlbullet", typeof(GameObject));
+        if (prefab == null)
         {
             return;
         }
-        Vector2 vector = default(Vector2);
-        vector.y = this.m_position.y - 128F;
+        Vector2 shotPosition = default(Vector2);
+        shotPosition.y = this.m_position.y - 128F;
         // The bullet appears 128 below the owl's y and 32 pixels to the side, on the side opposite
         // the way it faces.
-        vector.x = this.m_position.x + ((this.m_direction != Character.CharacterDirection.DIR_LEFT) ? -32F : 32F);
-        GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-        gameObject.name = "bullet";
+        shotPosition.x = this.m_position.x + ((this.m_direction != Character.CharacterDirection.DIR_LEFT) ? -32F : 32F);
+        GameObject bullet = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        bullet.name = "bullet";
         // The bullet is parented to the owl's parent rather than to the owl, so it does not follow
         // the owl's transform.
-        gameObject.transform.parent = base.transform.parent.transform;
-        LevelObject component = gameObject.GetComponent<LevelObject>();
-        KillerOwlBullet component2 = gameObject.GetComponent<KillerOwlBullet>();
-        component2.Setup((this.m_direction != Character.CharacterDirection.DIR_LEFT) ? 1 : 0, base.GetComponent<Character>());
-        component.SetPosition((int) vector.x, (int) vector.y);
-        this.m_level.AddBullet(component2);
+        bullet.transform.parent = base.transform.parent.transform;
+        LevelObject levelObject = bullet.GetComponent<LevelObject>();
+        KillerOwlBullet owlBullet = bullet.GetComponent<KillerOwlBullet>();
+        owlBullet.Setup((this.m_direction != Character.CharacterDirection.DIR_LEFT) ? (int)Bullet.BulletDir.RIGHT : (int)Bullet.BulletDir.LEFT, base.GetComponent<Character>());
+        levelObject.SetPosition((int) shotPosition.x, (int) shotPosition.y);
+        this.m_level.AddBullet(owlBullet);
     }
 
     private void UpdateShooting(int delta)
     {
         if (this.m_active && (this.m_state & Character.CharacterState.STATE_INACTIVE) != Character.CharacterState.STATE_INACTIVE)
         {
-            float num = Game.GetGame().GetCurrentLevel().m_giana.GetPosition().x - this.m_position.x;
-            // Only the space ahead is checked. num is the heroine's x minus the owl's x, so facing
-            // right needs 0 ≤ num < 600 and facing left needs -600 < num ≤ 0. Vertical distance is
-            // not tested.
-            if (((this.m_direction == Character.CharacterDirection.DIR_RIGHT && num >= 0F && num < this.m_shootingRange) || (this.m_direction == Character.CharacterDirection.DIR_LEFT && num <= 0F && num > -1F * this.m_shootingRange)) && Util.GetSystemTime() - this.m_shotTime > this.m_shootingDelay)
+            float gianaOffsetX = Game.GetGame().GetCurrentLevel().m_giana.GetPosition().x - this.m_position.x;
+            // Only the space ahead is checked. gianaOffsetX is the heroine's x minus the owl's x, so
+            // facing right needs 0 ≤ gianaOffsetX < 600 and facing left needs -600 < gianaOffsetX ≤ 0.
+            // Vertical distance is not tested.
+            if (((this.m_direction == Character.CharacterDirection.DIR_RIGHT && gianaOffsetX >= 0F && gianaOffsetX < this.m_shootingRange) || (this.m_direction == Character.CharacterDirection.DIR_LEFT && gianaOffsetX <= 0F && gianaOffsetX > -this.m_shootingRange)) && Util.GetSystemTime() - this.m_shotTime > this.m_shootingDelay)
             {
                 if (this.m_moveState == Character.CharacterMoveState.MOVE_TURN)
                 {

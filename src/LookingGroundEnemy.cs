@@ -13,7 +13,7 @@ public class LookingGroundEnemy : GroundEnemy
     protected override void Start()
     {
         base.Start();
-        this.m_waterCollisionId = 4;
+        this.m_waterCollisionId = CollisionHandler.COLLISION_FLAG_WATER_SPLASH;
         // Start requires an object tagged "Player" that has a Hero component.
         this.m_player = GameObject.FindWithTag("Player");
         this.m_hero = this.m_player.GetComponent<Hero>();

@@ -16,37 +16,37 @@ public class Piranha : Enemy
     protected override void Start()
     {
         base.Start();
-        GameObject gameObject = GameObject.Find("Global");
-        GfxManager component = gameObject.GetComponent<GfxManager>();
-        float num = component.m_pixelScale;
+        GameObject globalObject = GameObject.Find("Global");
+        GfxManager gfxManager = globalObject.GetComponent<GfxManager>();
+        float pixelScale = gfxManager.m_pixelScale;
         this.m_startPosition = this.m_position;
         // Adds 60 to the parsed height, which Parse has already multiplied by 4. For example,
         // jumpheight 50 gives a 260-pixel rise.
         this.m_jumpHeight += 60F;
         // jumpdelay is in seconds, so 1.5 becomes 1500 ms.
-        this.m_jumpDelay = (int) (this.m_tempDelay * 1000F);
+        this.m_jumpDelay = (int) (this.m_jumpDelaySeconds * 1000F);
         this.m_maxHorizontalVelocity = 0F;
-        this.m_piranhaState = 4;
+        this.m_piranhaState = PIRANHA_STATE_INVISIBLE;
         this.StartAnimation("up");
-        AnimSprite[] components = base.GetComponents<AnimSprite>();
+        AnimSprite[] animSprites = base.GetComponents<AnimSprite>();
         // A second AnimSprite must exist on the same object. It shows the drops, offset by 32
         // scaled pixels in negative y.
-        this.m_waterDrops = components[1];
-        this.m_waterDrops.SetOffset(new Vector3(0F, -1F * num * 32F, 0F));
+        this.m_waterDrops = animSprites[1];
+        this.m_waterDrops.SetOffset(new Vector3(0F, -pixelScale * 32F, 0F));
         this.m_waterDrops.PlayAnim("drops");
     }
 
     public override void Parse(XMLNode node)
     {
         base.Parse(node);
-        string text = ParseXmlProperty(node, "jumpheight");
-        string text2 = ParseXmlProperty(node, "jumpdelay");
+        string jumpHeight = ParseXmlProperty(node, "jumpheight");
+        string jumpDelay = ParseXmlProperty(node, "jumpdelay");
         // Commas become dots so that values written with either decimal separator parse under the
         // invariant culture.
-        text = text.Replace(",", ".");
-        text2 = text2.Replace(",", ".");
-        this.m_jumpHeight = Convert.ToSingle(text, CultureInfo.InvariantCulture);
-        this.m_tempDelay = Convert.ToSingle(text2, CultureInfo.InvariantCulture);
+        jumpHeight = jumpHeight.Replace(",", ".");
+        jumpDelay = jumpDelay.Replace(",", ".");
+        this.m_jumpHeight = Convert.ToSingle(jumpHeight, CultureInfo.InvariantCulture);
+        this.m_jumpDelaySeconds = Convert.ToSingle(jumpDelay, CultureInfo.InvariantCulture);
         this.m_jumpHeight *= 4F;
     }
 
@@ -59,15 +59,15 @@ public class Piranha : Enemy
         {
             switch (this.m_piranhaState)
             {
-                case 0:
+                case PIRANHA_STATE_UP:
                     // Rises at 300 pixels per second, since delta is in milliseconds.
-                    this.m_position.y -= this.m_verticalVelocity * (float) delta * 0.001F;
+                    this.m_position.y -= this.m_verticalVelocity * delta * 0.001F;
                     if (this.m_startPosition.y - this.m_position.y > this.m_jumpHeight)
                     {
                         // Clamped to the exact peak, so the overshoot from a long frame is not
                         // kept.
                         this.m_position.y = this.m_startPosition.y - this.m_jumpHeight;
-                        this.m_piranhaState = 1;
+                        this.m_piranhaState = PIRANHA_STATE_TURN;
                         if (Game.GetGame().GetCurrentLevel().IsSpriteOnScreen(base.gameObject))
                         {
                             AudioPlayer.PlaySound("piranha_snap");
@@ -76,16 +76,16 @@ public class Piranha : Enemy
                     }
                     break;
 
-                case 1:
-                case 3:
+                case PIRANHA_STATE_TURN:
+                case PIRANHA_STATE_SPLASH:
                     break;
 
-                case 2:
+                case PIRANHA_STATE_DOWN:
                     // Falls at twice the rising speed.
-                    this.m_position.y += 2F * this.m_verticalVelocity * (float) delta * 0.001F;
+                    this.m_position.y += 2F * this.m_verticalVelocity * delta * 0.001F;
                     if (this.m_startPosition.y - this.m_position.y < 0F)
                     {
-                        this.m_piranhaState = 3;
+                        this.m_piranhaState = PIRANHA_STATE_SPLASH;
                         this.StartAnimation("splash");
                         if (Game.GetGame().GetCurrentLevel().IsSpriteOnScreen(base.gameObject))
                         {
@@ -99,11 +99,11 @@ public class Piranha : Enemy
                     }
                     break;
 
-                case 4:
+                case PIRANHA_STATE_INVISIBLE:
                     if (Util.GetSystemTime() - this.m_timer > this.m_jumpDelay)
                     {
                         this.m_collide = true;
-                        this.m_piranhaState = 0;
+                        this.m_piranhaState = PIRANHA_STATE_UP;
                         this.StartAnimation("up");
                         if (Game.GetGame().GetCurrentLevel().IsSpriteOnScreen(base.gameObject))
                         {
@@ -124,7 +124,7 @@ public class Piranha : Enemy
         switch (this.m_piranhaState)
         {
             // While still rising, the up animation loops with a snap sound.
-            case 0:
+            case PIRANHA_STATE_UP:
                 if (Game.GetGame().GetCurrentLevel().IsSpriteOnScreen(base.gameObject))
                 {
                     AudioPlayer.PlaySound("piranha_snap");
@@ -132,14 +132,14 @@ public class Piranha : Enemy
                 this.StartAnimation("up");
                 break;
 
-            case 1:
-                this.m_piranhaState = 2;
+            case PIRANHA_STATE_TURN:
+                this.m_piranhaState = PIRANHA_STATE_DOWN;
                 this.m_waterDrops.Hide(true);
                 this.StartAnimation("down");
                 break;
 
-            case 3:
-                this.m_piranhaState = 4;
+            case PIRANHA_STATE_SPLASH:
+                this.m_piranhaState = PIRANHA_STATE_INVISIBLE;
                 this.StartAnimation("invisible");
                 break;
 
@@ -154,10 +154,10 @@ public class Piranha : Enemy
         {
             // Message 1 cuts a rise short and starts the turn at the current height. It is ignored
             // in every other state, and a soda collision sends it.
-            case 1:
-                if (this.m_piranhaState == 0)
+            case Character.CHAR_MSG_DEAD:
+                if (this.m_piranhaState == PIRANHA_STATE_UP)
                 {
-                    this.m_piranhaState = 1;
+                    this.m_piranhaState = PIRANHA_STATE_TURN;
                     this.StartAnimation("turn");
                 }
                 break;
@@ -168,7 +168,7 @@ public class Piranha : Enemy
 
     public override void OnSodaCollision(ref Vector2 pushVector)
     {
-        this.SendMessage(1, 0);
+        this.SendMessage(Character.CHAR_MSG_DEAD, 0);
     }
 
     private const int PIRANHA_STATE_UP = 0;
@@ -193,7 +193,7 @@ public class Piranha : Enemy
 
     private Vector2 m_startPosition;
 
-    private float m_tempDelay;
+    private float m_jumpDelaySeconds;
 
     private AnimSprite m_waterDrops;
 }
