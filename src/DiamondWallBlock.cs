@@ -51,10 +51,10 @@ public class DiamondWallBlock : LevelObject
 			return null;
 		}
 
-		GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefab);
-		obj.name = name;
+		GameObject blockObject = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		blockObject.name = name;
 
-		DiamondWallBlock block = obj.GetComponent<DiamondWallBlock>();
+		DiamondWallBlock block = blockObject.GetComponent<DiamondWallBlock>();
 		block.m_gridPos = gridPos;
 		block.m_hidden = hidden;
 		return block;

@@ -169,13 +169,13 @@ public class ExitElevator : LevelObject
                 {
                     // Compares her box span with the elevator's in collision-layer columns,
                     // clamped to 0..width-1. If the spans don't overlap, she has walked off.
-                    int fromX = (int)Mathf.Max(0, (int)Mathf.Floor(m_passenger.GetPosition().x) + m_passenger.GetCollisionBox().x);
-                    int toX = (int)Mathf.Min(Game.GetGame().GetCurrentLevel().GetCollisionLayer().GetWidth() - 1, fromX + m_passenger.GetCollisionBox().width);
+                    int passengerFromX = (int)Mathf.Max(0, (int)Mathf.Floor(m_passenger.GetPosition().x) + m_passenger.GetCollisionBox().x);
+                    int passengerToX = (int)Mathf.Min(Game.GetGame().GetCurrentLevel().GetCollisionLayer().GetWidth() - 1, passengerFromX + m_passenger.GetCollisionBox().width);
 
-                    int gfromX = (int)Mathf.Max(0, (int)Mathf.Floor(m_position.x) + m_collisionBox.x);
-                    int gtoX = (int)Mathf.Min(Game.GetGame().GetCurrentLevel().GetCollisionLayer().GetWidth() - 1, gfromX + m_collisionBox.width);
+                    int elevatorFromX = (int)Mathf.Max(0, (int)Mathf.Floor(m_position.x) + m_collisionBox.x);
+                    int elevatorToX = (int)Mathf.Min(Game.GetGame().GetCurrentLevel().GetCollisionLayer().GetWidth() - 1, elevatorFromX + m_collisionBox.width);
 
-                    if (toX < gfromX || fromX > gtoX)
+                    if (passengerToX < elevatorFromX || passengerFromX > elevatorToX)
                     {
                         m_passenger.SetOnElevator(false);
                     }

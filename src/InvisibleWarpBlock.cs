@@ -46,13 +46,13 @@ public class InvisibleWarpBlock : LevelObject
 			return null;
 		}
 		
-		GameObject pObj = (GameObject)UnityEngine.Object.Instantiate(warpblockPrefab);
-		pObj.name = name;
+		GameObject warpBlockObject = (GameObject)UnityEngine.Object.Instantiate(warpblockPrefab);
+		warpBlockObject.name = name;
 		
-		InvisibleWarpBlock pWarpBlock = pObj.GetComponent<InvisibleWarpBlock>();
-		pWarpBlock.m_blockPosition = pos;
-		pWarpBlock.m_activated = false;
+		InvisibleWarpBlock warpBlock = warpBlockObject.GetComponent<InvisibleWarpBlock>();
+		warpBlock.m_blockPosition = pos;
+		warpBlock.m_activated = false;
 		
-		return pWarpBlock;
+		return warpBlock;
 	}
 }

@@ -58,20 +58,20 @@ public class Rock : Character
         int gridX = (int)((this.m_position.x - 48F) / 32F);
         int gridY = (int)((this.m_position.y - 64F) / 32F);
         Rect boundingRect = new Rect(9F, 1F, 3F, 2F);
-        Game.GetGame().GetCurrentLevel().SetGridTileCollision(boundingRect, new Vector2((float) gridX, (float) gridY), true);
+        Game.GetGame().GetCurrentLevel().SetGridTileCollision(boundingRect, new Vector2(gridX, gridY), true);
     }
 
     public bool IsGianaInsideRock()
     {
         // Collision boxes are relative to each owner's position, so both are moved by that
         // position before the intersection test.
-        Rect collisionBox = this.m_giana.GetCollisionBox();
-        collisionBox.x = collisionBox.x + this.m_giana.GetPosition().x;
-        collisionBox.y = collisionBox.y + this.m_giana.GetPosition().y;
-        Rect collisionBox2 = this.GetCollisionBox();
-        collisionBox2.x = collisionBox2.x + this.GetPosition().x;
-        collisionBox2.y = collisionBox2.y + this.GetPosition().y;
-        return Util.RectsIntersect(collisionBox, collisionBox2);
+        Rect gianaBox = this.m_giana.GetCollisionBox();
+        gianaBox.x = gianaBox.x + this.m_giana.GetPosition().x;
+        gianaBox.y = gianaBox.y + this.m_giana.GetPosition().y;
+        Rect rockBox = this.GetCollisionBox();
+        rockBox.x = rockBox.x + this.GetPosition().x;
+        rockBox.y = rockBox.y + this.GetPosition().y;
+        return Util.RectsIntersect(gianaBox, rockBox);
     }
 
     public override void AnimationEnd()

@@ -37,12 +37,12 @@ public class VendingMachine : LevelObject
 			return;
 		}
 
-		GameObject obj = (GameObject)GameObject.Instantiate(prefab);
-		obj.name = "gadget";
+		GameObject gadgetObject = (GameObject)GameObject.Instantiate(prefab);
+		gadgetObject.name = "gadget";
 		// Init picks the animation set, so it must run before the gadget's Start.
-		Gadget gadget = obj.GetComponent<Gadget>();
+		Gadget gadget = gadgetObject.GetComponent<Gadget>();
 		gadget.Init(this);
-		obj.transform.parent = transform.parent;
+		gadgetObject.transform.parent = transform.parent;
 		gadget.SetPosition((int)m_position.x, (int)m_position.y - GADGET_HEIGHT);
 		m_gadgetOut = true;
 	}
