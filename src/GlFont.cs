@@ -31,8 +31,7 @@ public class GlFont : MonoBehaviour {
 	/// </summary>
 	public static GlFont Create(string name)
 	{
-		GameObject oGameObject = null;
-		oGameObject = GameObject.Find(name);
+		GameObject oGameObject = GameObject.Find(name);
 		
 		if(oGameObject != null)
 		{
@@ -121,10 +120,10 @@ public class GlFont : MonoBehaviour {
 			m_spacing = Convert.ToInt32(baseNode.GetValue("@spacing"));
 		}
 		
-		XMLNodeList cNode =  node.GetNodeList("GLFont>0>characters>0>char");
+		XMLNodeList charNodes =  node.GetNodeList("GLFont>0>characters>0>char");
 
 
-		foreach(XMLNode child in cNode)
+		foreach(XMLNode child in charNodes)
 		{
 			string code = child.GetValue("@code");
 			string x = child.GetValue("@x");
@@ -193,7 +192,7 @@ public class GlFont : MonoBehaviour {
 	/// </summary>
 	public int GetCharWidth(char character)
 	{
-		uint code = (uint)(int)character;
+		uint code = character;
 		
 		if(!m_characterMap.ContainsKey(code))
 		{

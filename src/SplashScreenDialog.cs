@@ -50,7 +50,7 @@ public class SplashScreenDialog : UIDialog
 
         // Once fading out, the timer stops; SplashFinished is called on every update after the
         // fade completes until the dialog is replaced.
-        if (FadeingOut())
+        if (FadingOut())
         {
             if (FadeFinished())
             {

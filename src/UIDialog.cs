@@ -62,8 +62,8 @@ public class UIDialog : MonoBehaviour
 		dialogFadeMaterial.mainTexture =  (Texture)Resources.Load("common_interface/fade", typeof(Texture));
 		
 		
-		int width = ((Texture)dialogFadeMaterial.mainTexture).width;
-		int height = ((Texture)dialogFadeMaterial.mainTexture).height;
+		int width = dialogFadeMaterial.mainTexture.width;
+		int height = dialogFadeMaterial.mainTexture.height;
 		
 		// Images start at z -1.5 and step by -0.001, so the 400th image reaches the fader's -1.9.
 		m_oFadeSprite = Sprite.Create("DialogFader", new Vector3(-1,1,-1.9f));
@@ -99,25 +99,22 @@ public class UIDialog : MonoBehaviour
 	
 		TextAsset oTxtAsset = Resources.Load(UserInterface.ResourcesPathPrefix() + dialogFile, typeof(TextAsset)) as TextAsset;
 		
-		XMLNode XMLRoot = XMLParser.Parse(oTxtAsset.text);
-		XMLNodeList oImages = XMLRoot.GetNodeList("objects>0>image");
+		XMLNode rootNode = XMLParser.Parse(oTxtAsset.text);
+		XMLNodeList oImages = rootNode.GetNodeList("objects>0>image");
 		if (oImages == null)
 		{
 			oImages = new XMLNodeList();
 		}
 		
-		int nObj = 0;
-		
 		float baseZ = -1.5f;
 		foreach(XMLNode image in oImages)
 		{
 			// OBJECT ID
-			string name = gameObject.name + "_" + image.GetValue("@name");
+			string objectName = gameObject.name + "_" + image.GetValue("@name");
 			
-            char[] ch = {'/'};
-            string[] path = m_filename.Split(ch);
+            string[] path = m_filename.Split('/');
 
-            string newFileName = string.Empty;
+            string folderPath = string.Empty;
 
 			// GET FILE NAME
 			string file = image.GetValue("@file");
@@ -135,8 +132,8 @@ public class UIDialog : MonoBehaviour
             // "menus/shop/main" this gives "menus/shop/" normally and "menus/" with "../".
             for (int i = 0; i < path.Length-(1+dialogDepth); i++)
             {
-                newFileName += path[i];
-                newFileName += "/";
+                folderPath += path[i];
+                folderPath += "/";
             }
 
 
@@ -147,23 +144,21 @@ public class UIDialog : MonoBehaviour
 			string visib = image.GetValue("@visible");
 			
 			// The "common_" path is loaded only when the first path yields no texture.
-			UIDisplayObject oJPG = UIDisplayObject.Create(name, x, y, baseZ, UserInterface.ResourcesPathPrefix() + newFileName + file, "common_" + newFileName + file);
+			UIDisplayObject oImage = UIDisplayObject.Create(objectName, x, y, baseZ, UserInterface.ResourcesPathPrefix() + folderPath + file, "common_" + folderPath + file);
 			
-			oJPG.transform.parent= m_oDisplayList.transform;
+			oImage.transform.parent= m_oDisplayList.transform;
 			
 			if (image.GetValue("@scale") != null)
 			{
 				float scale = Convert.ToSingle (image.GetValue ("@scale"), CultureInfo.InvariantCulture);
 				
-				oJPG.SetScale(scale);
+				oImage.SetScale(scale);
 			}
 			
 			if (visib == "false")
 			{
-				oJPG.SetUIVisible(false);
+				oImage.SetUIVisible(false);
 			}
-			
-			nObj++;
 			
 			
 			// Each later image gets a slightly smaller z, so overlapping images keep their file
@@ -173,14 +168,14 @@ public class UIDialog : MonoBehaviour
 		}
 		
 		
-		XMLNodeList oTextDisplays = XMLRoot.GetNodeList("objects>0>text-display");
+		XMLNodeList oTextDisplays = rootNode.GetNodeList("objects>0>text-display");
 		
 		if(oTextDisplays != null)
 		{
 			foreach (XMLNode textDisplay in oTextDisplays)
 			{
 				// OBJECT ID
-				string name = gameObject.name + "_" + textDisplay.GetValue("@name");
+				string objectName = gameObject.name + "_" + textDisplay.GetValue("@name");
 				
 				
 				int x = Convert.ToInt32(textDisplay.GetValue("@x"));
@@ -189,7 +184,7 @@ public class UIDialog : MonoBehaviour
 				int h = Convert.ToInt32(textDisplay.GetValue("@h"));
 				string textString = textDisplay.GetValue("@tid");
 	
-				UITextDisplay oText = UITextDisplay.Create(name, x, y, 0.0f, textString, w, h);		
+				UITextDisplay oText = UITextDisplay.Create(objectName, x, y, 0.0f, textString, w, h);		
 				oText.transform.parent = m_oDisplayList.transform;
 
 				
@@ -197,33 +192,33 @@ public class UIDialog : MonoBehaviour
 		}
 		
 			
-		XMLNodeList oColumns = XMLRoot.GetNodeList("objects>0>collumn");
+		XMLNodeList oColumns = rootNode.GetNodeList("objects>0>collumn");
 		if(oColumns != null)
 		{
-			foreach (XMLNode collumn in oColumns)
+			foreach (XMLNode column in oColumns)
 			{
-				string name = gameObject.name + "_" + collumn.GetValue("@name");
-				int x = Convert.ToInt32(collumn.GetValue("@x"));
-				int y = -Convert.ToInt32(collumn.GetValue("@y"));
-				int w = Convert.ToInt32(collumn.GetValue("@w"));
-				int h = Convert.ToInt32(collumn.GetValue("@h"));						
-				string fontString = collumn.GetValue("@font");
+				string objectName = gameObject.name + "_" + column.GetValue("@name");
+				int x = Convert.ToInt32(column.GetValue("@x"));
+				int y = -Convert.ToInt32(column.GetValue("@y"));
+				int w = Convert.ToInt32(column.GetValue("@w"));
+				int h = Convert.ToInt32(column.GetValue("@h"));						
+				string fontString = column.GetValue("@font");
 				GlFont oFont = GlFont.Create("ColumnFont");
 				oFont.Init(fontString);
 				oFont.transform.parent = m_oDisplayList.transform;
 				
-				UIScrollableColumn oColumn = UIScrollableColumn.Create(name, oFont, x, y, 0.0f, w, h);
+				UIScrollableColumn oColumn = UIScrollableColumn.Create(objectName, oFont, x, y, 0.0f, w, h);
 				oColumn.transform.parent = m_oDisplayList.transform;
 			}
 		}
 		
-		XMLNodeList oLabels = XMLRoot.GetNodeList("objects>0>label");
+		XMLNodeList oLabels = rootNode.GetNodeList("objects>0>label");
 		if (oLabels != null)
 		{
 			foreach (XMLNode label in oLabels)
 			{
-				string name = gameObject.name + "_" + label.GetValue("@name");
-				Debug.Log("LABEL: " + name);
+				string objectName = gameObject.name + "_" + label.GetValue("@name");
+				Debug.Log("LABEL: " + objectName);
 				int x = Convert.ToInt32(label.GetValue("@x"));
 				int y = Convert.ToInt32(label.GetValue("@y"));
 				string text = label.GetValue("@text");
@@ -241,7 +236,7 @@ public class UIDialog : MonoBehaviour
 				oFont.Init(fontString);
 				oFont.transform.parent = m_oDisplayList.transform;
 				
-				UILabel oLabel = UILabel.Create(name);
+				UILabel oLabel = UILabel.Create(objectName);
 				oLabel.Init(
 					this, 
 					oFont, 
@@ -288,7 +283,7 @@ public class UIDialog : MonoBehaviour
 			// Fade-in runs alpha from 1 to 0 over FADE_TIME ms, so at m_timer 350 alpha is 0.5.
 			// Alpha uses the timer before this frame's delta is added, so the first frame after
 			// FadeIn shows the start value.
-			m_alpha = 1-(float)m_timer/FADE_TIME;
+			m_alpha = 1-m_timer/FADE_TIME;
 			if (m_alpha < 0.0f)
 			{
 				m_alpha = 0.0f;
@@ -301,7 +296,7 @@ public class UIDialog : MonoBehaviour
 		
 		if (m_fadeOutStarted)
 		{			
-			m_alpha = (float)m_timer/FADE_TIME;
+			m_alpha = m_timer/FADE_TIME;
 			if (m_alpha > 1.0f)
 			{
 				m_alpha = 1.0f;
@@ -482,12 +477,12 @@ public class UIDialog : MonoBehaviour
 		m_alpha = 0.0f;
 	}
 	
-	public bool FadeingOut()
+	public bool FadingOut()
 	{
 		return m_fadeOutStarted;
 	}
 	
-	public bool FadeingIn()
+	public bool FadingIn()
 	{
 		return m_fadeInStarted;
 	}

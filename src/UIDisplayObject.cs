@@ -38,68 +38,68 @@ public class UIDisplayObject : MonoBehaviour
 	{
 		
 		GameObject oObj = new GameObject(name);
-		UIDisplayObject oJPG = (UIDisplayObject)(oObj.AddComponent(typeof(UIDisplayObject)));
+		UIDisplayObject oImage = (UIDisplayObject)(oObj.AddComponent(typeof(UIDisplayObject)));
 		
 		
 		GameObject oGlobal = GameObject.Find("Global");
-		GfxManager gfxm = oGlobal.GetComponent<GfxManager>();
+		GfxManager gfxManager = oGlobal.GetComponent<GfxManager>();
 		
 		
 		
-		oJPG.m_fPixelScale = gfxm.m_pixelScale;
+		oImage.m_fPixelScale = gfxManager.m_pixelScale;
 		
-		oJPG.m_nX = nX;
-		oJPG.m_nY = nY;
+		oImage.m_nX = nX;
+		oImage.m_nY = nY;
 		
 		
-		oJPG.m_material = new Material(Shader.Find("2D Art for iPhone"));
-		oJPG.m_material.mainTexture= (Texture)Resources.Load(fileString, typeof(Texture));
-		if (oJPG.m_material.mainTexture == null)
+		oImage.m_material = new Material(Shader.Find("2D Art for iPhone"));
+		oImage.m_material.mainTexture= (Texture)Resources.Load(fileString, typeof(Texture));
+		if (oImage.m_material.mainTexture == null)
 		{
 			
-			oJPG.m_material.mainTexture= (Texture)Resources.Load(altfilestring, typeof(Texture));
+			oImage.m_material.mainTexture= (Texture)Resources.Load(altfilestring, typeof(Texture));
 
 		}
 		
 		
-		int width = ((Texture)oJPG.m_material.mainTexture).width;
-		int height = ((Texture)oJPG.m_material.mainTexture).height;
+		int width = oImage.m_material.mainTexture.width;
+		int height = oImage.m_material.mainTexture.height;
 		
-		oJPG.m_nWidth = width;
-		oJPG.m_nHeight = height;
+		oImage.m_nWidth = width;
+		oImage.m_nHeight = height;
 		
 		
-		oJPG.m_oSprite = (Sprite)oObj.AddComponent(typeof(Sprite));
+		oImage.m_oSprite = (Sprite)oObj.AddComponent(typeof(Sprite));
 		
-		oJPG.m_fWidth = oJPG.m_nWidth * oJPG.m_fPixelScale;
+		oImage.m_fWidth = oImage.m_nWidth * oImage.m_fPixelScale;
 
         // fix for the last line (row 768) of ol_main
-        if (oJPG.m_nHeight == 768)
+        if (oImage.m_nHeight == 768)
         {
-            oJPG.m_fHeight = (oJPG.m_nHeight+1) * oJPG.m_fPixelScale;
+            oImage.m_fHeight = (oImage.m_nHeight+1) * oImage.m_fPixelScale;
         }
         else
         {
-            oJPG.m_fHeight = oJPG.m_nHeight * oJPG.m_fPixelScale;
+            oImage.m_fHeight = oImage.m_nHeight * oImage.m_fPixelScale;
         }
 		
-		oJPG.m_oSprite.Setup(oJPG.m_fWidth, oJPG.m_fHeight, new Vector2(0, height), new Vector2(width, height), oJPG.m_material);
+		oImage.m_oSprite.Setup(oImage.m_fWidth, oImage.m_fHeight, new Vector2(0, height), new Vector2(width, height), oImage.m_material);
 		
-		oJPG.m_oSprite.SetAnchor(SpriteRoot.ANCHOR_METHOD.MIDDLE_CENTER);
+		oImage.m_oSprite.SetAnchor(SpriteRoot.ANCHOR_METHOD.MIDDLE_CENTER);
 		
 		// An image wider than 1024 pixels shifts left by half the excess. Width 1280 moves x by
 		// 128, so it overhangs a 1024 span equally on both sides.
-		if (oJPG.m_nWidth > 1024)
+		if (oImage.m_nWidth > UserInterface.TARGET_SCREEN_WIDTH)
 	    {
-			int diff = (oJPG.m_nWidth-1024)/2;
+			int diff = (oImage.m_nWidth-UserInterface.TARGET_SCREEN_WIDTH)/2;
 			
 			nX -= diff;
 		}
 		
-		oJPG.m_fZPos = fZ;
-		oJPG.SetPosition(nX, nY);
-		oJPG.m_oSprite.autoResize = true;
-		return oJPG;
+		oImage.m_fZPos = fZ;
+		oImage.SetPosition(nX, nY);
+		oImage.m_oSprite.autoResize = true;
+		return oImage;
 	}
 	
 	

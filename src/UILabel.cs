@@ -65,10 +65,7 @@ public class UILabel : UIObject
 		
 		// The text reaches the font string only when m_maxWidth is not positive. Load passes -1
 		// when "max-width" is empty.
-		if (m_maxWidth > 0)
-		{
-		}
-		else
+		if (m_maxWidth <= 0)
 		{
 			m_oFontString.SetText(text);
 		}	        		

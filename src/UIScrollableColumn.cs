@@ -77,8 +77,8 @@ public class UIScrollableColumn : MonoBehaviour
 	
 	void Update()
 	{
-		int regionY = 0;
-		int regionY2 = regionY + m_nHeight;
+		int regionTop = 0;
+		int regionBottom = regionTop + m_nHeight;
 			
 		int stringHeight = m_font.GetHeight();
 		
@@ -91,7 +91,7 @@ public class UIScrollableColumn : MonoBehaviour
 			int posY = (int)pos.y;
 			
 			// Check if the element is inside the display area:		
-			if ((posY + stringHeight) > regionY && posY < regionY2)
+			if ((posY + stringHeight) > regionTop && posY < regionBottom)
 			{
 				// Draw the text at a self-adjusting position		
 					
@@ -137,12 +137,12 @@ public class UIScrollableColumn : MonoBehaviour
 		s.transform.parent = this.transform;
 		
 		m_items.Add(s);
-		int items = m_items.Count;
+		int itemCount = m_items.Count;
 		// Three items with font height 20 and spacing 1 give 60 + 2 = 62.
-		m_totalHeight = items * m_font.GetHeight();
-		if (items > 1)
+		m_totalHeight = itemCount * m_font.GetHeight();
+		if (itemCount > 1)
 		{
-			m_totalHeight += (items-1) * m_spacing;
+			m_totalHeight += (itemCount-1) * m_spacing;
 		}
 		
 		m_scrollEnabled = m_totalHeight > m_nHeight;
@@ -189,7 +189,7 @@ public class UIScrollableColumn : MonoBehaviour
 	{
 		// Adds m_nY to move the tap into column-local y. Each band includes the spacing below its
 		// line, hidden lines still match, and -1 means no band holds the tap.
-		tapY -= -m_nY;
+		tapY += m_nY;
 		
 		
 		Debug.Log("Tapooffset: " + tapY);

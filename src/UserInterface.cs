@@ -113,7 +113,7 @@ public class UserInterface : MonoBehaviour
 	public void IncomingTouchEvent(TouchEvent touchEvent, Vector2 position, Vector2 lastPosition)
 	{
 		int nPixelScreenWidth = GetPixelScreenWidth();
-		float fScaleFactor = (float)nPixelScreenWidth / (float)TARGET_SCREEN_WIDTH;
+		float fScaleFactor = (float)nPixelScreenWidth / TARGET_SCREEN_WIDTH;
 
 		int offset = (nPixelScreenWidth - TARGET_SCREEN_WIDTH) / 2;
 		position.x = position.x * fScaleFactor - offset;
@@ -425,9 +425,9 @@ public class UserInterface : MonoBehaviour
 		}
 		
 		m_fadeTimer += 16;
-		if((float)m_fadeTimer / (float)m_fadeDuration < 1.0f)
+		if((float)m_fadeTimer / m_fadeDuration < 1.0f)
 		{
-			m_fadeDiff = (float)m_fadeTimer /(float)m_fadeDuration;
+			m_fadeDiff = (float)m_fadeTimer /m_fadeDuration;
 		}
 		else
 		{
@@ -535,7 +535,7 @@ public class UserInterface : MonoBehaviour
 	public static int GetScaledXPos(int nX)
 	{
 		int nPixelScreenWidth = GetPixelScreenWidth();
-		float fScaleFactor = (float)nPixelScreenWidth / (float)TARGET_SCREEN_WIDTH;
+		float fScaleFactor = (float)nPixelScreenWidth / TARGET_SCREEN_WIDTH;
 		int offset = (nPixelScreenWidth - TARGET_SCREEN_WIDTH) / 2;
 		return (int)(-offset + nX * fScaleFactor);
 	}
@@ -586,9 +586,7 @@ public class UserInterface : MonoBehaviour
 	/// </summary>
 	private bool HasVolumeFadeOut()
 	{
-		bool result = (m_nextScreenId == eScreens.SCREEN_LOADING || m_nextScreenId == eScreens.SCREEN_NONE || m_nextScreenId == eScreens.SCREEN_NO_INTERFACE);
-
-		return result;
+		return (m_nextScreenId == eScreens.SCREEN_LOADING || m_nextScreenId == eScreens.SCREEN_NONE || m_nextScreenId == eScreens.SCREEN_NO_INTERFACE);
 	}
 
 	public float GetMasterVolume()
