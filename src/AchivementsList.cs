@@ -144,11 +144,11 @@ public class AchivementsList : UIObject
 
         
 
-            GlFontString text = GlFontString.Create();
-            text.Init(m_oFont);
-            text.SetText(oStatus.name);
-            text.transform.parent = transform;
-            oStatus.m_oText = text;
+            GlFontString oText = GlFontString.Create();
+            oText.Init(m_oFont);
+            oText.SetText(oStatus.name);
+            oText.transform.parent = transform;
+            oStatus.m_oText = oText;
             
             m_achivements.Add(oStatus);
 
@@ -174,7 +174,7 @@ public class AchivementsList : UIObject
             // Rows whose name lies above the top of the touch area or below 768 are hidden, not
             // moved.
             if (namePos.y >= -m_nTouchY &&
-                namePos.y <= 768.0f)
+                namePos.y <= UserInterface.TARGET_SCREEN_HEIGHT)
             {
 
                 // Locked rows keep their name but hide the coin; the coin is repositioned only

@@ -925,7 +925,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                                     m_game.GetGameProgress().UpdateBlueDiamondCount(1);
                                     m_hudLayer.UpdateBlueDiamonds();
-                                    m_hudLayer.UpdateLifes();
+                                    m_hudLayer.UpdateLives();
 
                                     m_game.GetGameProgress().UpdateScore(50);
                                     m_hudLayer.UpdateScore();
@@ -968,7 +968,7 @@ public class GianaLevel : TiledLevel, DPadListener
                             StartFlareEffect("flare", new Vector2(blocks[i].x * TILE_SIZE - 16 , blocks[i].y * TILE_SIZE - 16));
                             m_game.GetGameProgress().UpdateBlueDiamondCount(10);
                             m_hudLayer.UpdateBlueDiamonds();
-                            m_hudLayer.UpdateLifes();
+                            m_hudLayer.UpdateLives();
                             m_game.GetGameProgress().UpdateScore(500);
                             m_hudLayer.UpdateScore();
 						}
@@ -1009,7 +1009,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                                     m_game.GetGameProgress().UpdateBlueDiamondCount(1);
                                     m_hudLayer.UpdateBlueDiamonds();
-                                    m_hudLayer.UpdateLifes();
+                                    m_hudLayer.UpdateLives();
                                     m_game.GetGameProgress().UpdateScore(50);
                                     m_game.GetGameProgress().GetAchievementsManager().IncreaseDestroyedBlocksCount();
                                     m_hudLayer.UpdateScore();
@@ -1036,7 +1036,7 @@ public class GianaLevel : TiledLevel, DPadListener
                                         StartBlockEffectAnim("blockeffect", "itemblock_diamond_big", new Vector2(blocks[i].x * TILE_SIZE, blocks[i].y * TILE_SIZE));
                                         m_game.GetGameProgress().UpdateBlueDiamondCount(10);
                                         m_hudLayer.UpdateBlueDiamonds();
-                                        m_hudLayer.UpdateLifes();
+                                        m_hudLayer.UpdateLives();
                                         m_game.GetGameProgress().UpdateScore(500);
                                         m_hudLayer.UpdateScore();
 						            }
@@ -1118,7 +1118,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
                                     m_game.GetGameProgress().UpdateBlueDiamondCount(1);
                                     m_hudLayer.UpdateBlueDiamonds();
-                                    m_hudLayer.UpdateLifes();
+                                    m_hudLayer.UpdateLives();
                                     m_game.GetGameProgress().UpdateScore(50);
                                     m_game.GetGameProgress().GetAchievementsManager().IncreaseDestroyedBlocksCount();
                                     m_hudLayer.UpdateScore();

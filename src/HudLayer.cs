@@ -11,7 +11,7 @@ public class HudLayer : MonoBehaviour
 		TIME_STRING = 0,
 		BLUE_DIAMONDS_STRING,
 		RED_DIAMONDS_STRING,
-		LIFES_STRING,
+		LIVES_STRING,
 		SCORE_STRING,
 		MAX_ELEMENTS
 	}
@@ -55,59 +55,59 @@ public class HudLayer : MonoBehaviour
 		m_font.transform.parent = gameObject.transform;
 		
 		int yPos = 2;
-		m_strings[0] = GlFontString.Create();
-		m_strings[0].Init(m_font);
-		m_strings[0].transform.parent = gameObject.transform;
+		m_strings[(int)HudStringIndex.TIME_STRING] = GlFontString.Create();
+		m_strings[(int)HudStringIndex.TIME_STRING].Init(m_font);
+		m_strings[(int)HudStringIndex.TIME_STRING].transform.parent = gameObject.transform;
 		// Design coordinates are multiplied by the visual scale modifiers. Here x 60 is scaled by
 		// VISUAL_SCALE_MODIFIER_X.
-		m_strings[0].SetPosition(new Vector2(60.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
+		m_strings[(int)HudStringIndex.TIME_STRING].SetPosition(new Vector2(60.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
 
-		m_strings[1] = GlFontString.Create();
-		m_strings[1].Init(m_font);
-		m_strings[1].transform.parent = gameObject.transform;
-		m_strings[1].SetPosition(new Vector2(125.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
+		m_strings[(int)HudStringIndex.BLUE_DIAMONDS_STRING] = GlFontString.Create();
+		m_strings[(int)HudStringIndex.BLUE_DIAMONDS_STRING].Init(m_font);
+		m_strings[(int)HudStringIndex.BLUE_DIAMONDS_STRING].transform.parent = gameObject.transform;
+		m_strings[(int)HudStringIndex.BLUE_DIAMONDS_STRING].SetPosition(new Vector2(125.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
 
-		m_strings[2] = GlFontString.Create();
-		m_strings[2].Init(m_font);
-		m_strings[2].transform.parent = gameObject.transform;
-		m_strings[2].SetPosition(new Vector2(210.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
+		m_strings[(int)HudStringIndex.RED_DIAMONDS_STRING] = GlFontString.Create();
+		m_strings[(int)HudStringIndex.RED_DIAMONDS_STRING].Init(m_font);
+		m_strings[(int)HudStringIndex.RED_DIAMONDS_STRING].transform.parent = gameObject.transform;
+		m_strings[(int)HudStringIndex.RED_DIAMONDS_STRING].SetPosition(new Vector2(210.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
 
-		m_strings[3] = GlFontString.Create();
-		m_strings[3].Init(m_font);
-		m_strings[3].SetText("");
-		m_strings[3].transform.parent = gameObject.transform;
-		m_strings[3].SetPosition(new Vector2(320.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
+		m_strings[(int)HudStringIndex.LIVES_STRING] = GlFontString.Create();
+		m_strings[(int)HudStringIndex.LIVES_STRING].Init(m_font);
+		m_strings[(int)HudStringIndex.LIVES_STRING].SetText("");
+		m_strings[(int)HudStringIndex.LIVES_STRING].transform.parent = gameObject.transform;
+		m_strings[(int)HudStringIndex.LIVES_STRING].SetPosition(new Vector2(320.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
 
-		m_strings[4] = GlFontString.Create();
-		m_strings[4].Init(m_font);
-		m_strings[4].transform.parent = gameObject.transform;
-		m_strings[4].SetPosition(new Vector2(400.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
+		m_strings[(int)HudStringIndex.SCORE_STRING] = GlFontString.Create();
+		m_strings[(int)HudStringIndex.SCORE_STRING].Init(m_font);
+		m_strings[(int)HudStringIndex.SCORE_STRING].transform.parent = gameObject.transform;
+		m_strings[(int)HudStringIndex.SCORE_STRING].SetPosition(new Vector2(400.0f*GfxManager.VISUAL_SCALE_MODIFIER_X,(yPos)*GfxManager.VISUAL_SCALE_MODIFIER_Y),GfxManager.ZPOS_HUD);
 
-		m_icons[0] = UIDisplayObject.Create("hud_time_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
-		m_icons[0].SetUVCoords(new Rect(0,30,30,30));
+		m_icons[(int)HudStringIndex.TIME_STRING] = UIDisplayObject.Create("hud_time_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
+		m_icons[(int)HudStringIndex.TIME_STRING].SetUVCoords(new Rect(0,30,30,30));
 		// A negative y places the icon downward from the anchor.
-		m_icons[0].SetPosition((int)(40 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(5*GfxManager.VISUAL_SCALE_MODIFIER_Y));
-		m_icons[0].transform.parent = gameObject.transform;
+		m_icons[(int)HudStringIndex.TIME_STRING].SetPosition((int)(40 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(5*GfxManager.VISUAL_SCALE_MODIFIER_Y));
+		m_icons[(int)HudStringIndex.TIME_STRING].transform.parent = gameObject.transform;
 
-		m_icons[1] = UIDisplayObject.Create("hud_diamonds_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
-		m_icons[1].SetUVCoords(new Rect(30,28,28,28));
-		m_icons[1].SetPosition((int)(106 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(6*GfxManager.VISUAL_SCALE_MODIFIER_Y));
-		m_icons[1].transform.parent = gameObject.transform;
+		m_icons[(int)HudStringIndex.BLUE_DIAMONDS_STRING] = UIDisplayObject.Create("hud_diamonds_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
+		m_icons[(int)HudStringIndex.BLUE_DIAMONDS_STRING].SetUVCoords(new Rect(30,28,28,28));
+		m_icons[(int)HudStringIndex.BLUE_DIAMONDS_STRING].SetPosition((int)(106 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(6*GfxManager.VISUAL_SCALE_MODIFIER_Y));
+		m_icons[(int)HudStringIndex.BLUE_DIAMONDS_STRING].transform.parent = gameObject.transform;
 
-		m_icons[2] = UIDisplayObject.Create("hud_red_diamonds_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
-		m_icons[2].SetUVCoords(new Rect(58,28,28,28));
-		m_icons[2].SetPosition((int)(191 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(6*GfxManager.VISUAL_SCALE_MODIFIER_Y));
-		m_icons[2].transform.parent = gameObject.transform;
+		m_icons[(int)HudStringIndex.RED_DIAMONDS_STRING] = UIDisplayObject.Create("hud_red_diamonds_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
+		m_icons[(int)HudStringIndex.RED_DIAMONDS_STRING].SetUVCoords(new Rect(58,28,28,28));
+		m_icons[(int)HudStringIndex.RED_DIAMONDS_STRING].SetPosition((int)(191 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(6*GfxManager.VISUAL_SCALE_MODIFIER_Y));
+		m_icons[(int)HudStringIndex.RED_DIAMONDS_STRING].transform.parent = gameObject.transform;
 
-		m_icons[3] = UIDisplayObject.Create("hud_lives_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
-		m_icons[3].SetUVCoords(new Rect(86,48,40,48));
-		m_icons[3].SetPosition((int)(294 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(0*GfxManager.VISUAL_SCALE_MODIFIER_Y));
-		m_icons[3].transform.parent = gameObject.transform;
+		m_icons[(int)HudStringIndex.LIVES_STRING] = UIDisplayObject.Create("hud_lives_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
+		m_icons[(int)HudStringIndex.LIVES_STRING].SetUVCoords(new Rect(86,48,40,48));
+		m_icons[(int)HudStringIndex.LIVES_STRING].SetPosition((int)(294 * GfxManager.VISUAL_SCALE_MODIFIER_X), -(int)(0*GfxManager.VISUAL_SCALE_MODIFIER_Y));
+		m_icons[(int)HudStringIndex.LIVES_STRING].transform.parent = gameObject.transform;
 
-		m_icons[4] = UIDisplayObject.Create("hud_score_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
-		m_icons[4].SetUVCoords(new Rect(126,24,44,24));
-		m_icons[4].SetPosition((int)(376 * GfxManager.VISUAL_SCALE_MODIFIER_X),-(int)(7*GfxManager.VISUAL_SCALE_MODIFIER_Y));
-		m_icons[4].transform.parent = gameObject.transform;
+		m_icons[(int)HudStringIndex.SCORE_STRING] = UIDisplayObject.Create("hud_score_icon",0,0,GfxManager.ZPOS_HUD,"hud/hud",""); 
+		m_icons[(int)HudStringIndex.SCORE_STRING].SetUVCoords(new Rect(126,24,44,24));
+		m_icons[(int)HudStringIndex.SCORE_STRING].SetPosition((int)(376 * GfxManager.VISUAL_SCALE_MODIFIER_X),-(int)(7*GfxManager.VISUAL_SCALE_MODIFIER_Y));
+		m_icons[(int)HudStringIndex.SCORE_STRING].transform.parent = gameObject.transform;
 	
 		m_oFireSprite = UIDisplayObject.Create("DPadFire",0,0,GfxManager.ZPOS_HUD,"dpad/button_b",""); 
 		m_oFireSprite.SetUIVisible(false);
@@ -115,23 +115,23 @@ public class HudLayer : MonoBehaviour
 		// Fire and soda share the scaled x from 768, and gum uses 896. Their y values, 576 and 48,
 		// are not multiplied by VISUAL_SCALE_MODIFIER_Y as the icons are. All buttons stay hidden
 		// until their Set...Visible call.
-		int xPos = 768;
-		int yPos1 = 576;
-		int xScaledPos = UserInterface.GetScaledXPos(xPos);
-		m_oFireSprite.SetPosition(xScaledPos, -yPos1);
+		int fireSodaXPos = 768;
+		int fireYPos = 576;
+		int fireSodaX = UserInterface.GetScaledXPos(fireSodaXPos);
+		m_oFireSprite.SetPosition(fireSodaX, -fireYPos);
 		
-		int xPos2 = 896;
-		int xScaledPos2 = UserInterface.GetScaledXPos(xPos2);
+		int gumXPos = 896;
+		int gumX = UserInterface.GetScaledXPos(gumXPos);
 
 		m_oGumSprite = UIDisplayObject.Create("DPadGum",0,0,GfxManager.ZPOS_HUD,"dpad/button_gum",""); 
 		m_oGumSprite.SetUIVisible(false);
 		m_oGumSprite.transform.parent = gameObject.transform;
-		m_oGumSprite.SetPosition(xScaledPos2, -48);  
+		m_oGumSprite.SetPosition(gumX, -48);  
 
 		m_oSodaSprite = UIDisplayObject.Create("DPadSoda",0,0,GfxManager.ZPOS_HUD,"dpad/button_soda",""); 
 		m_oSodaSprite.SetUIVisible(false);
 		m_oSodaSprite.transform.parent = gameObject.transform;
-		m_oSodaSprite.SetPosition(xScaledPos, -48);
+		m_oSodaSprite.SetPosition(fireSodaX, -48);
 
 		m_oPauseSprite = UIDisplayObject.Create("DPadPause",0,0,GfxManager.ZPOS_HUD,"dpad/button_pause",""); 
 		m_oPauseSprite.SetUIVisible(false);
@@ -171,7 +171,7 @@ public class HudLayer : MonoBehaviour
 		UpdateBlueDiamonds();
 		UpdateRedDiamonds();
 		UpdateScore();
-		UpdateLifes();
+		UpdateLives();
 	}
 	
 	public void UpdateTime()
@@ -201,9 +201,9 @@ public class HudLayer : MonoBehaviour
 		m_strings[(int)HudStringIndex.BLUE_DIAMONDS_STRING].SetText(System.Convert.ToString(Game.GetGame().GetGameProgress().GetBlueDiamondsCount()));
 	}
 	
-	public void UpdateLifes()
+	public void UpdateLives()
 	{
-		m_strings[(int)HudStringIndex.LIFES_STRING].SetText("x " + System.Convert.ToString(Game.GetGame().GetGameProgress().GetLives()));
+		m_strings[(int)HudStringIndex.LIVES_STRING].SetText("x " + System.Convert.ToString(Game.GetGame().GetGameProgress().GetLives()));
 	}
 		
 	

@@ -47,37 +47,37 @@ public class ProfileDialog : UIDialog
         UIButton achievements = CreateButton((int)(eButtons.BUTTON_ACHIVEMENTS), "achievements_off", "achievements_on");
         achievements.SetSound("bubble_burst_soft");
 
-        UIButton oiOpenFientButton = CreateButton((int)(eButtons.BUTTON_OPEN_FEINT), "online", "online_active");
-        oiOpenFientButton.SetSound("bubble_burst_soft");
+        UIButton oOpenFeintButton = CreateButton((int)(eButtons.BUTTON_OPEN_FEINT), "online", "online_active");
+        oOpenFeintButton.SetSound("bubble_burst_soft");
 
-        UILabel name = (UILabel)(GetObject("profile_name").GetComponent("UILabel"));
-        UILabel score = (UILabel)(GetObject("score").GetComponent("UILabel"));
-        UILabel achievs = (UILabel)(GetObject("achievements").GetComponent("UILabel"));
+        UILabel nameLabel = (UILabel)(GetObject("profile_name").GetComponent("UILabel"));
+        UILabel scoreLabel = (UILabel)(GetObject("score").GetComponent("UILabel"));
+        UILabel achievementsLabel = (UILabel)(GetObject("achievements").GetComponent("UILabel"));
         
         
         
         string text;
         text = Game.GetGame().GetCurrentProfile().GetName();
-        name.SetText(text);
+        nameLabel.SetText(text);
 
         text = Game.GetGame().GetCurrentProfile().GetGameProgress().GetScore().ToString();
-        score.SetText(text);
+        scoreLabel.SetText(text);
 
         text = Game.GetGame().GetCurrentProfile().GetUnlockedAchievementsNumber().ToString();
-        achievs.SetText(text);
+        achievementsLabel.SetText(text);
 
         // The name label and its backing are hidden in both branches; only the OpenFeit image
         // depends on the setting.
         if (Game.GetGame().GetCurrentProfile().OpenFientEnabled())
         {
-            name.SetVisible(false);
+            nameLabel.SetVisible(false);
             GetDisplayObject("name").SetUIVisible(false);
 
             GetDisplayObject("OpenFeit").SetUIVisible(true);
         }
         else
         {
-            name.SetVisible(false);
+            nameLabel.SetVisible(false);
             GetDisplayObject("name").SetUIVisible(false);
 
             GetDisplayObject("OpenFeit").SetUIVisible(false);
@@ -86,16 +86,14 @@ public class ProfileDialog : UIDialog
         // Without online enabled, the dashboard button is hidden.
         if (!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
         {
-            oiOpenFientButton.Hide();
+            oOpenFeintButton.Hide();
         }
 
     }
 	
 	public override void OnTouchRelease(int sender)
 	{
-		eButtons eButton = (eButtons)sender;
-		
-		switch (eButton)
+		switch ((eButtons)sender)
 		{
 			case eButtons.BUTTON_BACK:
                 m_parentScreen.Back();

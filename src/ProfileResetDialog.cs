@@ -40,9 +40,7 @@ public class ProfileResetDialog : UIDialog
 	
 	public override void OnTouchRelease(int sender)
 	{
-		eButtons eButton = (eButtons)sender;
-		
-		switch (eButton)
+		switch ((eButtons)sender)
 		{
 			case eButtons.BUTTON_YES:
 				// The reset runs before the switch, so the profile dialog built after the fade

@@ -41,9 +41,7 @@ public class SoundDialog : UIDialog
 	
 	public override void OnTouchRelease(int sender)
 	{
-		eButtons eButton = (eButtons)sender;
-		
-		switch (eButton)
+		switch ((eButtons)sender)
 		{
 			case eButtons.BUTTON_ON:
                 // The profile stores the choice and the audio player applies it now, so both
