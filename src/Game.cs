@@ -149,8 +149,7 @@ public class Game : MonoBehaviour, InputListener
 
 		m_lastTickTime = Util.GetSystemTime();
 
-		Profile profile = new Profile();
-		m_profiles[0] = profile;
+		m_profiles[0] = new Profile();
 
 		// Only slot 0 exists. It must be selected before the checks below use m_currentProfile.
 		SelectProfile(0);
@@ -159,7 +158,7 @@ public class Game : MonoBehaviour, InputListener
 		
 		// A profile counts as existing only if the PlayerPrefs key "Init" is present. On a first
 		// start, a fresh empty profile is written with the system language.
-		if(ProfileExitsts() == false)
+		if(ProfileExists() == false)
 		{
 			m_firstStart = true;
 
@@ -173,7 +172,7 @@ public class Game : MonoBehaviour, InputListener
 			LoadProfile();
 		}
 		
-		if(GetCurrentProfile().OpenFientEnabled())
+		if(GetCurrentProfile().OpenFeintEnabled())
 		{
 			EnableOpenFeint();
 		}
@@ -1188,7 +1187,7 @@ public class Game : MonoBehaviour, InputListener
 		return GetCurrentProfile().GetGameProgress();
 	}
 	
-	private bool ProfileExitsts()
+	private bool ProfileExists()
 	{
 		if(PlayerPrefs.HasKey("Init") == true)
 		{
@@ -1203,8 +1202,7 @@ public class Game : MonoBehaviour, InputListener
 	public void SaveProfileData()
 	{
 		// Always writes slot 0, the only profile that is created.
-		Profile currentProfile = m_profiles[0];
-		currentProfile.Write();
+		m_profiles[0].Write();
 	}
 	
 	private void LoadProfile()
@@ -1367,11 +1365,11 @@ public class Game : MonoBehaviour, InputListener
 	public void SetKeyVisible(int key, bool val)
 	{
 		// Only keys 5 and 4 are tracked. Other keys are ignored and always read as not visible.
-		if(key == 5)
+		if(key == (int)DPadKey.KEY_SODA)
 		{
 			m_SodaGadgetKey = val;
 		}
-		else if(key == 4)
+		else if(key == (int)DPadKey.KEY_BUBBLE)
 		{
 			m_BubbleGadgetKey = val;
 		}
@@ -1379,11 +1377,11 @@ public class Game : MonoBehaviour, InputListener
 	
 	public bool IsKeyVisible(int key)
 	{
-		if(key == 5)
+		if(key == (int)DPadKey.KEY_SODA)
 		{
 			return m_SodaGadgetKey;
 		}
-		else if(key == 4)
+		else if(key == (int)DPadKey.KEY_BUBBLE)
 		{
 			return m_BubbleGadgetKey;
 		}

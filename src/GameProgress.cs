@@ -144,9 +144,9 @@ public class GameProgress
 		{		
 			m_levelProgress[levelId] = newStatus;
           
-            int currentWold = GetLevelGroupFromId(levelId);
+            int currentWorld = GetLevelGroupFromId(levelId);
 			
-			if(currentWold == 8)
+			if(currentWorld == 8)
 			{
 				// World 8 unlocks 8-10 by completing or perfecting 8-9. This requires "8-10" to be
 				// in the table, because it is read by indexer.
@@ -169,7 +169,7 @@ public class GameProgress
 	                // succeeds.
 	                for (int i = 1; i < 10; i++)
 	                {
-	                    subLevelId = currentWold + "-" + i;
+	                    subLevelId = currentWorld + "-" + i;
 	                    if (CheckLevelStatus(subLevelId) != GameProgress.LevelStatus.LEVEL_PERFECT)
 	                    {
 	                        mondoPerfect = false;
@@ -179,7 +179,7 @@ public class GameProgress
 				
 	                if (mondoPerfect)
 	                {
-	                    subLevelId = currentWold + "-10";
+	                    subLevelId = currentWorld + "-10";
 	                    if (m_levelProgress.ContainsKey(subLevelId))
 	                    {
 							// The check on levelId keeps a perfect result for X-10 from being
@@ -626,8 +626,7 @@ public class GameProgress
 		m_achievementsManager.Read();
 		
 		// Read level progress.
-		string str = PlayerPrefs.GetString("LevelProgress");
-		string[] progress = str.Split(',');
+		string[] progress = PlayerPrefs.GetString("LevelProgress").Split(',');
 
 		m_levelProgress.Clear();
 		// A non-numeric status makes Convert.ToInt32 throw a FormatException.
@@ -655,12 +654,12 @@ public class GameProgress
 			m_respawnEntryId = PlayerPrefs.GetInt("RespawnEntryId");
 			
 			// Read activated checkpoints.
-			string acp = PlayerPrefs.GetString("ActivatedCheckpoints");
+			string activatedCheckpointsSerialized = PlayerPrefs.GetString("ActivatedCheckpoints");
 			m_activatedCheckpoints.Clear();
-			if (acp != string.Empty)
+			if (activatedCheckpointsSerialized != string.Empty)
 			{
-				Debug.Log("X"+acp+"X");
-				string[] activatedCheckpoints = acp.Split(',');
+				Debug.Log("X"+activatedCheckpointsSerialized+"X");
+				string[] activatedCheckpoints = activatedCheckpointsSerialized.Split(',');
 				for (int i = 0; i < activatedCheckpoints.Length; ++i)
 				{
 					
@@ -674,11 +673,11 @@ public class GameProgress
 			}
 			
 			// Read red diamonds.
-			string rd = PlayerPrefs.GetString("PersistedRedDiamonds");
+			string persistedRedDiamondsSerialized = PlayerPrefs.GetString("PersistedRedDiamonds");
 			m_persistedRedDiamonds.Clear();
-			if (rd != string.Empty)
+			if (persistedRedDiamondsSerialized != string.Empty)
 			{
-				string[] persistedRedDiamonds = rd.Split(',');
+				string[] persistedRedDiamonds = persistedRedDiamondsSerialized.Split(',');
 				for (int i = 0; i < persistedRedDiamonds.Length/4; ++i)
 				{
 					m_persistedRedDiamonds.Add(	new Rect(	System.Convert.ToInt32(persistedRedDiamonds[i*4]),
@@ -692,7 +691,7 @@ public class GameProgress
 	
 	public int GetLevelGroupFromId(string levelId)
 	{
-		string[] co = levelId.Split('-');
-		return System.Convert.ToInt32( co [ 0 ] );
+		string[] parts = levelId.Split('-');
+		return System.Convert.ToInt32( parts [ 0 ] );
 	}
 }

@@ -1302,16 +1302,16 @@ public class Giana : Hero
 		
 		if (source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE)
 		{
-			Game.GetGame().SetKeyVisible(4, true);
+			Game.GetGame().SetKeyVisible((int)DPadKey.KEY_BUBBLE, true);
 			m_bubbleMachineListener = source;
 		}
 		else
 		{
-			Game.GetGame().SetKeyVisible(5, true);
+			Game.GetGame().SetKeyVisible((int)DPadKey.KEY_SODA, true);
 			m_sodaMachineListener = source;
 		}
 		
-		Game.GetGame().SetKeyVisible((source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE) ? 4 : 5, true);
+		Game.GetGame().SetKeyVisible((source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE) ? (int)DPadKey.KEY_BUBBLE : (int)DPadKey.KEY_SODA, true);
 	}
 
 
@@ -1350,7 +1350,7 @@ public class Giana : Hero
             SetMoveState(CharacterMoveState.MOVE_NONE);
 			
 			m_inventory[1] = false;
-			Game.GetGame().SetKeyVisible(4, false);
+			Game.GetGame().SetKeyVisible((int)DPadKey.KEY_BUBBLE, false);
 			
 			m_bubbleMachineListener.GadgetUsed();
         }
@@ -1372,7 +1372,7 @@ public class Giana : Hero
             m_blocked = false;
 			
 			m_inventory[0] = false;
-			Game.GetGame().SetKeyVisible(5, false);
+			Game.GetGame().SetKeyVisible((int)DPadKey.KEY_SODA, false);
 			
 			m_sodaMachineListener.GadgetUsed();
         }

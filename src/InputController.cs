@@ -18,10 +18,10 @@ public class InputController : MonoBehaviour
 		// Every platform but Android treats the left mouse button as finger 0.
 		if (Application.platform != RuntimePlatform.Android)
 		{
-			m_currentPosition[0].x = (int)((Input.mousePosition.x / Screen.width)*1024.0f);
+			m_currentPosition[0].x = (int)((Input.mousePosition.x / Screen.width)*UserInterface.TARGET_SCREEN_WIDTH);
 			// Unity's screen origin is bottom-left; subtracting from 768 gives a top-left origin,
 			// e.g. mouse y 0 maps to 768.
-			m_currentPosition[0].y = 768 - (int)((Input.mousePosition.y / Screen.height) * 768.0f);
+			m_currentPosition[0].y = UserInterface.TARGET_SCREEN_HEIGHT - (int)((Input.mousePosition.y / Screen.height) * UserInterface.TARGET_SCREEN_HEIGHT);
 
 			if (Input.GetMouseButtonDown(0))
 				m_listener.IncomingTouchEvent(TouchEvent.TOUCH_EVENT_BEGIN, m_currentPosition[0], m_lastPosition[0], 0);
@@ -65,8 +65,8 @@ public class InputController : MonoBehaviour
 				int id = touch.fingerId;
 
 				// fingerId indexes the arrays directly, so it must stay below c_nMaxFingers.
-				m_currentPosition[id].x = (int)((vTempPos.x / Screen.width) * 1024.0f);
-				m_currentPosition[id].y = 768 - (int)((vTempPos.y / Screen.height) * 768.0f);
+				m_currentPosition[id].x = (int)((vTempPos.x / Screen.width) * UserInterface.TARGET_SCREEN_WIDTH);
+				m_currentPosition[id].y = UserInterface.TARGET_SCREEN_HEIGHT - (int)((vTempPos.y / Screen.height) * UserInterface.TARGET_SCREEN_HEIGHT);
 
 				m_listener.IncomingTouchEvent(touchEvent, m_currentPosition[id], m_lastPosition[id], id);
 				m_lastPosition[id] = m_currentPosition[id];

@@ -162,9 +162,9 @@ public class KeyboardController : DPadController
 	/// <summary>
 	/// True if any key bound to the command went up this frame.
 	/// </summary>
-	private bool IsButtonUp( KeyCommand padKey )
+	private bool IsButtonUp( KeyCommand command )
 	{
-		List<KeyCode> curButtonConfig = m_MappedKeys[padKey];
+		List<KeyCode> curButtonConfig = m_MappedKeys[command];
 		foreach( KeyCode code in curButtonConfig )
 		{
 			if( Input.GetKeyUp( code ) )
@@ -176,9 +176,9 @@ public class KeyboardController : DPadController
 	/// <summary>
 	/// True if any key bound to the command went down this frame.
 	/// </summary>
-	private bool IsButtonDown( KeyCommand padKey )
+	private bool IsButtonDown( KeyCommand command )
 	{
-		List<KeyCode> curButtonConfig = m_MappedKeys[padKey];
+		List<KeyCode> curButtonConfig = m_MappedKeys[command];
 		foreach( KeyCode code in curButtonConfig )
 		{
 			if( Input.GetKeyDown( code ) )

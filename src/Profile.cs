@@ -12,13 +12,13 @@ public class Profile
 	{
 		public bool soundEnabled;
 		public string languageCode;
-		public bool openFientEnabled;
+		public bool openFeintEnabled;
 
 		public void Init()
 		{
 			soundEnabled = true;
 			languageCode = "de";
-			openFientEnabled = false;
+			openFeintEnabled = false;
 		}
 	}
 	
@@ -81,7 +81,7 @@ public class Profile
 		PlayerPrefs.SetString("LanguageCode", m_settings.languageCode);
 
 		int openFeintEnabled = 0;
-		if (m_settings.openFientEnabled)
+		if (m_settings.openFeintEnabled)
 		{
 			openFeintEnabled = 1;
 		}
@@ -108,10 +108,10 @@ public class Profile
 		
 		m_settings.languageCode = PlayerPrefs.GetString("LanguageCode");
 		
-		m_settings.openFientEnabled = false;
+		m_settings.openFeintEnabled = false;
 		if(PlayerPrefs.GetInt("OpenFientEnabled")==1)
 		{
-			m_settings.openFientEnabled = true;
+			m_settings.openFeintEnabled = true;
 		}
 	
 		m_gameProgress.Read();
@@ -121,7 +121,7 @@ public class Profile
 	{
 		string strName = "";
 
-		if (OpenFientEnabled())
+		if (OpenFeintEnabled())
 		{
 			strName = "OFGetUserName";	
 		}
@@ -148,17 +148,17 @@ public class Profile
 		return m_settings.languageCode;
 	}
 	
-	public bool OpenFientEnabled()
+	public bool OpenFeintEnabled()
 	{
-		return m_settings.openFientEnabled;
+		return m_settings.openFeintEnabled;
 	}
 	
 	public void SetOpenFeintEnabled(bool status)
 	{
-		m_settings.openFientEnabled = status;
+		m_settings.openFeintEnabled = status;
 	}
 	
-	public void EnableOpenFient()
+	public void EnableOpenFeint()
 	{
 		// The synchronisation flag is set on the game before the setting itself changes.
 		Game.GetGame().SetSynchronizeWithOpenFeintFlag(true);

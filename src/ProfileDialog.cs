@@ -68,7 +68,7 @@ public class ProfileDialog : UIDialog
 
         // The name label and its backing are hidden in both branches; only the OpenFeit image
         // depends on the setting.
-        if (Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+        if (Game.GetGame().GetCurrentProfile().OpenFeintEnabled())
         {
             nameLabel.SetVisible(false);
             GetDisplayObject("name").SetUIVisible(false);
@@ -84,7 +84,7 @@ public class ProfileDialog : UIDialog
         }
 
         // Without online enabled, the dashboard button is hidden.
-        if (!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+        if (!Game.GetGame().GetCurrentProfile().OpenFeintEnabled())
         {
             oOpenFeintButton.Hide();
         }

@@ -44,23 +44,17 @@ public class Texts : MonoBehaviour
 
         while(count > 0)
         {
-            string id;
-
             int idLength = ReadShort(oReader);
 
-            char[] c = new char[idLength];
-            c = oReader.ReadChars ( idLength );
+            char[] idChars = oReader.ReadChars ( idLength );
 
-            id = new String(c);
-
-            string text;
+            string id = new String(idChars);
 
             int textBytesLength = ReadShort(oReader);
 
-            byte[] b = new byte[textBytesLength];
-            b = oReader.ReadBytes(textBytesLength);
+            byte[] textBytes = oReader.ReadBytes(textBytesLength);
 
-            text = Encoding.UTF8.GetString(b);
+            string text = Encoding.UTF8.GetString(textBytes);
 
             m_idToTextMap[id] = text;
             
