@@ -47,23 +47,23 @@ public static class Program
 	// One typed command; returns what it prints. Positions are in the 1024x768 layout, origin top left.
 	public static string Run(string line)
 	{
-		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		if (w.Length == 0 || w[0].StartsWith("#"))
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
 		{
 			return "";
 		}
-		float x = w.Length > 2 ? float.Parse(w[1], CultureInfo.InvariantCulture) * Screen.width / 1024f : 0;
-		float y = w.Length > 2 ? (768 - float.Parse(w[2], CultureInfo.InvariantCulture)) * Screen.height / 768f : 0;
-		switch (w[0])
+		float x = words.Length > 2 ? float.Parse(words[1], CultureInfo.InvariantCulture) * Screen.width / 1024f : 0;
+		float y = words.Length > 2 ? (768 - float.Parse(words[2], CultureInfo.InvariantCulture)) * Screen.height / 768f : 0;
+		switch (words[0])
 		{
 			case "frames":
-				Engine.Frames(int.Parse(w[1]));
+				Engine.Frames(int.Parse(words[1]));
 				return "";
 			case "down":
-				Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
+				Engine.KeyDown((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
 				return "";
 			case "up":
-				Engine.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), w[1]));
+				Engine.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
 				return "";
 			case "click":
 				Engine.MouseDown(x, y);
@@ -92,7 +92,7 @@ public static class Program
 	// The text a font string shows, for the listing.
 	static string Text(GameObject go)
 	{
-		GlFontString s = go.GetComponent<GlFontString>();
-		return s != null ? " text=\"" + s.m_text + "\"" : "";
+		GlFontString fontString = go.GetComponent<GlFontString>();
+		return fontString != null ? " text=\"" + fontString.m_text + "\"" : "";
 	}
 }

@@ -16,10 +16,6 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public Color(float r, float g, float b) : this(r, g, b, 1.0f)
-		{
-		}
-
 		public static Color red { get { return new Color(1.0f, 0.0f, 0.0f, 1.0f); } }
 		public static Color green { get { return new Color(0.0f, 1.0f, 0.0f, 1.0f); } }
 		public static Color blue { get { return new Color(0.0f, 0.0f, 1.0f, 1.0f); } }
