@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Blocks hit from below, the power ball and shooting, gadgets and hazards, in the shipped levels
-// blocks01 (1-3), hazards01 (1-5) and warp01 (4-3) (J12, J13, J14, J16).
+// blocks01 (1-3), hazards01 (1-5) and warp01 (4-3).
 public class BlockTests : GameTest
 {
 	// Holds an arrow key until she passes x (bounded), then lets go; she slides a few pixels on.

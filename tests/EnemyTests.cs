@@ -5,7 +5,7 @@ using Xunit;
 using Dir = Character.CharacterDirection;
 
 // The enemies of levels 1-4 and 1-6: waking, patrols, looking, stomps, contact, shots, water, the chasing
-// ghost, the bouncing ball and the piranha, and the enemies' bullets (J15).
+// ghost, the bouncing ball and the piranha, and the enemies' bullets.
 public class EnemyTests : GameTest
 {
 	// Left edges of the steps before the pens in level 1-4 (enemies01), and of the bug pen's walls.

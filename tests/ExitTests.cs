@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Death and checkpoints, game over, the pause menu, the other exits, retro levels and achievements
-// (J17, J18, J20, J21, J22), mostly in level 1-7 "exits01".
+// Death and checkpoints, game over, the pause menu, the other exits, retro levels and achievements,
+// mostly in level 1-7 "exits01".
 public class ExitTests : GameTest
 {
 	static float X
@@ -244,8 +244,7 @@ public class ExitTests : GameTest
 		RunUntil(() => Game.GetGame().IsKeyVisible(5), 100);
 		RunUntil(() => Heroine.GetState() == Character.CharacterState.STATE_GROUND, 100);
 		Do("down C", "frames 2", "up C");
-		AchievementsManager achievements = Progress.GetAchievementsManager();
-		Assert.True(achievements.IsAchievementUnlocked(AchievementsManager.AchievementId.ACHIEVEMENT_REFRESHED));
+		Assert.True(Progress.GetAchievementsManager().IsAchievementUnlocked(AchievementsManager.AchievementId.ACHIEVEMENT_REFRESHED));
 		Program.Quit();
 		Assert.Equal(((int)AchievementsManager.AchievementId.ACHIEVEMENT_REFRESHED).ToString(), PlayerPrefs.GetString("Achievements"));
 		Assert.Equal(1, PlayerPrefs.GetInt("AchJumps"));

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The world map and the first levels, from the menu to the level summary (J2, J7, J8, J9, J11, J19).
+// The world map and the first levels, from the menu to the level summary.
 public class LevelTests : GameTest
 {
 	// Screen positions of the shipped map's markers and of its back button.

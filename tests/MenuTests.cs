@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Boot, the main menu and its screens, the profile and the saved progress (J1 to J6, J23).
+// Boot, the main menu and its screens, the profile and the saved progress.
 public class MenuTests : GameTest
 {
 	// Layout positions of the buttons in the shipped menus.
@@ -33,7 +33,7 @@ public class MenuTests : GameTest
 		Restart();
 		Boot();
 		Assert.Equal(1234u, Progress.GetScore());
-		Assert.Equal(3, (int)Progress.GetLives());
+		Assert.Equal(3, Progress.GetLives());
 	}
 
 	[Fact]

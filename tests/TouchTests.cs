@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The on-screen pad on Android (J10), in level 1-7 "exits01": touches are clicks and drags.
+// The on-screen pad on Android, in level 1-7 "exits01": touches are clicks and drags.
 public class TouchTests : GameTest
 {
 	static float X
@@ -46,8 +46,7 @@ public class TouchTests : GameTest
 		Assert.True(IsShown("DPadBall"));
 		Do("release 260 600", "frames 30");
 		Assert.False(Level.IsWalkingRight());
-		float x = X;
-		Assert.True(x > 150);
+		Assert.True(X > 150);
 
 		Do("press 700 400", "frames 10");
 		Assert.True(Y < 600);
